@@ -20,9 +20,7 @@ public class ConstantRotate : MonoBehaviour
         Debug.DrawRay(transform.position, axis);
         if (localRotation)
         {
-            // The increment is composed with the world rotation but written to localRotation, so
-            // both branches only match when the object has no rotated parent.
-            transform.localRotation = Quaternion.AngleAxis(speed * speedScale * Timekeeper.instance.Clock("Global Time").deltaTime, axis) * transform.rotation;
+            transform.localRotation = Quaternion.AngleAxis(speed * speedScale * Timekeeper.instance.Clock("Global Time").deltaTime, axis) * transform.localRotation;
         }
         else
         {
