@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (Unity engine): scripts attached to a GameObject.
+// Stand-in for UnityEngine.Component and Behaviour (Unity engine): scripts attached to a GameObject.
 using System;
 
 namespace UnityEngine
@@ -48,9 +48,5 @@ namespace UnityEngine
         }
 
         public bool isActiveAndEnabled { get { return enabledValue && gameObject.activeInHierarchy; } }
-    }
-
-    public class MonoBehaviour : Behaviour
-    {
     }
 }
