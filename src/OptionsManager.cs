@@ -19,7 +19,7 @@ public class LanguageID
 public class ButtonConfig
 {
 	[SerializeField]
-	public ControllerType id;
+	public Rewired.ControllerType id;
 	[SerializeField]
 	public ControllerLogicBase.Button button;
 	[SerializeField]

@@ -197,7 +197,7 @@ public class TempleOfGoobers : GameManagerBase
 
             if (allTiles[i].dialog != null)
             {
-                if (allTiles[i].dialog.dType == BG_TileType.PIZZA)
+                if (allTiles[i].dialog.dType == DialogType.PIZZA)
                 {
                     pizzaTiles.Add(i);
                 }

@@ -744,7 +744,7 @@ public class WillysPizzaParty : GameManagerBase {
             DLog.Log(string.Format("Placing player{0} at tile {1} to start", onlineIndex, currentTile[onlineIndex].gameObject.name));
         }
         else {
-            firstTile.IgnoreCollisions(onlineIndex);
+            firstTile.IgnoreCollisions(onlineIndex, true);
         }
 
         if (GamesManager.instance.boardGameHasObject[onlineIndex] && pizzas[onlineIndex] == null) {
