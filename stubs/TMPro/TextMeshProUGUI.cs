@@ -1,12 +1,7 @@
-// Stand-in for TMPro.TextMeshProUGUI (TextMesh Pro): a UI text's string, colour and size. Nothing is drawn.
-using UnityEngine;
-
+// Stand-in for TMPro.TextMeshProUGUI (TextMesh Pro): a UI text component (see TMP_Text).
 namespace TMPro
 {
-    public class TextMeshProUGUI : MonoBehaviour
+    public class TextMeshProUGUI : TMP_Text
     {
-        public string text = "";
-        public Color color = Color.white;
-        public float fontSize = 36f;
     }
 }

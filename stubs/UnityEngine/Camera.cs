@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Camera (Unity engine): Camera.main is the first enabled camera tagged MainCamera. Nothing is rendered.
+// Stand-in for UnityEngine.Camera (Unity engine): Camera.main is the first enabled camera tagged MainCamera; its pixel size is its
+// target texture's, else the screen's. Nothing is rendered.
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -13,5 +14,13 @@ namespace UnityEngine
                 return null;
             }
         }
+
+        public RenderTexture targetTexture { get; set; }
+
+        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+
+        // Draws the view into its target in Unity; there is no drawing here.
+        public void Render() { }
     }
 }

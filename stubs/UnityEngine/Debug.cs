@@ -13,6 +13,7 @@ namespace UnityEngine
 
         // No scene view here to draw in.
         public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 
         private static void Write(object message, LogType type)
         {

@@ -8,29 +8,56 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        private bool activeSelfValue = true;
+        internal bool activeSelfValue = true;
         internal bool keptOnLoad;
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name, params Type[] components)
+        // As in Unity, a Transform subtype among the types (RectTransform) takes the place of the plain Transform.
+        public GameObject(string name, params Type[] components) : this(name, Array.Find(components, t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform), true)
+        {
+            foreach (Type t in components)
+                if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+
+        // A bare object with only its transform, nothing woken (Instantiate fills it in).
+        internal GameObject(string name, Type transformType, bool active)
         {
             this.name = name;
-            transform = new Transform();
+            activeSelfValue = active;
+            transform = (Transform)Activator.CreateInstance(transformType, true);
             transform.owner = this;
             this.components.Add(transform);
             all.Add(this);
-            foreach (Type t in components) AddComponent(t);
         }
 
-        public Transform transform { get; }
+        public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
+        private int layerValue;
+
+        // Unity refuses a layer outside 0..31 (such as NameToLayer's -1 for an unknown name) and keeps the old one.
+        public int layer
+        {
+            get { return layerValue; }
+            set
+            {
+                if (value < 0 || value > 31) Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]");
+                else layerValue = value;
+            }
+        }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy { get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
         public bool CompareTag(string value) { return tag == value; }
+
+        // The first active object with that tag, or null.
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in all)
+                if (go.tag == tag && go.activeInHierarchy) return go;
+            return null;
+        }
 
         public void SetActive(bool value)
         {
@@ -47,12 +74,39 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type needed in new[] { r.m_Type0, r.m_Type1 })
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+                    if (needed != null && typeof(Component).IsAssignableFrom(needed) && GetComponent(needed) == null) AddComponent(needed);
+            // A RectTransform added to an object takes the place of its Transform, as in Unity.
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type.IsInstanceOfType(transform)) return transform;
+                ReplaceTransform(type);
+                return transform;
+            }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
             if (activeInHierarchy) Lifecycle.Wake(c);
             return c;
+        }
+
+        private void ReplaceTransform(Type type)
+        {
+            Transform old = transform, t = (Transform)Activator.CreateInstance(type, true);
+            t.owner = this;
+            t.localPosition = old.localPosition;
+            t.localRotation = old.localRotation;
+            t.localScale = old.localScale;
+            t.parentTransform = old.parentTransform;
+            if (old.parentTransform != null) old.parentTransform.children[old.parentTransform.children.IndexOf(old)] = t;
+            foreach (Transform child in old.children)
+            {
+                child.parentTransform = t;
+                t.children.Add(child);
+            }
+            components[components.IndexOf(old)] = t;
+            transform = t;
+            old.destroyed = true;
+            if (activeInHierarchy) Lifecycle.Wake(t);
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -104,9 +158,12 @@ namespace UnityEngine
         {
             if (destroyed) return;
             if (activeInHierarchy) Lifecycle.Deactivate(this);
+            // OnDisable has been sent: marked inactive, the children and components below do not send it again.
+            activeSelfValue = false;
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
-            foreach (Component c in components.ToArray()) c.DestroyNow();
+            foreach (Component c in components.ToArray()) if (!(c is Transform)) c.DestroyNow();
             transform.SetParent(null);
+            transform.destroyed = true;
             destroyed = true;
             all.Remove(this);
         }

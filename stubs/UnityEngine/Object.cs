@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object (Unity engine): names, Unity's null test (true once destroyed), Destroy and DontDestroyOnLoad.
+// Stand-in for UnityEngine.Object (Unity engine): names, Unity's null test (true once destroyed), Instantiate, FindObjectsOfType, Destroy and DontDestroyOnLoad.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -43,6 +43,24 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) obj.DestroyNow(); }
 
         internal virtual void DestroyNow() { destroyed = true; }
+
+        // Copies of the object (a GameObject with its children and components; a component copies its GameObject), see Cloner.
+        public static T Instantiate<T>(T original) where T : Object { return Cloner.Instantiate(original, null, true, null, null); }
+
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        {
+            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return Cloner.Instantiate(original, null, true, position, rotation);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            return Cloner.Instantiate(original, parent, true, position, rotation);
+        }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {

@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
-        private Transform parentTransform;
+        [System.NonSerialized] internal Transform parentTransform;
 
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
@@ -85,6 +85,15 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+
+        // Like TransformPoint without the position: rotated and scaled.
+        public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
+
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
+        {
+            this.position = position;
+            this.rotation = rotation;
+        }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 

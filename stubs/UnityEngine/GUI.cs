@@ -1,0 +1,39 @@
+// Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUIStyle, TextAnchor): nothing is drawn and no button is ever clicked.
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public class GUIStyleState
+    {
+        public Color textColor;
+    }
+
+    public class GUIStyle
+    {
+        public TextAnchor alignment;
+        public int fontSize;
+        public GUIStyleState normal = new GUIStyleState();
+    }
+
+    public sealed class GUILayoutOption
+    {
+    }
+
+    public class GUI
+    {
+        public static void Label(Rect position, string text, GUIStyle style) { }
+    }
+
+    public class GUILayout
+    {
+        public static void BeginArea(Rect screenRect) { }
+
+        public static void EndArea() { }
+
+        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+
+        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
+
+        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Light (Unity engine): a light in the scene; nothing is lit.
+namespace UnityEngine
+{
+    public class Light : Behaviour
+    {
+    }
+}
