@@ -1,0 +1,8 @@
+/// <summary>
+/// Implemented by networked goober controllers so shared code can ask which online seat a goober
+/// belongs to.
+/// </summary>
+public interface INetworkedGooberCallbacks
+{
+    int GetOnlineIndex();
+}

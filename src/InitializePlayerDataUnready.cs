@@ -1,0 +1,23 @@
+using Bolt;
+
+/// <summary>
+/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// </summary>
+public class InitializePlayerDataUnready : Bolt.Event
+{
+    public int onlineIndex { get; set; }
+
+    private InitializePlayerDataUnready(GlobalTargets targets) : base(targets)
+    {
+    }
+
+    public static InitializePlayerDataUnready Create()
+    {
+        return new InitializePlayerDataUnready(GlobalTargets.Everyone);
+    }
+
+    public static InitializePlayerDataUnready Create(GlobalTargets targets)
+    {
+        return new InitializePlayerDataUnready(targets);
+    }
+}

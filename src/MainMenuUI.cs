@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// The title menu of the local lobby (CharacterSetupGame). currentMenu uses the lobby's numbering:
+/// 0 title, 2 local setup, 3 online. On the title, Left Stick Y on any pad picks Local game,
+/// Online game or Quit and A confirms. Local game brings in the players' setup panels; when a
+/// player backs out of setup the lobby sets its own menu back to 0 and the title returns. While
+/// in setup, everyone is ready once every joined player is ready.
+/// </summary>
+public class MainMenuUI : MonoBehaviour
+{
+    public static MainMenuUI instance;
+
+    public int currentMenu;
+    public List<TextMeshProUGUI> items = new List<TextMeshProUGUI>();
+    public Color selectedColor = Color.white;
+    public Color unselectedColor = new Color(0.2f, 0.2f, 0.2f);
+    public string onlineScene = "OnlineSetup";
+
+    private int selected;
+    private float axisDelay;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    private void Update()
+    {
+        CharacterSetupGame game = GameManagerBase.instance as CharacterSetupGame;
+        if (game == null || TransitionManager.instance.isLoadingLevel || QuitGameMenu.on)
+        {
+            return;
+        }
+
+        if (currentMenu == 2)
+        {
+            if (game.currentMenu == 0)
+            {
+                BackToTitle(game);
+                return;
+            }
+            game.everyoneReady = EveryoneReady(game);
+            return;
+        }
+
+        if (currentMenu != 0)
+        {
+            return;
+        }
+
+        axisDelay -= Time.deltaTime;
+        for (int i = 0; i < 4; i++)
+        {
+            float y = ControllerInput.instance.GetAxis("Left Stick Y", i);
+            if (axisDelay <= 0f && Mathf.Abs(y) >= 0.75f && items.Count > 0)
+            {
+                selected = (selected + (y < 0f ? 1 : items.Count - 1)) % items.Count;
+                axisDelay = game.buttonDelay;
+                AudioManager.instance.PlayUIClick(transform);
+            }
+            if (ControllerInput.instance.GetButtonDown("A", i))
+            {
+                Select(game);
+                break;
+            }
+        }
+        for (int i = 0; i < items.Count; i++)
+        {
+            items[i].color = i == selected ? selectedColor : unselectedColor;
+        }
+    }
+
+    private void Select(CharacterSetupGame game)
+    {
+        switch (selected)
+        {
+            case 0:
+                currentMenu = 2;
+                game.currentMenu = 2;
+                game.TransitionOut();
+                game.OverrideMovement();
+                game.ShowUI();
+                break;
+            case 1:
+                currentMenu = 3;
+                game.currentMenu = 3;
+                game.TransitionOut();
+                TransitionManager.instance.LoadLevel(onlineScene);
+                break;
+            default:
+                Application.Quit();
+                break;
+        }
+    }
+
+    private void BackToTitle(CharacterSetupGame game)
+    {
+        currentMenu = 0;
+        game.everyoneReady = false;
+        game.HideUI();
+        game.StopOverrideMovement();
+        game.TransitionIn();
+    }
+
+    private static bool EveryoneReady(CharacterSetupGame game)
+    {
+        bool anyJoined = false;
+        for (int i = 0; i < game.uis.Count; i++)
+        {
+            if (game.uis[i] == null || !game.uis[i].joined)
+            {
+                continue;
+            }
+            anyJoined = true;
+            if (!game.uis[i].ready.isReady)
+            {
+                return false;
+            }
+        }
+        return anyJoined;
+    }
+}

@@ -1,0 +1,23 @@
+using Bolt;
+
+/// <summary>
+/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// </summary>
+public class NInputStateEmpty : Bolt.Event
+{
+    public int onlineIndex { get; set; }
+
+    private NInputStateEmpty(GlobalTargets targets) : base(targets)
+    {
+    }
+
+    public static NInputStateEmpty Create()
+    {
+        return new NInputStateEmpty(GlobalTargets.Everyone);
+    }
+
+    public static NInputStateEmpty Create(GlobalTargets targets)
+    {
+        return new NInputStateEmpty(targets);
+    }
+}

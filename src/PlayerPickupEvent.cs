@@ -1,0 +1,24 @@
+using Bolt;
+
+/// <summary>
+/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// </summary>
+public class PlayerPickupEvent : Bolt.Event
+{
+    public int onlineIndex { get; set; }
+    public int objectIndex { get; set; }
+
+    private PlayerPickupEvent(GlobalTargets targets) : base(targets)
+    {
+    }
+
+    public static PlayerPickupEvent Create()
+    {
+        return new PlayerPickupEvent(GlobalTargets.Everyone);
+    }
+
+    public static PlayerPickupEvent Create(GlobalTargets targets)
+    {
+        return new PlayerPickupEvent(targets);
+    }
+}

@@ -1,0 +1,24 @@
+using Bolt;
+
+/// <summary>
+/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// </summary>
+public class PlayerPickupRequestEvent : Bolt.Event
+{
+    public int onlineIndex { get; set; }
+    public int prediction { get; set; }
+
+    private PlayerPickupRequestEvent(GlobalTargets targets) : base(targets)
+    {
+    }
+
+    public static PlayerPickupRequestEvent Create()
+    {
+        return new PlayerPickupRequestEvent(GlobalTargets.Everyone);
+    }
+
+    public static PlayerPickupRequestEvent Create(GlobalTargets targets)
+    {
+        return new PlayerPickupRequestEvent(targets);
+    }
+}

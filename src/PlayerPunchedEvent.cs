@@ -1,0 +1,24 @@
+using Bolt;
+
+/// <summary>
+/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// </summary>
+public class PlayerPunchedEvent : Bolt.Event
+{
+    public int onlineIndex { get; set; }
+    public int puncher { get; set; }
+
+    private PlayerPunchedEvent(GlobalTargets targets) : base(targets)
+    {
+    }
+
+    public static PlayerPunchedEvent Create()
+    {
+        return new PlayerPunchedEvent(GlobalTargets.Everyone);
+    }
+
+    public static PlayerPunchedEvent Create(GlobalTargets targets)
+    {
+        return new PlayerPunchedEvent(targets);
+    }
+}

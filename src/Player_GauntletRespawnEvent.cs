@@ -1,0 +1,25 @@
+using Bolt;
+using UnityEngine;
+
+/// <summary>
+/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// </summary>
+public class Player_GauntletRespawnEvent : Bolt.Event
+{
+    public int onlineIndex { get; set; }
+    public Vector3 position { get; set; }
+
+    private Player_GauntletRespawnEvent(GlobalTargets targets) : base(targets)
+    {
+    }
+
+    public static Player_GauntletRespawnEvent Create()
+    {
+        return new Player_GauntletRespawnEvent(GlobalTargets.Everyone);
+    }
+
+    public static Player_GauntletRespawnEvent Create(GlobalTargets targets)
+    {
+        return new Player_GauntletRespawnEvent(targets);
+    }
+}

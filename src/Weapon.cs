@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// A weapon a goober carries in its hand: its kind (e.g. "Bat"), the seat and goober using it, the
+/// local offset in the hand, and its measured swing velocity.
+/// </summary>
+public class Weapon : MonoBehaviour
+{
+    public string weapon;
+    public int owner = -1;
+    public NetworkedGooberController user;
+    public Vector3 attachLocalPosition;
+    public Vector3 velocity;
+    public float velocityScale = 1f;
+
+    private Vector3 lastPosition;
+    private bool hasLastPosition;
+
+    void LateUpdate()
+    {
+        Vector3 position = transform.position;
+        if (hasLastPosition && Time.deltaTime > 0f)
+        {
+            velocity = (position - lastPosition) / Time.deltaTime;
+        }
+        lastPosition = position;
+        hasLastPosition = true;
+    }
+}
