@@ -202,6 +202,22 @@ namespace Bolt
         {
         }
 
+        public virtual void OnEvent(InitializePlayerData evnt)
+        {
+        }
+
+        public virtual void OnEvent(InitializePlayerDataCustomization evnt)
+        {
+        }
+
+        public virtual void OnEvent(InitializePlayerDataReady evnt)
+        {
+        }
+
+        public virtual void OnEvent(InitializePlayerDataUnready evnt)
+        {
+        }
+
         public virtual void OnEvent(StartLoadScene evnt)
         {
         }

@@ -2,7 +2,7 @@ using System;
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets.
 /// </summary>
 public class InitializePlayerData : Bolt.Event
 {
@@ -27,5 +27,14 @@ public class InitializePlayerData : Bolt.Event
     public static InitializePlayerData Create(GlobalTargets targets)
     {
         return new InitializePlayerData(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

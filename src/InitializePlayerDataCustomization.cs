@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets.
 /// </summary>
 public class InitializePlayerDataCustomization : Bolt.Event
 {
@@ -24,5 +24,14 @@ public class InitializePlayerDataCustomization : Bolt.Event
     public static InitializePlayerDataCustomization Create(GlobalTargets targets)
     {
         return new InitializePlayerDataCustomization(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

@@ -49,6 +49,10 @@ public class NetworkCallbacks : GlobalEventListener
 		DLog.Log("StartDone");
 		NetworkManager.instance.status = BoltStatus.IS_STARTED;
 		isShuttingDown = false;
+
+		// Single-player goes straight on to the seat registration scene.
+		if(NetworkManager.instance.isSinglePlayer && BoltNetwork.isServer)
+			BoltNetwork.LoadScene("BoltSetup");
 	}
 
 	public override void Connected(BoltConnection connection)
@@ -506,6 +510,57 @@ public class NetworkCallbacks : GlobalEventListener
 		base.OnEvent (evnt);
 
 		TransitionManager.instance.LoadLevel(evnt.scene, false, true);
+	}
+
+	// The server keeps the roster: a request with no slot takes the first free one, a bot's
+	// request writes its own slot, and the seats' ready flags and looks follow their events.
+	public override void OnEvent(InitializePlayerData evnt)
+	{
+		if(!BoltNetwork.isServer || PlayerManager.instance.networkData == null) return;
+		INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
+		int slot = evnt.onlineIndex;
+		if(slot == -1)
+		{
+			for(int i = 0; i < state.playerData.Length && slot == -1; i++)
+				if(!state.playerData[i].isAssigned) slot = i;
+			if(slot == -1) return;
+			state.playerData[slot].isAssigned = true;
+			state.playerData[slot].guid = evnt.guid;
+			state.playerData[slot].playerColor = PlayerManager.instance.GetPlayerDefaultColor(slot);
+		}
+		else
+		{
+			state.playerData[slot].playerColor = evnt.playerColor;
+		}
+		state.playerData[slot].onlineIndex = slot;
+		state.playerData[slot].localIndex = evnt.localIndex;
+		state.playerData[slot].playerName = evnt.playerName;
+		state.playerData[slot].playerCostume[0] = evnt.playerCostume0;
+		state.playerData[slot].playerCostume[1] = evnt.playerCostume1;
+		state.playerData[slot].playerCostume[2] = evnt.playerCostume2;
+	}
+
+	public override void OnEvent(InitializePlayerDataCustomization evnt)
+	{
+		if(!BoltNetwork.isServer || PlayerManager.instance.networkData == null) return;
+		var data = PlayerManager.instance.networkData.state.playerData[evnt.onlineIndex];
+		data.playerColor = evnt.playerColor;
+		data.playerCostume[0] = evnt.playerCostume0;
+		data.playerCostume[1] = evnt.playerCostume1;
+		data.playerCostume[2] = evnt.playerCostume2;
+		data.playerName = evnt.playerName;
+	}
+
+	public override void OnEvent(InitializePlayerDataReady evnt)
+	{
+		if(BoltNetwork.isServer && PlayerManager.instance.networkData != null)
+			PlayerManager.instance.networkData.state.playerData[evnt.onlineIndex].ready = true;
+	}
+
+	public override void OnEvent(InitializePlayerDataUnready evnt)
+	{
+		if(BoltNetwork.isServer && PlayerManager.instance.networkData != null)
+			PlayerManager.instance.networkData.state.playerData[evnt.onlineIndex].ready = false;
 	}
 
 	public override void OnEvent (PlayerDrinkEvent evnt)

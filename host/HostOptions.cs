@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Host
+{
+    /// <summary>
+    /// The start's settings: where the game keeps its files, how fast the loop ticks, and the input script.
+    /// </summary>
+    public sealed class HostOptions
+    {
+        // The folder for the profile save and PlayerPrefs.
+        public string DataFolder = Path.Combine(Path.GetTempPath(), "goober-host");
+        // Seconds of game time per frame; the loop runs as fast as the machine allows.
+        public float FrameTime = 1f / 60f;
+        // The run stops after this much game time even if the game has not quit.
+        public float MaxSeconds = 3600f;
+        // Timed button and axis presses per player (see InputScript).
+        public string InputScript = string.Empty;
+        // Print the game's log.
+        public bool Verbose = true;
+
+        public static HostOptions Parse(string[] args)
+        {
+            var o = new HostOptions();
+            for (int i = 0; i < args.Length; i++)
+            {
+                string value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i])
+                {
+                    case "--data": o.DataFolder = value; i++; break;
+                    case "--input": o.InputScript = File.ReadAllText(value); i++; break;
+                    case "--frame": o.FrameTime = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
+                    case "--max-seconds": o.MaxSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
+                    case "--quiet": o.Verbose = false; break;
+                    default: throw new System.ArgumentException("unknown option " + args[i]);
+                }
+            }
+            return o;
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Globalization;
+using Rewired;
+
+namespace Host
+{
+    /// <summary>
+    /// Timed presses fed to the players through Rewired. One line each: "time player action value", where time is in
+    /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
+    /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
+    /// is tapped for a tenth of a second. "#" starts a comment.
+    /// </summary>
+    public sealed class InputScript
+    {
+        private readonly List<(float time, int player, string action, float value)> steps = new List<(float, int, string, float)>();
+        private int next;
+
+        public InputScript(string text)
+        {
+            float last = 0f;
+            foreach (string raw in (text ?? string.Empty).Split('\n'))
+            {
+                string line = raw.Split('#')[0].Trim();
+                if (line.Length == 0) continue;
+                string[] parts = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
+                float time = parts[0].StartsWith("+") ? last + float.Parse(parts[0].Substring(1), CultureInfo.InvariantCulture) : float.Parse(parts[0], CultureInfo.InvariantCulture);
+                int player = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                string action = parts[2].Replace('_', ' ');
+                if (parts.Length > 3)
+                {
+                    steps.Add((time, player, action, float.Parse(parts[3], CultureInfo.InvariantCulture)));
+                }
+                else
+                {
+                    steps.Add((time, player, action, 1f));
+                    steps.Add((time + 0.1f, player, action, 0f));
+                }
+                last = time;
+            }
+            steps.Sort((a, b) => a.time.CompareTo(b.time));
+        }
+
+        // Applies every step whose time has come.
+        public void Apply(float now)
+        {
+            while (next < steps.Count && steps[next].time <= now)
+            {
+                var s = steps[next++];
+                Player player = ReInput.players.GetPlayer(s.player);
+                if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
+                else player.SetButton(s.action, s.value > 0.5f);
+            }
+        }
+    }
+}

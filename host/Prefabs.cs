@@ -1,0 +1,13 @@
+namespace Host
+{
+    /// <summary>
+    /// The Bolt prefabs the game instantiates, each built in code by its builder in Prefabs/ and registered by id.
+    /// </summary>
+    public static class Prefabs
+    {
+        public static void Register()
+        {
+            BoltNetwork.RegisterPrefab(BoltPrefabs.NetworkedPlayerManager, NetworkedPlayerManagerPrefab.Build());
+        }
+    }
+}

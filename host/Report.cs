@@ -1,0 +1,44 @@
+using System.IO;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// Prints, at each scene load, the scene's name and what the game has computed: the seats, the scores and the
+    /// confirmed minigame scores.
+    /// </summary>
+    public static class Report
+    {
+        // The console as it was before a quiet run silenced the game's log.
+        public static TextWriter Out;
+
+        public static void Attach()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            SceneManager.sceneLoaded += OnSceneLoaded;
+        }
+
+        private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            Out.WriteLine("== scene {0} ({1}) at {2:F1} s", scene.name, mode, GameHost.Now);
+            if (mode == LoadSceneMode.Single) Summary();
+        }
+
+        public static void Summary()
+        {
+            PlayerManager players = PlayerManager.instance;
+            if (players == null) return;
+            for (int i = 0; i < players.players.Count; i++)
+            {
+                PlayerData p = players.players[i];
+                Out.WriteLine("   seat {0}: {1,-12} {2}{3} colour {4} hat {5} score {6} game score {7}", i, p.playerName,
+                    p.isEnabled ? "enabled" : "off", p.isAI ? " AI" : "", p.PlayerColorIndex, p.playerCostume[0], p.score, p.gameScore);
+            }
+            if (GamesManager.instance != null)
+                Out.WriteLine("   mode {0}, games played {1}, score needed {2}", GamesManager.instance.gameMode, GamesManager.instance.numGamesPlayed, GamesManager.instance.scoreNeeded);
+            foreach (var c in PlayerManager.scoreConfirmations.OrderBy(c => c.Key))
+                Out.WriteLine("   confirmed game {0}: {1}", c.Key, string.Join(", ", c.Value));
+        }
+    }
+}

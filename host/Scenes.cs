@@ -1,0 +1,17 @@
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// The scenes the game loads by name, each built in code by its builder in Scenes/.
+    /// </summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            SceneManager.RegisterScene(GameHost.FirstScene, BootScene.Build);
+            SceneManager.RegisterScene("BoltSetup", BoltSetupScene.Build);
+            SceneManager.RegisterScene("FadeTransition", FadeTransitionScene.Build);
+        }
+    }
+}
