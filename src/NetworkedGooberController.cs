@@ -593,7 +593,7 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
     public void SendPickupRequestEvent(int onlineIndex, int prediction = -1)
     {
         BoltConsole.Write("SendPickupRequestEvent");
-        Bolt.GlobalTargets targetToUse = Bolt.GlobalTargets.AllClients;
+        Bolt.GlobalTargets targetToUse = Bolt.GlobalTargets.OnlyServer;
 
         PlayerPickupRequestEvent evnt = PlayerPickupRequestEvent.Create(targetToUse);
         evnt.onlineIndex = onlineIndex;

@@ -1232,8 +1232,8 @@ public class OnlineScoreScene : GameManagerBase
     }
 
     /// <summary>
-    /// Compares the first slot at or above the target against every other slot. Any equal score
-    /// counts as a tie.
+    /// Once a slot is at or above the target, compares the leader against every other slot. Any
+    /// equal score counts as a tie.
     /// </summary>
     private bool Tie()
     {
@@ -1248,7 +1248,7 @@ public class OnlineScoreScene : GameManagerBase
                 if (PlayerManager.instance.players[i].displayedScore >= GamesManager.instance.scoreNeeded)
                 {
                     someonePasses = true;
-                    winner = i;
+                    winner = GetWinner();
                     break;
                 }
             }
