@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Rewired;
 
 namespace Host
@@ -8,11 +9,11 @@ namespace Host
     /// Timed presses fed to the players through Rewired. One line each: "time player action value", where time is in
     /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
-    /// is tapped for a tenth of a second. "#" starts a comment.
+    /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment.
     /// </summary>
     public sealed class InputScript
     {
-        private readonly List<(float time, int player, string action, float value)> steps = new List<(float, int, string, float)>();
+        private List<(float time, int player, string action, float value)> steps = new List<(float, int, string, float)>();
         private int next;
 
         public InputScript(string text)
@@ -23,21 +24,27 @@ namespace Host
                 string line = raw.Split('#')[0].Trim();
                 if (line.Length == 0) continue;
                 string[] parts = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
-                float time = parts[0].StartsWith("+") ? last + float.Parse(parts[0].Substring(1), CultureInfo.InvariantCulture) : float.Parse(parts[0], CultureInfo.InvariantCulture);
                 int player = int.Parse(parts[1], CultureInfo.InvariantCulture);
                 string action = parts[2].Replace('_', ' ');
-                if (parts.Length > 3)
+                string[] range = parts[0].TrimStart('+').Split('-', '/');
+                float time = float.Parse(range[0], CultureInfo.InvariantCulture) + (parts[0].StartsWith("+") ? last : 0f);
+                float end = range.Length == 3 ? float.Parse(range[1], CultureInfo.InvariantCulture) : time;
+                float every = range.Length == 3 ? float.Parse(range[2], CultureInfo.InvariantCulture) : 1f;
+                for (float t = time; t <= end; t += every)
                 {
-                    steps.Add((time, player, action, float.Parse(parts[3], CultureInfo.InvariantCulture)));
-                }
-                else
-                {
-                    steps.Add((time, player, action, 1f));
-                    steps.Add((time + 0.1f, player, action, 0f));
+                    if (parts.Length > 3)
+                    {
+                        steps.Add((t, player, action, float.Parse(parts[3], CultureInfo.InvariantCulture)));
+                    }
+                    else
+                    {
+                        steps.Add((t, player, action, 1f));
+                        steps.Add((t + 0.1f, player, action, 0f));
+                    }
                 }
                 last = time;
             }
-            steps.Sort((a, b) => a.time.CompareTo(b.time));
+            steps = steps.OrderBy(s => s.time).ToList();
         }
 
         // Applies every step whose time has come.

@@ -8,6 +8,8 @@ namespace Host
         public static void Register()
         {
             BoltNetwork.RegisterPrefab(BoltPrefabs.NetworkedPlayerManager, NetworkedPlayerManagerPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober, GooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Candy_1, CollectablePrefab.Build());
         }
     }
 }

@@ -40,5 +40,19 @@ namespace Host
             foreach (var c in PlayerManager.scoreConfirmations.OrderBy(c => c.Key))
                 Out.WriteLine("   confirmed game {0}: {1}", c.Key, string.Join(", ", c.Value));
         }
+
+        // The score scene has counted the round's confirmed scores into the seats' totals.
+        public static void Tally(System.Collections.Generic.List<int> roundScores)
+        {
+            Out.WriteLine("   tally at {0:F1} s: round {1} -> totals {2} (needed {3})", GameHost.Now, string.Join(", ", roundScores),
+                string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore)), GamesManager.instance.scoreNeeded);
+        }
+
+        // The score scene has declared the match's winner.
+        public static void Winner(int seat)
+        {
+            PlayerData p = PlayerManager.instance.players[seat];
+            Out.WriteLine("   winner at {0:F1} s: seat {1} {2} with {3}", GameHost.Now, seat, p.playerName, p.displayedScore);
+        }
     }
 }

@@ -12,6 +12,9 @@ namespace Host
             SceneManager.RegisterScene(GameHost.FirstScene, BootScene.Build);
             SceneManager.RegisterScene("BoltSetup", BoltSetupScene.Build);
             SceneManager.RegisterScene("FadeTransition", FadeTransitionScene.Build);
+            SceneManager.RegisterScene("CharacterSetupScene", CharacterSetupScene.Build);
+            SceneManager.RegisterScene("GooberGrab", GooberGrabScene.Build);
+            SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
         }
     }
 }

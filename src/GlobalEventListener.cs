@@ -190,6 +190,54 @@ namespace Bolt
         {
         }
 
+        public virtual void OnEvent(PlayerDieEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerDropEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerJumpEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerKickEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerKickedEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerPickupEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerPickupRequestEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerPoundEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerPunchEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerPunchedEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerRagdollEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(Player_GauntletRespawnEvent evnt)
+        {
+        }
+
         public virtual void OnEvent(PlayerDisconnectedEvent evnt)
         {
         }

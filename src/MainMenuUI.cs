@@ -3,8 +3,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The title menu of the local lobby (CharacterSetupGame). currentMenu uses the lobby's numbering:
-/// 0 title, 2 local setup, 3 online. On the title, Left Stick Y on any pad picks Local game,
+/// The title menu of the local lobby (CharacterSetupGame). currentMenu: 0 title, 2 local setup,
+/// 3 online (the lobby's own currentMenu is 1 for the local game). On the title, Left Stick Y on any pad picks Local game,
 /// Online game or Quit and A confirms. Local game brings in the players' setup panels; when a
 /// player backs out of setup the lobby sets its own menu back to 0 and the title returns. While
 /// in setup, everyone is ready once every joined player is ready.
@@ -18,6 +18,8 @@ public class MainMenuUI : MonoBehaviour
     public Color selectedColor = Color.white;
     public Color unselectedColor = new Color(0.2f, 0.2f, 0.2f);
     public string onlineScene = "OnlineSetup";
+    // The game list (GameSelectPopup) that pick-your-games opens when the game setup is accepted.
+    public GameObject gameSelectPopup;
 
     private int selected;
     private float axisDelay;
@@ -25,6 +27,36 @@ public class MainMenuUI : MonoBehaviour
     private void Awake()
     {
         instance = this;
+    }
+
+    private void Start()
+    {
+        CharacterSetupGame game = GameManagerBase.instance as CharacterSetupGame;
+        if (game != null && game.gameSetup != null)
+        {
+            game.gameSetup.onAccept = OnSetupAccepted;
+        }
+    }
+
+    /// <summary>
+    /// The setup popup leaves pick-your-games (mode 2) to this menu: it opens the game list, and the
+    /// list's Apply sets the rules from the games left on.
+    /// </summary>
+    private void OnSetupAccepted()
+    {
+        CharacterSetupGame game = GameManagerBase.instance as CharacterSetupGame;
+        if (game == null || gameSelectPopup == null || PlayerManager.instance.networkData.state.gameMode != GamesManager.GAMEMODE_ADVENTURE)
+        {
+            return;
+        }
+        game.gameSetup.showingGameSelection = true;
+        gameSelectPopup.SetActive(true);
+        gameSelectPopup.GetComponent<GameSelectPopup>().onAccept = () =>
+        {
+            game.gameSetup.showingGameSelection = false;
+            game.minigameToPlay = game.gameSetup.gameToPlay;
+            game.UpdateGameRules();
+        };
     }
 
     private void Update()
@@ -78,8 +110,9 @@ public class MainMenuUI : MonoBehaviour
         switch (selected)
         {
             case 0:
+                // The lobby counts its menus its own way: 1 is the local game with its rules panel.
                 currentMenu = 2;
-                game.currentMenu = 2;
+                game.currentMenu = 1;
                 game.TransitionOut();
                 game.OverrideMovement();
                 game.ShowUI();

@@ -2,7 +2,7 @@ using Bolt;
 using UnityEngine;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkedGooberEvents receives it).
 /// </summary>
 public class PlayerDieEvent : Bolt.Event
 {
@@ -21,5 +21,14 @@ public class PlayerDieEvent : Bolt.Event
     public static PlayerDieEvent Create(GlobalTargets targets)
     {
         return new PlayerDieEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

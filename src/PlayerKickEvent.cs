@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkedGooberEvents receives it).
 /// </summary>
 public class PlayerKickEvent : Bolt.Event
 {
@@ -19,5 +19,14 @@ public class PlayerKickEvent : Bolt.Event
     public static PlayerKickEvent Create(GlobalTargets targets)
     {
         return new PlayerKickEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

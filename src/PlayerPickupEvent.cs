@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkedGooberEvents receives it).
 /// </summary>
 public class PlayerPickupEvent : Bolt.Event
 {
@@ -20,5 +20,14 @@ public class PlayerPickupEvent : Bolt.Event
     public static PlayerPickupEvent Create(GlobalTargets targets)
     {
         return new PlayerPickupEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkedGooberEvents receives it).
 /// </summary>
 public class PlayerPunchedEvent : Bolt.Event
 {
@@ -20,5 +20,14 @@ public class PlayerPunchedEvent : Bolt.Event
     public static PlayerPunchedEvent Create(GlobalTargets targets)
     {
         return new PlayerPunchedEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

@@ -2,7 +2,7 @@ using Bolt;
 using UnityEngine;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkedGooberEvents receives it).
 /// </summary>
 public class PlayerRagdollEvent : Bolt.Event
 {
@@ -22,5 +22,14 @@ public class PlayerRagdollEvent : Bolt.Event
     public static PlayerRagdollEvent Create(GlobalTargets targets)
     {
         return new PlayerRagdollEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace Host
             Add<SaveManager>(managers, "SaveManager").saveFileName = "SaveData";
             Add<ControllerInput>(managers, "ControllerInput");
             Add<TransitionManager>(managers, "TransitionManager");
-            new GameObject("GamesManager").AddComponent<GamesManager>();
+            GamesManager games = new GameObject("GamesManager").AddComponent<GamesManager>();
             new GameObject("StatsManager").AddComponent<StatsManager>();
             new GameObject("ProgressionManager").AddComponent<ProgressionManager>();
             new GameObject("GameTimeManager").AddComponent<GameTimeManager>();
@@ -57,6 +57,30 @@ namespace Host
             camera.AddComponent<AudioListener>();
 
             Add<NetworkManager>(managers, "NetworkManager");
+
+            RulesPanels(games);
+        }
+
+        // The lobby's part of GamesManager: the rules panel (and screenshot) the menus show for each minigame, board,
+        // the gauntlet and the adventure. Blank panels named after what they explain, kept with the GamesManager.
+        private static void RulesPanels(GamesManager games)
+        {
+            foreach (GamesManager.GameInfo game in games.games)
+            {
+                game.gameRulesUI = Panel(games, game.sceneName + " Rules");
+                game.gameScreenshot = new Sprite { name = game.sceneName + " Screenshot" };
+            }
+            foreach (GamesManager.MapInfo map in games.boards) map.gameRulesUI = Panel(games, map.sceneName + " Rules");
+            foreach (GamesManager.MapInfo map in games.islands) map.gameRulesUI = Panel(games, map.sceneName + " Rules");
+            games.gauntletUI = Panel(games, "Gauntlet Rules");
+            games.adventureUI = Panel(games, "Adventure Rules");
+        }
+
+        private static GameObject Panel(GamesManager games, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(games.transform, false);
+            return go;
         }
 
         private static T Add<T>(GameObject parent, string name) where T : Component

@@ -23,8 +23,9 @@ namespace RootMotion.Dynamics
         public float muscleWeight = 1f;
         public float muscleSpring = 100f;
 
-        private Mode modeValue = Mode.Active;
-        private bool internalCollisionsValue;
+        // Serialized, as the component's settings are: a copy starts in the template's mode.
+        [SerializeField] private Mode modeValue = Mode.Active;
+        [SerializeField] private bool internalCollisionsValue;
 
         public Mode mode
         {

@@ -87,7 +87,8 @@ namespace UnityEngine
                 if (useGravity) v += Physics.gravity * dt;
                 velocity = FreezePosition(v);
                 angularVelocity = FreezeRotation(angularVelocity);
-                transform.position = moving ? movePosition : transform.position + velocity * dt;
+                // MovePosition on a dynamic body sets where this step starts (a teleport); its velocity still moves it on.
+                transform.position = (moving ? movePosition : transform.position) + velocity * dt;
                 Vector3 w = angularVelocity;
                 if (turning) transform.rotation = moveRotation;
                 else if (w.sqrMagnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Boots the game through the host with its own data folder and an input script, as `dotnet run --project host` does,
+/// and collects the exceptions the game logs.
+/// </summary>
+internal sealed class HostRun : IDisposable
+{
+    public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> exceptions = new List<string>();
+
+    public HostRun(string inputScript = "")
+    {
+        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f });
+        Application.logMessageReceived += OnLog;
+    }
+
+    public bool Until(Func<bool> done, float seconds)
+    {
+        return GameHost.RunUntil(done, seconds);
+    }
+
+    public static bool InScene(string name)
+    {
+        return SceneManager.GetActiveScene().name == name;
+    }
+
+    // A file of the repository, such as the README's input script.
+    public static string RepoFile(params string[] parts)
+    {
+        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            string path = Path.Combine(dir.FullName, Path.Combine(parts));
+            if (File.Exists(path)) return path;
+        }
+        throw new FileNotFoundException(Path.Combine(parts));
+    }
+
+    public void AssertNoExceptions()
+    {
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    private void OnLog(string text, string stack, LogType type)
+    {
+        if (type == LogType.Exception) exceptions.Add(GameHost.Now.ToString("F2", CultureInfo.InvariantCulture) + " " + text + "\n" + stack);
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        PlayerLoop.Reset();
+        if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+    }
+}
