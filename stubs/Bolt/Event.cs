@@ -14,8 +14,6 @@ namespace Bolt
         // The connection the event came in on; null when it was raised on this peer.
         public BoltConnection RaisedBy { get; internal set; }
 
-        public bool FromSelf { get { return RaisedBy == null; } }
-
         public void Send()
         {
             BoltRuntime.Send(this);
