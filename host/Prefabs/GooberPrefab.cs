@@ -41,18 +41,18 @@ namespace Host
             root.layer = LayerMask.NameToLayer("CharacterPhysics");
 
             // The model: bones under one object, and the body that takes the colour.
-            GameObject model = Child(root, "Model", Vector3.zero);
+            GameObject model = SceneParts.Child(root, "Model", Vector3.zero);
             var bones = new Transform[BoneNames.Length];
-            for (int i = 0; i < BoneNames.Length; i++) bones[i] = Child(model, BoneNames[i], BonePositions[i]).transform;
-            GameObject body = Child(model, "Body", new Vector3(0f, 1f, 0f));
+            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
+            GameObject body = SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f));
             body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
 
             // The ragdoll: kinematic muscles pinned to their bones until the goober is knocked down.
-            GameObject ragdollRoot = Child(root, "Ragdoll", Vector3.zero);
+            GameObject ragdollRoot = SceneParts.Child(root, "Ragdoll", Vector3.zero);
             var muscles = new Muscle[BoneNames.Length];
             for (int i = 0; i < BoneNames.Length; i++)
             {
-                GameObject m = Child(ragdollRoot, BoneNames[i], BonePositions[i]);
+                GameObject m = SceneParts.Child(ragdollRoot, BoneNames[i], BonePositions[i]);
                 m.layer = RagdollLayer;
                 ConfigurableJoint joint = m.AddComponent<ConfigurableJoint>();
                 Rigidbody rb = m.AddComponent<Rigidbody>();
@@ -67,16 +67,16 @@ namespace Host
             puppet.mode = PuppetMaster.Mode.Kinematic;
 
             // The action volume: what a punch or a pickup can reach, in front of the goober.
-            GameObject action = Child(root, "ActionVolume", new Vector3(0f, 1f, 0.8f));
+            GameObject action = SceneParts.Child(root, "ActionVolume", new Vector3(0f, 1f, 0.8f));
             action.layer = LayerMask.NameToLayer("Ignore Raycast");
             SphereCollider actionShape = action.AddComponent<SphereCollider>();
             actionShape.radius = 0.9f;
             actionShape.isTrigger = true;
             OverlappingTrigger actionVolume = action.AddComponent<OverlappingTrigger>();
 
-            GameObject land = Child(root, "LandVFX", Vector3.zero);
+            GameObject land = SceneParts.Child(root, "LandVFX", Vector3.zero);
             land.AddComponent<ParticleSystem>();
-            GameObject feet = Child(root, "Feet", Vector3.zero);
+            GameObject feet = SceneParts.Child(root, "Feet", Vector3.zero);
 
             Rigidbody body0 = root.AddComponent<Rigidbody>();
             body0.mass = 1f;
@@ -133,15 +133,6 @@ namespace Host
             parts.actionVolume = actionShape;
             parts.puppet = puppet;
             return root;
-        }
-
-        // An object made under parent at a local position (parented before anything is added, so nothing wakes in the template).
-        internal static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = localPosition;
-            return go;
         }
 
         // A blank art asset (a particle effect, a banner) that scripts instantiate: inactive, kept across loads.

@@ -53,13 +53,13 @@ namespace Host
             for (int i = 0; i < 4; i++)
             {
                 float x = -3f + 2f * i;
-                game.spawns[i] = Point(go, "Respawn " + (i + 1), new Vector3(x, 0.05f, 2f), Quaternion.Euler(0f, 180f, 0f));
-                game.targetPositions.Add(Point(go, "Setup Mark " + (i + 1), new Vector3(x, 0f, 0f), Quaternion.identity));
-                game.uiPositions.Add(Point(go, "Panel Anchor " + (i + 1), new Vector3(x, 2.4f, 0f), Quaternion.identity));
+                game.spawns[i] = SceneParts.Point(go, "Respawn " + (i + 1), new Vector3(x, 0.05f, 2f), Quaternion.Euler(0f, 180f, 0f));
+                game.targetPositions.Add(SceneParts.Point(go, "Setup Mark " + (i + 1), new Vector3(x, 0f, 0f), Quaternion.identity));
+                game.uiPositions.Add(SceneParts.Point(go, "Panel Anchor " + (i + 1), new Vector3(x, 2.4f, 0f), Quaternion.identity));
                 game.uis.Add(null);
             }
             for (int i = 0; i < 6; i++)
-                game.randomPositions.Add(Point(go, "Wander Spot " + (i + 1), new Vector3(-5f + 2f * i, 0f, i % 2 == 0 ? 1f : 3f), Quaternion.identity));
+                game.randomPositions.Add(SceneParts.Point(go, "Wander Spot " + (i + 1), new Vector3(-5f + 2f * i, 0f, i % 2 == 0 ? 1f : 3f), Quaternion.identity));
 
             var canvas = new GameObject("Canvas");
             canvas.AddComponent<Canvas>();
@@ -131,8 +131,8 @@ namespace Host
             list.leftArrow.text = "<";
             list.rightArrow = Text(go, "Right Arrow", null, new Vector3(300f, 0f, 0f));
             list.rightArrow.text = ">";
-            list.screenshotContainer = ImageChild(go, "Screenshot");
-            list.screenshotOverlay = ImageChild(go, "Screenshot Overlay");
+            list.screenshotContainer = SceneParts.Image(go, "Screenshot");
+            list.screenshotOverlay = SceneParts.Image(go, "Screenshot Overlay");
             list.rulesContainer = new GameObject("Rules");
             list.rulesContainer.transform.SetParent(go.transform, false);
             list.onText = Text(go, "On", "LOBBY_ON", new Vector3(0f, -200f, 0f)).gameObject;
@@ -189,28 +189,9 @@ namespace Host
 
         private static TextMeshProUGUI Text(GameObject parent, string name, string id, Vector3 position)
         {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = position;
-            TextMeshProUGUI text = go.AddComponent<TextMeshProUGUI>();
-            if (id != null) go.AddComponent<SetLocalizedText>().id = id;
+            TextMeshProUGUI text = SceneParts.Text(parent, name, position);
+            if (id != null) text.gameObject.AddComponent<SetLocalizedText>().id = id;
             return text;
-        }
-
-        private static Image ImageChild(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<Image>();
-        }
-
-        private static Transform Point(GameObject parent, string name, Vector3 position, Quaternion rotation)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.position = position;
-            go.transform.rotation = rotation;
-            return go.transform;
         }
     }
 }

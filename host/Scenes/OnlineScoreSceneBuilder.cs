@@ -14,9 +14,9 @@ namespace Host
     {
         public static void Build()
         {
-            MatchSceneParts.Arena(new Vector3(16f, 1f, 10f));
-            MatchSceneParts.CameraRig(new Vector3(0f, 3f, -9f), Quaternion.Euler(10f, 0f, 0f));
-            Canvas canvas = MatchSceneParts.Canvas();
+            SceneParts.Arena(new Vector3(16f, 1f, 10f));
+            SceneParts.CameraRig(new Vector3(0f, 3f, -9f), Quaternion.Euler(10f, 0f, 0f));
+            Canvas canvas = SceneParts.Canvas();
             GameObject ui = canvas.gameObject;
 
             var go = new GameObject("ScoreScene");
@@ -29,9 +29,9 @@ namespace Host
             scene.aiController = ai;
             scene.waitForPlayersTransition = true;
             scene.useCustomWaiting = true;
-            scene.transition = MatchSceneParts.Image(ui, "Transition");
+            scene.transition = SceneParts.Image(ui, "Transition");
             scene.canvas = canvas;
-            scene.scoresText = MatchSceneParts.Scores(canvas);
+            scene.scoresText = SceneParts.Scores(canvas);
 
             scene.spawns = new Transform[4];
             scene.podiums = new System.Collections.Generic.List<GameObject>();
@@ -39,24 +39,24 @@ namespace Host
             for (int i = 0; i < 4; i++)
             {
                 float x = -3f + 2f * i;
-                scene.spawns[i] = MatchSceneParts.Point(go, "Respawn " + (i + 1), new Vector3(x, 0.05f, 0f), Quaternion.Euler(0f, 180f, 0f));
+                scene.spawns[i] = SceneParts.Point(go, "Respawn " + (i + 1), new Vector3(x, 0.05f, 0f), Quaternion.Euler(0f, 180f, 0f));
                 var podium = new GameObject("Podium " + (i + 1));
                 podium.transform.SetParent(stage.transform, false);
                 podium.transform.position = new Vector3(x, 0f, 1f);
                 podium.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Podium" };
                 podium.AddComponent<AudioSource>().clip = Placeholders.Clip("Podium Rise");
                 scene.podiums.Add(podium);
-                scene.winsText[i] = MatchSceneParts.Text(ui, "Total " + (i + 1), new Vector3(-450f + 300f * i, -300f, 0f));
-                TextMeshProUGUI ready = MatchSceneParts.Text(ui, "Ready " + (i + 1), new Vector3(-450f + 300f * i, -360f, 0f));
+                scene.winsText[i] = SceneParts.Text(ui, "Total " + (i + 1), new Vector3(-450f + 300f * i, -300f, 0f));
+                TextMeshProUGUI ready = SceneParts.Text(ui, "Ready " + (i + 1), new Vector3(-450f + 300f * i, -360f, 0f));
                 ready.gameObject.AddComponent<SetLocalizedText>().id = "SCORE_READY";
                 scene.readyTexts[i] = ready;
             }
 
-            scene.ping = MatchSceneParts.Text(ui, "Ping", new Vector3(-800f, 500f, 0f));
-            scene.gameInfo = MatchSceneParts.Text(ui, "Game Info", new Vector3(800f, 500f, 0f));
+            scene.ping = SceneParts.Text(ui, "Ping", new Vector3(-800f, 500f, 0f));
+            scene.gameInfo = SceneParts.Text(ui, "Game Info", new Vector3(800f, 500f, 0f));
             scene.pressReady = Banner(ui, "Press Ready");
             scene.winnerText = Banner(ui, "Winner");
-            scene.winnerNameText = MatchSceneParts.Text(scene.winnerText.gameObject, "Winner Name", Vector3.zero);
+            scene.winnerNameText = SceneParts.Text(scene.winnerText.gameObject, "Winner Name", Vector3.zero);
             scene.lights = new GameObject("Lights");
             scene.partyLights = Off("Party Lights");
             scene.tiebreaker = Off("Tiebreaker");
@@ -94,13 +94,13 @@ namespace Host
 
         private static GameObject DrinkPopup(string name)
         {
-            GameObject go = MatchSceneParts.Prop(name);
+            GameObject go = SceneParts.Prop(name);
             HydrationModePopup popup = go.AddComponent<HydrationModePopup>();
-            popup.text = MatchSceneParts.Text(go, "Name", Vector3.zero);
-            popup.p1 = MatchSceneParts.Image(go, "P1");
-            popup.p2 = MatchSceneParts.Image(go, "P2");
-            popup.p3 = MatchSceneParts.Image(go, "P3");
-            popup.p4 = MatchSceneParts.Image(go, "P4");
+            popup.text = SceneParts.Text(go, "Name", Vector3.zero);
+            popup.p1 = SceneParts.Image(go, "P1");
+            popup.p2 = SceneParts.Image(go, "P2");
+            popup.p3 = SceneParts.Image(go, "P3");
+            popup.p4 = SceneParts.Image(go, "P4");
             return go;
         }
     }

@@ -46,10 +46,7 @@ namespace Host
         // A line of text, rows going down the panel.
         private static TextMeshProUGUI Row(GameObject parent, string name, int row)
         {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = new Vector3(0f, -0.12f * row, 0f);
-            return go.AddComponent<TextMeshProUGUI>();
+            return SceneParts.Text(parent, name, new Vector3(0f, -0.12f * row, 0f));
         }
     }
 }

@@ -1,0 +1,124 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The pieces the host's scenes and prefabs share: objects placed under a parent, ground, camera rig, canvas and UI
+    /// parts, and the blank art assets the scripts instantiate (parked in the scene, active like a prefab asset is, with no
+    /// scripts of their own).
+    /// </summary>
+    internal static class SceneParts
+    {
+        // An object made under parent at a local position (parented before anything is added, so nothing wakes in a
+        // template).
+        internal static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            go.transform.localPosition = localPosition;
+            return go;
+        }
+
+        // A floor whose top is at y = 0 (size.x by size.z) with walls around it.
+        internal static void Arena(Vector3 size)
+        {
+            var ground = new GameObject("Ground");
+            Box(ground, "Floor", new Vector3(0f, -0.5f, 0f), new Vector3(size.x, 1f, size.z));
+            Box(ground, "Wall North", new Vector3(0f, 1.5f, size.z / 2f + 0.5f), new Vector3(size.x + 2f, 3f, 1f));
+            Box(ground, "Wall South", new Vector3(0f, 1.5f, -size.z / 2f - 0.5f), new Vector3(size.x + 2f, 3f, 1f));
+            Box(ground, "Wall East", new Vector3(size.x / 2f + 0.5f, 1.5f, 0f), new Vector3(1f, 3f, size.z));
+            Box(ground, "Wall West", new Vector3(-size.x / 2f - 0.5f, 1.5f, 0f), new Vector3(1f, 3f, size.z));
+        }
+
+        private static void Box(GameObject parent, string name, Vector3 position, Vector3 size)
+        {
+            Child(parent, name, position).AddComponent<BoxCollider>().size = size;
+        }
+
+        // The camera on a rig: ScreenShake jitters the camera, game code moves the rig (the camera's root).
+        internal static GameObject CameraRig(Vector3 position, Quaternion rotation)
+        {
+            var rig = new GameObject("Camera Rig");
+            rig.transform.position = position;
+            rig.transform.rotation = rotation;
+            var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+            cam.transform.SetParent(rig.transform, false);
+            Camera camera = cam.AddComponent<Camera>();
+            cam.AddComponent<AudioListener>();
+            cam.AddComponent<ScreenShake>().camera = camera;
+            cam.AddComponent<CameraContainer>().container = rig;
+            return rig;
+        }
+
+        internal static Canvas Canvas()
+        {
+            return new GameObject("Canvas").AddComponent<Canvas>();
+        }
+
+        internal static Transform Point(GameObject parent, string name, Vector3 position, Quaternion rotation)
+        {
+            GameObject go = Child(parent, name, Vector3.zero);
+            go.transform.position = position;
+            go.transform.rotation = rotation;
+            return go.transform;
+        }
+
+        internal static TextMeshProUGUI Text(GameObject parent, string name, Vector3 position)
+        {
+            return Child(parent, name, position).AddComponent<TextMeshProUGUI>();
+        }
+
+        // A full-screen image with a material of its own (the transitions fade its _Transition).
+        internal static Image Image(GameObject parent, string name)
+        {
+            Image image = Child(parent, name, Vector3.zero).AddComponent<Image>();
+            image.material = new Material { name = name };
+            return image;
+        }
+
+        // The score labels, one per seat along the top, and the "+35" popup they spawn.
+        internal static GameScores Scores(Canvas canvas)
+        {
+            var go = new GameObject("Scores");
+            go.transform.SetParent(canvas.transform, false);
+            GameScores scores = go.AddComponent<GameScores>();
+            scores.canvas = canvas;
+            for (int i = 0; i < 4; i++)
+                scores.text.Add(Text(go, "Score " + (i + 1), new Vector3(-600f + 400f * i, 450f, 0f)));
+            scores.popupPrefab = TextProp("Score Popup");
+            scores.popupBadPrefab = TextProp("Score Popup Bad");
+            return scores;
+        }
+
+        internal static GameObject Prop(string name)
+        {
+            return new GameObject(name);
+        }
+
+        internal static GameObject TextProp(string name)
+        {
+            GameObject go = Prop(name);
+            Text(go, "Text", Vector3.zero);
+            return go;
+        }
+
+        internal static GameObject WinnerBanner()
+        {
+            GameObject go = Prop("Winner Banner");
+            WinnerCanvas banner = go.AddComponent<WinnerCanvas>();
+            banner.theWinnerIs = Text(go, "The Winner Is", Vector3.zero);
+            banner.winnerName = Text(go, "Winner Name", Vector3.zero);
+            banner.draw = Text(go, "Draw", Vector3.zero);
+            return go;
+        }
+
+        // A straight line from (t0, v0) to (t1, v1), held beyond its ends.
+        internal static AnimationCurve Line(float t0, float v0, float t1, float v1)
+        {
+            float slope = (v1 - v0) / (t1 - t0);
+            return new AnimationCurve(new Keyframe(t0, v0, slope, slope), new Keyframe(t1, v1, slope, slope));
+        }
+    }
+}
