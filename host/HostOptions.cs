@@ -28,7 +28,7 @@ namespace Host
                 switch (args[i])
                 {
                     case "--data": o.DataFolder = value; i++; break;
-                    case "--input": o.InputScript = File.ReadAllText(value); i++; break;
+                    case "--input": o.InputScript = Host.InputScript.Read(value); i++; break;
                     case "--frame": o.FrameTime = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--max-seconds": o.MaxSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--quiet": o.Verbose = false; break;

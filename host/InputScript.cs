@@ -9,7 +9,8 @@ namespace Host
     /// Timed presses fed to the players through Rewired. One line each: "time player action value", where time is in
     /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
-    /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment.
+    /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment. A line
+    /// "include file" stands for that file's lines (its path taken from the including file's folder).
     /// </summary>
     public sealed class InputScript
     {
@@ -45,6 +46,21 @@ namespace Host
                 last = time;
             }
             steps = steps.OrderBy(s => s.time).ToList();
+        }
+
+        // A script file's text with its includes in their place.
+        public static string Read(string path)
+        {
+            var text = new System.Text.StringBuilder();
+            foreach (string line in System.IO.File.ReadAllLines(path))
+            {
+                string[] parts = line.Split('#')[0].Trim().Split((char[])null, 2, System.StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 2 && parts[0] == "include")
+                    text.Append(Read(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(path), parts[1].Trim())));
+                else
+                    text.AppendLine(line);
+            }
+            return text.ToString();
         }
 
         // Applies every step whose time has come.

@@ -114,6 +114,37 @@ namespace Host
             return go;
         }
 
+        // A minigame's round: the manager T on "GameManager" with the controller templates, the seats' spawns ("Respawn
+        // 1..4", the first at firstSpawn, each next one step further, all facing the same way), and the round's UI on the
+        // canvas: timer, clock, score labels, the start and the waiting-for-players transitions, the winner banner and
+        // the countdown. The players it creates are of the given type.
+        internal static T Round<T>(Canvas canvas, PlayerType players, Vector3 firstSpawn, Vector3 step, Quaternion facing) where T : GameManagerBase
+        {
+            var go = new GameObject("GameManager");
+            ControllerPlayer player = go.AddComponent<ControllerPlayer>();
+            ControllerAI ai = go.AddComponent<ControllerAI>();
+            T game = go.AddComponent<T>();
+            game.gamePlayerPrefab = players;
+            game.audio = new System.Collections.Generic.List<AudioSource>();
+            game.playerController = player;
+            game.aiController = ai;
+            game.spawns = new Transform[4];
+            for (int i = 0; i < 4; i++)
+                game.spawns[i] = Point(go, "Respawn " + (i + 1), firstSpawn + step * i, facing);
+
+            game.canvas = canvas;
+            game.scoresText = Scores(canvas);
+            game.gameTimer = Text(canvas.gameObject, "Timer", new Vector3(0f, 500f, 0f));
+            game.gameTimerClock = Image(canvas.gameObject, "Timer Clock");
+            game.gameStartTransition = Image(canvas.gameObject, "Start Transition");
+            game.waitForPlayersTransition = true;
+            game.transition = Image(canvas.gameObject, "Transition");
+            game.winnerTextPrefab = WinnerBanner();
+            game.winnerVFXPrefab = Prop("Winner VFX");
+            game.countdownPrefab = TextProp("Countdown");
+            return game;
+        }
+
         // A straight line from (t0, v0) to (t1, v1), held beyond its ends.
         internal static AnimationCurve Line(float t0, float v0, float t1, float v1)
         {

@@ -14,6 +14,7 @@ namespace Host
             SceneManager.RegisterScene("FadeTransition", FadeTransitionScene.Build);
             SceneManager.RegisterScene("CharacterSetupScene", CharacterSetupScene.Build);
             SceneManager.RegisterScene("GooberGrab", GooberGrabScene.Build);
+            SceneManager.RegisterScene("Jumpman", GooberGrabScene.BuildJumpman);
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
         }
     }

@@ -672,6 +672,11 @@ public class NetworkCallbacks : GlobalEventListener
 			(GameManagerBase.instance as GameManager_GooberGrab).PickupCollectableCallback(evnt.onlineIndex);
 		}
 
+		if(GameManagerBase.instance.GetType() == typeof(GameManager_Jumpman))
+		{
+			(GameManagerBase.instance as GameManager_Jumpman).PickupCollectableCallback(evnt.onlineIndex);
+		}
+
 		if(GameManagerBase.instance.GetType() == typeof(GameManager_FishyTreasure))
 		{
 			(GameManagerBase.instance as GameManager_FishyTreasure).PickupCollectableCallback(evnt.onlineIndex);

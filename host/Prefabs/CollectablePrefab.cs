@@ -3,12 +3,13 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Goober Grab's collectable (BoltPrefabs.Candy_1): a small body that falls where the server drops it and lands, with a
-    /// trigger around it whose ProcessTrigger ("Collectable") tells the game manager who touched it.
+    /// The collectable of Goober Grab and Jumpman (BoltPrefabs.Candy_1): a small body that falls where the server drops it
+    /// and lands, sized by its token (Collectable), with a trigger around it whose ProcessTrigger ("Collectable") tells the
+    /// game manager who touched it.
     /// </summary>
     public static class CollectablePrefab
     {
-        // The template registered for the id: GooberGrab's collectablePrefab field points at it, as at the prefab asset.
+        // The template registered for the id: the managers' collectablePrefab field points at it, as at the prefab asset.
         public static GameObject Template { get; private set; }
 
         public static GameObject Build()
@@ -23,6 +24,7 @@ namespace Host
             reach.radius = 0.6f;
             reach.isTrigger = true;
             root.AddComponent<ProcessTrigger>().id = "Collectable";
+            root.AddComponent<Collectable>();
             root.AddComponent<CollectableLayers>();
             Template = root;
             return root;

@@ -11,7 +11,7 @@ public class GameSetupTests
     [Fact]
     public void PickYourGamesWithOnlyGooberGrabStartsItAgainstBots()
     {
-        using (var run = new HostRun(File.ReadAllText(HostRun.RepoFile("host", "local-match.txt"))))
+        using (var run = new HostRun(InputScript.Read(HostRun.RepoFile("host", "local-match.txt"))))
         {
             Assert.True(run.Until(() => GameSelectPopup.instance != null && GameSelectPopup.instance.gameObject.activeSelf, 40f));
             INetworkedPlayerManager state = PlayerManager.instance.networkData.state;

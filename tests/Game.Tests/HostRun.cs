@@ -22,6 +22,20 @@ internal sealed class HostRun : IDisposable
         Application.logMessageReceived += OnLog;
     }
 
+    // Starts a game's input script under host/games, which picks that game alone in the lobby.
+    public static HostRun Game(string script)
+    {
+        return new HostRun(InputScript.Read(RepoFile("host", "games", script)));
+    }
+
+    // Runs until the scene has loaded and its round has confirmed its scores (the first round of the match).
+    public List<int> UntilConfirmed(string scene)
+    {
+        Assert.True(Until(() => InScene(scene), 60f), scene + " did not load");
+        Assert.True(Until(() => PlayerManager.scoreConfirmations.ContainsKey(0), 150f), scene + " confirmed no scores");
+        return PlayerManager.scoreConfirmations[0];
+    }
+
     public bool Until(Func<bool> done, float seconds)
     {
         return GameHost.RunUntil(done, seconds);

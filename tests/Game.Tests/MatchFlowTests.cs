@@ -13,7 +13,7 @@ public class MatchFlowTests
     [Fact]
     public void AMatchOfGooberGrabRunsFromTheLobbyToItsWinnerAndBackToTheMenu()
     {
-        using (var run = new HostRun(File.ReadAllText(HostRun.RepoFile("host", "local-match.txt"))))
+        using (var run = new HostRun(InputScript.Read(HostRun.RepoFile("host", "local-match.txt"))))
         {
             INetworkedPlayerManager state = null;
             var totals = new int[4];

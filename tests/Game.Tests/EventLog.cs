@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Records the Bolt events a test watches, as the game's own listeners receive them, across scene loads.
+/// </summary>
+internal sealed class EventLog : Bolt.GlobalEventListener
+{
+    public readonly List<Bolt.Event> events = new List<Bolt.Event>();
+
+    public static EventLog Start()
+    {
+        var go = new GameObject("Event Log");
+        Object.DontDestroyOnLoad(go);
+        return go.AddComponent<EventLog>();
+    }
+
+    public IEnumerable<T> Of<T>() where T : Bolt.Event
+    {
+        foreach (Bolt.Event e in events)
+            if (e is T t) yield return t;
+    }
+
+    public override void OnEvent(BubbleBumper_Pickup evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
+}

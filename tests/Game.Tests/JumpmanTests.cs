@@ -1,0 +1,28 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JumpmanTests
+{
+    // From the start: the lobby picks Jumpman alone; seat 0 runs and jumps along the line the items fall on, the bots
+    // chase them. The items are three times Goober Grab's size. Every pickup scores 35 for its seat, and the round confirms those scores at its time limit.
+    [Fact]
+    public void ARoundOfJumpmanScores35APickupFromTheLobby()
+    {
+        using (var run = HostRun.Game("jumpman.txt"))
+        {
+            EventLog log = EventLog.Start();
+            Assert.True(run.Until(() => Object.FindObjectsOfType<Collectable>().Length > 0, 90f));
+            Assert.Equal(new Vector3(3f, 3f, 3f), Object.FindObjectsOfType<Collectable>()[0].transform.localScale);
+            var confirmed = run.UntilConfirmed("Jumpman");
+            var game = (GameManager_Jumpman)GameManagerBase.instance;
+            Assert.True(game.gameTime > game.timeLimit);
+            Assert.Contains(log.Of<PlayerJumpEvent>(), e => e.onlineIndex == 0);
+            var pickups = log.Of<BubbleBumper_Pickup>().ToList();
+            Assert.True(pickups.Count > 0, "nobody picked anything up");
+            for (int i = 0; i < 4; i++)
+                Assert.Equal(System.Math.Min(1000, 35 * pickups.Count(p => p.onlineIndex == i)), confirmed[i]);
+            run.AssertNoExceptions();
+        }
+    }
+}
