@@ -32,6 +32,12 @@ namespace Host
             Box(ground, "Wall West", new Vector3(-size.x / 2f - 0.5f, 1.5f, 0f), new Vector3(1f, 3f, size.z));
         }
 
+        // A floor whose top is at y = 0 (size.x by size.z) with open edges, for the games whose players fall off.
+        internal static void Platform(Vector3 size)
+        {
+            Box(new GameObject("Ground"), "Floor", new Vector3(0f, -0.5f, 0f), new Vector3(size.x, 1f, size.z));
+        }
+
         private static void Box(GameObject parent, string name, Vector3 position, Vector3 size)
         {
             Child(parent, name, position).AddComponent<BoxCollider>().size = size;

@@ -2,10 +2,10 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Frame clock of the physics-ball minigames. currentFrame counts finished physics steps; after
-/// each step postStepCallback gets that frame (the game's contact and fall checks). While
-/// ignoreInput is set (the countdown) the balls' stored inputs are thrown away; otherwise stored
-/// inputs are kept for history frames. waitForPlayerInputs is the number of seats sending inputs.
+/// Frame clock and physics step of the physics-ball minigames: while it runs, Unity's own step is off and each fixed
+/// step is one frame: the balls poll their owners' inputs for it (unless ignoreInput is set, as during the countdown,
+/// when stored inputs are thrown away), physics steps, then postStepCallback gets the frame (the game's contact and
+/// fall checks). Stored inputs are kept for history frames. waitForPlayerInputs is the number of seats sending inputs.
 /// </summary>
 public class PhysicsManager : MonoBehaviour
 {
@@ -35,23 +35,43 @@ public class PhysicsManager : MonoBehaviour
         {
             current = this;
         }
+        Physics.autoSimulation = false;
+    }
+
+    void OnDestroy()
+    {
+        Physics.autoSimulation = true;
     }
 
     void FixedUpdate()
     {
-        // FixedUpdate comes after the previous physics step, so that step is now finished.
         currentFrame++;
+        NetworkedBubbleControllerBehaviour[] bubbles = FindObjectsOfType<NetworkedBubbleControllerBehaviour>();
+        FaceballBehaviour[] faceballs = FindObjectsOfType<FaceballBehaviour>();
+        if (!ignoreInput)
+        {
+            foreach (NetworkedBubbleControllerBehaviour ball in bubbles)
+            {
+                ball.PollPhysicsInputs(currentFrame);
+            }
+            foreach (FaceballBehaviour ball in faceballs)
+            {
+                ball.PollPhysicsInputs(currentFrame);
+            }
+        }
+
+        Physics.Simulate(Time.fixedDeltaTime);
         if (postStepCallback != null)
         {
             postStepCallback(currentFrame);
         }
 
         int keepFrom = ignoreInput ? currentFrame + 1 : currentFrame - history;
-        foreach (NetworkedBubbleControllerBehaviour ball in FindObjectsOfType<NetworkedBubbleControllerBehaviour>())
+        foreach (NetworkedBubbleControllerBehaviour ball in bubbles)
         {
             ball.CleanupOldInputs(keepFrom);
         }
-        foreach (FaceballBehaviour ball in FindObjectsOfType<FaceballBehaviour>())
+        foreach (FaceballBehaviour ball in faceballs)
         {
             ball.CleanupOldInputs(keepFrom);
         }

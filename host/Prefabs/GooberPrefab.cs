@@ -40,12 +40,7 @@ namespace Host
             root.tag = "Player";
             root.layer = LayerMask.NameToLayer("CharacterPhysics");
 
-            // The model: bones under one object, and the body that takes the colour.
-            GameObject model = SceneParts.Child(root, "Model", Vector3.zero);
-            var bones = new Transform[BoneNames.Length];
-            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
-            GameObject body = SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f));
-            body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
+            Transform[] bones = Model(root);
 
             // The ragdoll: kinematic muscles pinned to their bones until the goober is knocked down.
             GameObject ragdollRoot = SceneParts.Child(root, "Ragdoll", Vector3.zero);
@@ -88,11 +83,7 @@ namespace Host
             Animator animator = root.AddComponent<Animator>();
             GooberAnimation.SetUp(animator);
             root.AddComponent<Timeline>();
-            CharacterModel look = root.AddComponent<CharacterModel>();
-            look.rootBone = model.transform;
-            look.headBone = bones[11];
-            look.weaponAttachPosition = bones[14];
-            look.bodyRenderers.Add(body.GetComponent<MeshRenderer>());
+            CharacterModel look = Look(root, bones);
             root.AddComponent<LookAtIK>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();
@@ -133,6 +124,27 @@ namespace Host
             parts.actionVolume = actionShape;
             parts.puppet = puppet;
             return root;
+        }
+
+        // The model under owner: bones under one object, and the body that takes the colour.
+        internal static Transform[] Model(GameObject owner)
+        {
+            GameObject model = SceneParts.Child(owner, "Model", Vector3.zero);
+            var bones = new Transform[BoneNames.Length];
+            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
+            SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f)).AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
+            return bones;
+        }
+
+        // The CharacterModel on owner that dresses and colours the model Model built under it.
+        internal static CharacterModel Look(GameObject owner, Transform[] bones)
+        {
+            CharacterModel look = owner.AddComponent<CharacterModel>();
+            look.rootBone = bones[0].parent;
+            look.headBone = bones[11];
+            look.weaponAttachPosition = bones[14];
+            look.bodyRenderers.Add(look.rootBone.GetComponentInChildren<MeshRenderer>(true));
+            return look;
         }
 
         // A blank art asset (a particle effect, a banner) that scripts instantiate: inactive, kept across loads.
