@@ -32,13 +32,10 @@ namespace Host
             Box(ground, "Wall West", new Vector3(-size.x / 2f - 0.5f, 1.5f, 0f), new Vector3(1f, 3f, size.z));
         }
 
-        // A floor with no walls, its top at top (size.x by size.z): whoever walks off its edges falls.
-        internal static GameObject Platform(string name, Vector3 top, Vector3 size)
+        // A floor whose top is at y = 0 (size.x by size.z) with open edges, for the games whose players fall off.
+        internal static void Platform(Vector3 size)
         {
-            var go = new GameObject(name);
-            go.transform.position = top - new Vector3(0f, size.y / 2f, 0f);
-            go.AddComponent<BoxCollider>().size = size;
-            return go;
+            Box(new GameObject("Ground"), "Floor", new Vector3(0f, -0.5f, 0f), new Vector3(size.x, 1f, size.z));
         }
 
         private static void Box(GameObject parent, string name, Vector3 position, Vector3 size)

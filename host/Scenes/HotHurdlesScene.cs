@@ -17,7 +17,7 @@ namespace Host
 
         public static void Build()
         {
-            SceneParts.Platform("Floor", Vector3.zero, new Vector3(14f, 1f, 14f));
+            SceneParts.Platform(new Vector3(14f, 1f, 14f));
             SceneParts.CameraRig(new Vector3(0f, 14f, -14f), Quaternion.Euler(45f, 0f, 0f));
             GameManager_HotHurdles game = SceneParts.Round<GameManager_HotHurdles>(SceneParts.Canvas(), PlayerType.GooberController, new Vector3(-4.5f, 0.05f, -4f), new Vector3(3f, 0f, 0f), Quaternion.Euler(0f, 180f, 0f));
             GameObject go = game.gameObject;
