@@ -77,6 +77,11 @@ public class NetworkedGooberPaperboyController : EntityBehaviour<INetworkedGoobe
             i.playerNum = onlineIndex;
             i.Start();
         }
+
+        foreach (var target in GetComponentsInChildren<Owner>())
+        {
+            target.index = onlineIndex;
+        }
         
         if (!entity.isOwner)
         {

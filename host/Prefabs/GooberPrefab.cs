@@ -35,17 +35,7 @@ namespace Host
 
         public static GameObject Build()
         {
-            var root = new GameObject("Goober");
-            root.SetActive(false);
-            root.tag = "Player";
-            root.layer = LayerMask.NameToLayer("CharacterPhysics");
-
-            // The model: bones under one object, and the body that takes the colour.
-            GameObject model = SceneParts.Child(root, "Model", Vector3.zero);
-            var bones = new Transform[BoneNames.Length];
-            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
-            GameObject body = SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f));
-            body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
+            GameObject root = Root("Goober", out Transform[] bones);
 
             // The ragdoll: kinematic muscles pinned to their bones until the goober is knocked down.
             GameObject ragdollRoot = SceneParts.Child(root, "Ragdoll", Vector3.zero);
@@ -81,18 +71,7 @@ namespace Host
             Rigidbody body0 = root.AddComponent<Rigidbody>();
             body0.mass = 1f;
             body0.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
-            CapsuleCollider capsule = root.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 1.025f, 0f);
-            capsule.radius = 0.5f;
-            capsule.height = 2.05f;
-            Animator animator = root.AddComponent<Animator>();
-            GooberAnimation.SetUp(animator);
-            root.AddComponent<Timeline>();
-            CharacterModel look = root.AddComponent<CharacterModel>();
-            look.rootBone = model.transform;
-            look.headBone = bones[11];
-            look.weaponAttachPosition = bones[14];
-            look.bodyRenderers.Add(body.GetComponent<MeshRenderer>());
+            CharacterModel look = Body(root, bones, out CapsuleCollider capsule, out Animator animator);
             root.AddComponent<LookAtIK>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();
@@ -135,6 +114,43 @@ namespace Host
             return root;
         }
 
+        // The root of a goober prefab (inactive, tagged Player, on the characters' layer) and under it the model: the bones
+        // under one object, and the body that takes the colour.
+        internal static GameObject Root(string name, out Transform[] bones)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            root.tag = "Player";
+            root.layer = LayerMask.NameToLayer("CharacterPhysics");
+
+            GameObject model = SceneParts.Child(root, "Model", Vector3.zero);
+            bones = new Transform[BoneNames.Length];
+            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
+            GameObject body = SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f));
+            body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
+            return root;
+        }
+
+        // On a goober root: the capsule it stands in, the animator with the stand-in controller's clips, its Timeline, and
+        // its look (CharacterModel) on the model's bones and body.
+        internal static CharacterModel Body(GameObject root, Transform[] bones, out CapsuleCollider capsule, out Animator animator)
+        {
+            capsule = root.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 1.025f, 0f);
+            capsule.radius = 0.5f;
+            capsule.height = 2.05f;
+            animator = root.AddComponent<Animator>();
+            GooberAnimation.SetUp(animator);
+            root.AddComponent<Timeline>();
+            CharacterModel look = root.AddComponent<CharacterModel>();
+            Transform model = bones[0].parent;
+            look.rootBone = model;
+            look.headBone = bones[11];
+            look.weaponAttachPosition = bones[14];
+            look.bodyRenderers.Add(model.GetComponentInChildren<MeshRenderer>(true));
+            return look;
+        }
+
         // A blank art asset (a particle effect, a banner) that scripts instantiate: inactive, kept across loads.
         internal static GameObject Asset(string name)
         {
@@ -148,8 +164,9 @@ namespace Host
     /// <summary>
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
-    /// 0.2 s into its 0.5 s clip; kicks and swings free the next action when they end; the front flip pushes down as it
-    /// turns into the pound). Also the physics layers' part: the goober's own ragdoll and action volume don't push it.
+    /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
+    /// when they end; the front flip pushes down as it turns into the pound). Also the physics layers' part: the goober's
+    /// own ragdoll and action volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -194,12 +211,13 @@ namespace Host
 
         private void Start()
         {
-            foreach (Muscle m in puppet.muscles)
-                foreach (Collider c in m.joint.GetComponents<Collider>())
-                {
-                    Physics.IgnoreCollision(c, capsule);
-                    Physics.IgnoreCollision(c, actionVolume);
-                }
+            if (puppet != null)
+                foreach (Muscle m in puppet.muscles)
+                    foreach (Collider c in m.joint.GetComponents<Collider>())
+                    {
+                        Physics.IgnoreCollision(c, capsule);
+                        Physics.IgnoreCollision(c, actionVolume);
+                    }
             animator.Play(Idle);
         }
 
@@ -232,6 +250,11 @@ namespace Host
             }
             else if (state == Kick || state == Swing)
             {
+                if (state == Swing && !eventFired && t >= PunchHitTime)
+                {
+                    eventFired = true;
+                    Fire("Event_Throw");
+                }
                 if (t >= 1f)
                 {
                     Fire("Reset_CanDoAction");
