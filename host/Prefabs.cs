@@ -11,6 +11,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober, GooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Candy_1, CollectablePrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble, BubblePrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Paperboy, PaperboyPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Paperboy_Package, PaperboyPrefab.BuildPackage());
         }
     }
 }

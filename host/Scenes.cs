@@ -18,6 +18,7 @@ namespace Host
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
             SceneManager.RegisterScene("HotHurdles", HotHurdlesScene.Build);
             SceneManager.RegisterScene("PaintBalls", PaintBallsScene.Build);
+            SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
         }
     }
 }

@@ -35,12 +35,7 @@ namespace Host
 
         public static GameObject Build()
         {
-            var root = new GameObject("Goober");
-            root.SetActive(false);
-            root.tag = "Player";
-            root.layer = LayerMask.NameToLayer("CharacterPhysics");
-
-            Transform[] bones = Model(root);
+            GameObject root = Root("Goober", out Transform[] bones);
 
             // The ragdoll: kinematic muscles pinned to their bones until the goober is knocked down.
             GameObject ragdollRoot = SceneParts.Child(root, "Ragdoll", Vector3.zero);
@@ -76,14 +71,7 @@ namespace Host
             Rigidbody body0 = root.AddComponent<Rigidbody>();
             body0.mass = 1f;
             body0.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
-            CapsuleCollider capsule = root.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 1.025f, 0f);
-            capsule.radius = 0.5f;
-            capsule.height = 2.05f;
-            Animator animator = root.AddComponent<Animator>();
-            GooberAnimation.SetUp(animator);
-            root.AddComponent<Timeline>();
-            CharacterModel look = Look(root, bones);
+            CharacterModel look = Body(root, bones, out CapsuleCollider capsule, out Animator animator);
             root.AddComponent<LookAtIK>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();
@@ -126,6 +114,17 @@ namespace Host
             return root;
         }
 
+        // The root of a goober prefab (inactive, tagged Player, on the characters' layer) and under it the model.
+        internal static GameObject Root(string name, out Transform[] bones)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            root.tag = "Player";
+            root.layer = LayerMask.NameToLayer("CharacterPhysics");
+            bones = Model(root);
+            return root;
+        }
+
         // The model under owner: bones under one object, and the body that takes the colour.
         internal static Transform[] Model(GameObject owner)
         {
@@ -134,6 +133,20 @@ namespace Host
             for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
             SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f)).AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
             return bones;
+        }
+
+        // On a goober root: the capsule it stands in, the animator with the stand-in controller's clips, its Timeline, and
+        // its look on the model's bones and body.
+        internal static CharacterModel Body(GameObject root, Transform[] bones, out CapsuleCollider capsule, out Animator animator)
+        {
+            capsule = root.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 1.025f, 0f);
+            capsule.radius = 0.5f;
+            capsule.height = 2.05f;
+            animator = root.AddComponent<Animator>();
+            GooberAnimation.SetUp(animator);
+            root.AddComponent<Timeline>();
+            return Look(root, bones);
         }
 
         // The CharacterModel on owner that dresses and colours the model Model built under it.
@@ -160,8 +173,9 @@ namespace Host
     /// <summary>
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
-    /// 0.2 s into its 0.5 s clip; kicks and swings free the next action when they end; the front flip pushes down as it
-    /// turns into the pound). Also the physics layers' part: the goober's own ragdoll and action volume don't push it.
+    /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
+    /// when they end; the front flip pushes down as it turns into the pound). Also the physics layers' part: the goober's
+    /// own ragdoll and action volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -206,12 +220,13 @@ namespace Host
 
         private void Start()
         {
-            foreach (Muscle m in puppet.muscles)
-                foreach (Collider c in m.joint.GetComponents<Collider>())
-                {
-                    Physics.IgnoreCollision(c, capsule);
-                    Physics.IgnoreCollision(c, actionVolume);
-                }
+            if (puppet != null)
+                foreach (Muscle m in puppet.muscles)
+                    foreach (Collider c in m.joint.GetComponents<Collider>())
+                    {
+                        Physics.IgnoreCollision(c, capsule);
+                        Physics.IgnoreCollision(c, actionVolume);
+                    }
             animator.Play(Idle);
         }
 
@@ -244,6 +259,11 @@ namespace Host
             }
             else if (state == Kick || state == Swing)
             {
+                if (state == Swing && !eventFired && t >= PunchHitTime)
+                {
+                    eventFired = true;
+                    Fire("Event_Throw");
+                }
                 if (t >= 1f)
                 {
                     Fire("Reset_CanDoAction");

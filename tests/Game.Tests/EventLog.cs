@@ -25,4 +25,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerDieEvent evnt) { events.Add(evnt); }
     public override void OnEvent(TileBrawl_TargetEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_PaperboyThrow evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreEvent evnt) { events.Add(evnt); }
 }
