@@ -10,6 +10,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.NetworkedPlayerManager, NetworkedPlayerManagerPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober, GooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Candy_1, CollectablePrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Crosshairs, CrosshairsPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Falling_Head_Hazard, FallingHeadPrefab.Build());
         }
     }
 }

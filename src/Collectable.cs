@@ -1,7 +1,8 @@
 using Bolt;
 
 /// <summary>
-/// A collectable the server drops in Goober Grab and Jumpman: it takes the size its HeadRockToken carries.
+/// A head or item the server drops (Goober Grab's and Jumpman's collectables, Spleef's falling heads): it takes the
+/// size its HeadRockToken carries, and a head takes the token's seat as its player (SetHeadColor).
 /// </summary>
 public class Collectable : EntityBehaviour
 {
@@ -11,6 +12,11 @@ public class Collectable : EntityBehaviour
         if (token != null)
         {
             transform.localScale = token.scale;
+            SetHeadColor head = GetComponentInChildren<SetHeadColor>();
+            if (head != null)
+            {
+                head.player = token.onlineIndex;
+            }
         }
     }
 }

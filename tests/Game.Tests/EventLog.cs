@@ -23,4 +23,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
 
     public override void OnEvent(BubbleBumper_Pickup evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_DropHeadEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(CrumblingTiles_TileEvent evnt) { events.Add(evnt); }
 }
