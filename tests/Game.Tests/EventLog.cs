@@ -25,4 +25,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_DropHeadEvent evnt) { events.Add(evnt); }
     public override void OnEvent(CrumblingTiles_TileEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(TileBrawl_TargetEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
 }
