@@ -19,6 +19,8 @@ namespace Host
             SceneManager.RegisterScene("HotHurdles", HotHurdlesScene.Build);
             SceneManager.RegisterScene("PaintBalls", PaintBallsScene.Build);
             SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
+            SceneManager.RegisterScene("Spleef", SpleefScene.Build);
+            SceneManager.RegisterScene("TargetBrawl", TargetBrawlScene.Build);
         }
     }
 }

@@ -27,4 +27,7 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(TileBrawl_TargetEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_PaperboyThrow evnt) { events.Add(evnt); }
     public override void OnEvent(Game_ScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_DropHeadEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(CrumblingTiles_TileEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
 }
