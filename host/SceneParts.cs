@@ -32,6 +32,15 @@ namespace Host
             Box(ground, "Wall West", new Vector3(-size.x / 2f - 0.5f, 1.5f, 0f), new Vector3(1f, 3f, size.z));
         }
 
+        // A floor with no walls, its top at top (size.x by size.z): whoever walks off its edges falls.
+        internal static GameObject Platform(string name, Vector3 top, Vector3 size)
+        {
+            var go = new GameObject(name);
+            go.transform.position = top - new Vector3(0f, size.y / 2f, 0f);
+            go.AddComponent<BoxCollider>().size = size;
+            return go;
+        }
+
         private static void Box(GameObject parent, string name, Vector3 position, Vector3 size)
         {
             Child(parent, name, position).AddComponent<BoxCollider>().size = size;
