@@ -17,6 +17,7 @@ namespace Host
             SceneManager.RegisterScene("Jumpman", GooberGrabScene.BuildJumpman);
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
             SceneManager.RegisterScene("HotHurdles", HotHurdlesScene.Build);
+            SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
         }
     }
 }

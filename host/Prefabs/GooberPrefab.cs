@@ -149,7 +149,8 @@ namespace Host
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
     /// 0.2 s into its 0.5 s clip; kicks and swings free the next action when they end; the front flip pushes down as it
-    /// turns into the pound). Also the physics layers' part: the goober's own ragdoll and action volume don't push it.
+    /// turns into the pound, and its curve holds GravityMultiplier at 1 while it plays, so the goober hangs in the air).
+    /// Also the physics layers' part: the goober's own ragdoll and action volume don't push it.
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -269,6 +270,7 @@ namespace Host
             {
                 Enter(Idle);
             }
+            animator.SetFloat("GravityMultiplier", animator.GetCurrentStateName(0) == Frontflip ? 1f : 0f);
         }
 
         private bool Take(string trigger)
