@@ -21,6 +21,7 @@ namespace Host
             SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
             SceneManager.RegisterScene("Spleef", SpleefScene.Build);
             SceneManager.RegisterScene("TargetBrawl", TargetBrawlScene.Build);
+            SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
         }
     }
 }

@@ -97,7 +97,9 @@ namespace Host
             goober.slopeLimit = 45f;
             goober.movingPlatformFriction = 1f;
             // Jump: jumpStrength * fixed step * jumpForceScale as a Force for one step, about 11 units/s up at 60 steps a second.
-            goober.jumpStrength = new Vector3(0f, 400f, 0f);
+            // The games that raise jumpForceScale for their round (Chicken Chase 770, Platform Peril 900) raise it from 700.
+            goober.jumpStrength = new Vector3(0f, 57f, 0f);
+            goober.jumpForceScale = 700f;
             goober.bounceSpeed = 600f;
             goober.punchForce = new Vector2(8f, 6f);
             goober.kickMovementScale = 6f;
@@ -174,8 +176,9 @@ namespace Host
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
     /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
-    /// when they end; the front flip pushes down as it turns into the pound). Also the physics layers' part: the goober's
-    /// own ragdoll and action volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
+    /// when they end; the front flip pushes down as it turns into the pound, and its curve holds GravityMultiplier at 1
+    /// while it plays, so the goober hangs in the air). Also the physics layers' part: the goober's own ragdoll and action
+    /// volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -301,6 +304,7 @@ namespace Host
             {
                 Enter(Idle);
             }
+            animator.SetFloat("GravityMultiplier", animator.GetCurrentStateName(0) == Frontflip ? 1f : 0f);
         }
 
         private bool Take(string trigger)

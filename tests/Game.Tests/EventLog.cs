@@ -30,4 +30,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_DropHeadEvent evnt) { events.Add(evnt); }
     public override void OnEvent(CrumblingTiles_TileEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
 }

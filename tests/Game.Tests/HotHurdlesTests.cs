@@ -6,7 +6,7 @@ using Xunit;
 public class HotHurdlesTests
 {
     // From the start: the lobby picks Hot Hurdles alone; seat 0 steps out and jumps over the arm each time it comes
-    // round, the bots wander and jump at random. A seat's score is the share of the time limit it stayed up, times 1000:
+    // round, the bots wander, hunt and jump at random. A seat's score is the share of the time limit it stayed up, times 1000:
     // a seat knocked down keeps the score it had then, and a seat still up at the time limit confirms 1000.
     [Fact]
     public void ARoundOfHotHurdlesScoresTheTimeEachSeatStayedUpFromTheLobby()
@@ -37,10 +37,11 @@ public class HotHurdlesTests
             }, 90f));
             List<int> confirmed = PlayerManager.scoreConfirmations[0];
 
-            Assert.Null(down[0]);
+            // Seat 0 mostly outlasts the bots (a bot that hunts it can still push it off the floor); the round runs to
+            // its time limit while anyone is up, and ends early once everyone is down.
             Assert.True(log.Of<PlayerJumpEvent>().Count(e => e.onlineIndex == 0) > 1, "seat 0 did not jump");
-            Assert.True(game.gameTime > game.timeLimit);
             Assert.Contains(down, d => d != null);
+            Assert.Equal(down.Any(d => d == null), game.gameTime > game.timeLimit);
             for (int i = 0; i < 4; i++)
             {
                 if (down[i] == null)
