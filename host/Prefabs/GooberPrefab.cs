@@ -9,9 +9,10 @@ namespace Host
     /// <summary>
     /// BoltPrefabs.Goober (PlayerType.GooberController): the walking, punching, ragdolling goober of the minigames, the
     /// lobby and the score scene. The root carries NetworkedGooberController with its Rigidbody, capsule, Animator,
-    /// Timeline, CharacterModel, LookAtIK and a TagForwarder (so punches find it); under it the model's bones and body,
-    /// the action volume (OverlappingTrigger) in front, the land particles, and the PuppetMaster ragdoll: 15 muscles,
-    /// each a joint with a rigidbody and a collider, following the bone of the same name (0 hips, 7 chest, 11 head).
+    /// Timeline, CharacterModel, LookAtIK, the BoneController that poses its hands round a weapon, and a TagForwarder (so
+    /// punches find it); under it the model's bones and body, the action volume (OverlappingTrigger) in front, the land
+    /// particles, and the PuppetMaster ragdoll: 15 muscles, each a joint with a rigidbody and a collider, following the
+    /// bone of the same name (0 hips, 7 chest, 11 head).
     /// </summary>
     public static class GooberPrefab
     {
@@ -94,6 +95,7 @@ namespace Host
             look.weaponAttachPosition = bones[14];
             look.bodyRenderers.Add(body.GetComponent<MeshRenderer>());
             root.AddComponent<LookAtIK>();
+            root.AddComponent<com.ootii.Actors.BoneControllers.BoneController>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();
 
