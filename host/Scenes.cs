@@ -17,6 +17,7 @@ namespace Host
             SceneManager.RegisterScene("Jumpman", GooberGrabScene.BuildJumpman);
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
             SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
+            SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
         }
     }
 }
