@@ -22,6 +22,8 @@ namespace Host
             SceneManager.RegisterScene("Spleef", SpleefScene.Build);
             SceneManager.RegisterScene("TargetBrawl", TargetBrawlScene.Build);
             SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
+            SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
+            SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
         }
     }
 }

@@ -31,4 +31,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(CrumblingTiles_TileEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_CutShrubEvent evnt) { events.Add(evnt); }
 }
