@@ -36,6 +36,26 @@ internal sealed class HostRun : IDisposable
         return PlayerManager.scoreConfirmations[0];
     }
 
+    // A round of game (its place in GamesManager.games) loaded from the lobby with the first `seats` seats at the
+    // controls, no bots and no input, run until it has started.
+    public T Round<T>(int game, int seats) where T : GameManagerBase
+    {
+        Assert.True(Until(() => InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
+        INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
+        state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
+        state.bots = 0;
+        state.totalPlayers = seats;
+        for (int i = 0; i < 4; i++)
+        {
+            PlayerManager.instance.players[i].isAI = false;
+            PlayerManager.instance.players[i].isEnabled = i < seats;
+        }
+        state.nextGame = game;
+        GamesManager.instance.LoadNextGame();
+        Assert.True(Until(() => GameManagerBase.instance is T g && g.gameStarted, 20f));
+        return (T)GameManagerBase.instance;
+    }
+
     public bool Until(Func<bool> done, float seconds)
     {
         return GameHost.RunUntil(done, seconds);
