@@ -16,6 +16,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Crosshairs, CrosshairsPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Falling_Head_Hazard, FallingHeadPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Networked_Bumpercar, BumpercarPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());
         }
     }
 }

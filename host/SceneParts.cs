@@ -119,6 +119,18 @@ namespace Host
             return go;
         }
 
+        // Two balls meeting: a blank burst that shakes the screen as the game sets it and is gone a second later. The
+        // parked one sits under an inactive holder, so that, like a prefab asset, it neither shakes nor goes.
+        internal static GameObject Explosion()
+        {
+            var shelf = new GameObject("Explosion Asset");
+            shelf.SetActive(false);
+            GameObject go = Child(shelf, "Explosion", Vector3.zero);
+            go.AddComponent<ScreenShaker>().intensity = 0f;
+            go.AddComponent<DestroyAfterTime>().time = 1f;
+            return go;
+        }
+
         internal static GameObject WinnerBanner()
         {
             GameObject go = Prop("Winner Banner");

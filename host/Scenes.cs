@@ -26,6 +26,7 @@ namespace Host
             SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
             SceneManager.RegisterScene("Bumpercars", BumpercarsScene.Build);
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
+            SceneManager.RegisterScene("Faceball", FaceballScene.Build);
         }
     }
 }

@@ -53,6 +53,7 @@ public class GameManager_Faceball : GameManagerBase
         // Stronger than Unity's default gravity of -9.81. This is a global setting and stays in
         // effect for any later scene until something resets it.
         Physics.gravity = new Vector3(0, -50, 0);
+        PhysicsManager.instance.postStepCallback = PostPhysicsStepCallback;
 
         clock = Timekeeper.instance.Clock("Global Time");
     }

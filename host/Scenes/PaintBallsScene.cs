@@ -33,9 +33,7 @@ namespace Host
                     game.targets.Add(target);
                 }
 
-            // Two balls meeting: a blank burst that shakes the screen as the game sets it (the parked one shakes nothing).
-            game.explosionPrefab = SceneParts.Prop("Explosion");
-            game.explosionPrefab.AddComponent<ScreenShaker>().intensity = 0f;
+            game.explosionPrefab = SceneParts.Explosion();
         }
     }
 }
