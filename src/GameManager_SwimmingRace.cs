@@ -156,9 +156,6 @@ public class GameManager_SwimmingRace : GameManagerBase
         if (characters[playerNumber] == null)
             return;
         cp.Reset();
-        // The timer is decremented twice per call, so AI lanes change every 1 to 2 seconds rather
-        // than every 2 to 4.
-        AI.instance.timers[playerNumber] -= dt;
 
         if (AI.instance.timers[playerNumber] <= 0)
         {

@@ -31,6 +31,12 @@ public class NetworkedGooberEvents : GlobalEventListener
         return goober != null ? goober.GetComponent<NetworkedGooberAdventureController>() : null;
     }
 
+    private static NetworkedGooberSwimmingController Swimmer(int onlineIndex)
+    {
+        GameObject goober = Goober(onlineIndex);
+        return goober != null ? goober.GetComponent<NetworkedGooberSwimmingController>() : null;
+    }
+
     public override void OnEvent(PlayerJumpEvent evnt)
     {
         NetworkedGooberController goober = Standard(evnt.onlineIndex);
@@ -118,6 +124,12 @@ public class NetworkedGooberEvents : GlobalEventListener
         if (adventurer != null)
         {
             adventurer.DoDie(0, evnt.ragdollForce);
+        }
+
+        NetworkedGooberSwimmingController swimmer = Swimmer(evnt.onlineIndex);
+        if (swimmer != null)
+        {
+            swimmer.DoDie(0, evnt.ragdollForce);
         }
     }
 

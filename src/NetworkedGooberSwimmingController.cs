@@ -290,7 +290,7 @@ public class NetworkedGooberSwimmingController : Bolt.EntityBehaviour<INetworked
 		{
 			return;
 		}
-		var evnt = PlayerDieEvent.Create(Bolt.GlobalTargets.AllClients);
+		var evnt = PlayerDieEvent.Create(Bolt.GlobalTargets.Everyone);
 		evnt.onlineIndex = onlineIndex;
         evnt.ragdollForce = ragdollForce;
 		evnt.Send();

@@ -135,6 +135,17 @@ namespace Host
             return root;
         }
 
+        // A minigame's own goober: this body, model, ragdoll and animator, with the controller T in NetworkedGooberController's
+        // place.
+        internal static GameObject WithController<T>(string name) where T : Component
+        {
+            GameObject root = Build();
+            root.name = name;
+            Object.DestroyImmediate(root.GetComponent<NetworkedGooberController>());
+            root.AddComponent<T>();
+            return root;
+        }
+
         // A blank art asset (a particle effect, a banner) that scripts instantiate: inactive, kept across loads.
         internal static GameObject Asset(string name)
         {

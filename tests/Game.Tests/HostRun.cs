@@ -36,6 +36,26 @@ internal sealed class HostRun : IDisposable
         return PlayerManager.scoreConfirmations[0];
     }
 
+    // From the lobby, loads minigame `game` (its place in GamesManager.games) with the seats given one a letter: 'H' a
+    // human, 'B' a bot on Medium, '-' empty; returns its manager once the round has started.
+    public T Round<T>(int game, string seats) where T : GameManagerBase
+    {
+        Assert.True(Until(() => InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
+        INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
+        state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
+        state.bots = 2;
+        state.totalPlayers = seats.Split('H').Length - 1;
+        for (int i = 0; i < 4; i++)
+        {
+            PlayerManager.instance.players[i].isAI = seats[i] == 'B';
+            PlayerManager.instance.players[i].isEnabled = seats[i] != '-';
+        }
+        state.nextGame = game;
+        GamesManager.instance.LoadNextGame();
+        Assert.True(Until(() => GameManagerBase.instance is T && GameManagerBase.instance.gameStarted, 20f));
+        return (T)GameManagerBase.instance;
+    }
+
     public bool Until(Func<bool> done, float seconds)
     {
         return GameHost.RunUntil(done, seconds);
