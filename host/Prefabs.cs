@@ -11,6 +11,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober, GooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Candy_1, CollectablePrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Swimming, SwimmingGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Hammer, HammerGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.GooberTotem, TotemPrefab.Build());
         }
     }
 }

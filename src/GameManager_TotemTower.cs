@@ -117,7 +117,7 @@ public class GameManager_TotemTower : GameManagerBase
 
         // Each full 10 inputs removes one totem; a while loop keeps up if several batches are
         // pending, and the remainder carries over.
-        while (inputCounts[onlineIndex] > 10)
+        while (inputCounts[onlineIndex] > 10 && totems[onlineIndex].Count > 0)
         {
             BoltNetwork.Destroy(totems[onlineIndex][0]);
             totems[onlineIndex].RemoveAt(0);

@@ -9,6 +9,8 @@ namespace UnityEngine
     {
         // Shapes this close count as touching, so a body resting on another keeps its contact.
         private const float contactOffset = 0.01f;
+        // Passes over the solid contacts in a step, so what rests on what (a stack) settles, as the engine's solver iterates.
+        private const int solverPasses = 8;
         // Every layer but "Ignore Raycast".
         private const int defaultRaycastLayers = ~(1 << 2);
 
@@ -124,6 +126,11 @@ namespace UnityEngine
                     if (!trigger && depth > 0f) Separate(a.body, b.body, normal, depth);
                 }
             }
+
+            for (int pass = 1; pass < solverPasses; pass++)
+                foreach (Contact c in now.Values)
+                    if (!c.trigger && Overlap(c.a.collider.WorldShape(), c.b.collider.WorldShape(), out Vector3 normal, out float depth, out _) && depth > 0f)
+                        Separate(c.a.body, c.b.body, normal, depth);
 
             Dictionary<(int, int), Contact> before = touching;
             touching = now;

@@ -24,4 +24,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(BubbleBumper_Pickup evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerDieEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreEvent evnt) { events.Add(evnt); }
 }
