@@ -18,6 +18,7 @@ namespace Host
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
             SceneManager.RegisterScene("SwimmingRace", SwimmingRaceScene.Build);
             SceneManager.RegisterScene("TotemTower", TotemTowerScene.Build);
+            SceneManager.RegisterScene("WhaleWashers", WhaleWashersScene.Build);
         }
     }
 }
