@@ -19,6 +19,7 @@ namespace Host
             SceneManager.RegisterScene("HotHurdles", HotHurdlesScene.Build);
             SceneManager.RegisterScene("PaintBalls", PaintBallsScene.Build);
             SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
+            SceneManager.RegisterScene("RollingRacers", RollingRacersScene.Build);
         }
     }
 }

@@ -186,6 +186,10 @@ namespace Bolt
         {
         }
 
+        public virtual void OnEvent(PhysicsInputCommand evnt)
+        {
+        }
+
         public virtual void OnEvent(PlayerDashEvent evnt)
         {
         }
@@ -231,6 +235,10 @@ namespace Bolt
         }
 
         public virtual void OnEvent(PlayerRagdollEvent evnt)
+        {
+        }
+
+        public virtual void OnEvent(PlayerScoreEvent evnt)
         {
         }
 

@@ -884,6 +884,18 @@ public class NetworkCallbacks : GlobalEventListener
 		}
 	}
 
+	// A seat's input for one physics frame, sent by its owner: the ball keeps it under that frame (the first for a frame
+	// stands, so the owner's own copy changes nothing).
+	public override void OnEvent(PhysicsInputCommand evnt)
+	{
+		base.OnEvent (evnt);
+
+		if(GameManagerBase.instance.GetType() == typeof(GameManager_RollingRacers) && GameManagerBase.instance.networkedBubbles[evnt.onlineIndex] != null)
+		{
+			GameManagerBase.instance.networkedBubbles[evnt.onlineIndex].StoreLocalInput (evnt);
+		}
+	}
+
 	public override void OnEvent(Player_GauntletDoneEvent evnt)
 	{
 		base.OnEvent (evnt);

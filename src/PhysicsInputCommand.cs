@@ -2,7 +2,7 @@ using Bolt;
 using UnityEngine;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkCallbacks stores it on the ball it steers).
 /// </summary>
 public class PhysicsInputCommand : Bolt.Event
 {
@@ -23,5 +23,14 @@ public class PhysicsInputCommand : Bolt.Event
     public static PhysicsInputCommand Create(GlobalTargets targets)
     {
         return new PhysicsInputCommand(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

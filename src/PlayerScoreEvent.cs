@@ -21,4 +21,13 @@ public class PlayerScoreEvent : Bolt.Event
     {
         return new PlayerScoreEvent(targets);
     }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
+    }
 }

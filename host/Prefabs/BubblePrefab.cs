@@ -10,8 +10,9 @@ namespace Host
     /// </summary>
     public static class BubblePrefab
     {
-        // Two balls touch when their centres are closer than 3.55, as the games test it.
-        public const float Radius = 1.775f;
+        // Two balls touch when their centres are closer than 3.55, as the games test it: the spheres meet at 3.5, so two
+        // balls in contact pass that test (the physics step leaves them just touching).
+        public const float Radius = 1.75f;
 
         public static GameObject Build()
         {

@@ -27,4 +27,7 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(TileBrawl_TargetEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_PaperboyThrow evnt) { events.Add(evnt); }
     public override void OnEvent(Game_ScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PhysicsInputCommand evnt) { events.Add(evnt); }
 }
