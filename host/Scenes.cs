@@ -20,6 +20,7 @@ namespace Host
             SceneManager.RegisterScene("PaintBalls", PaintBallsScene.Build);
             SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
             SceneManager.RegisterScene("RollingRacers", RollingRacersScene.Build);
+            SceneManager.RegisterScene("Sumoballs", RollingRacersScene.BuildSumoballs);
         }
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// "RollingRacers", the bumper-ball game: Paint Balls' round (PaintBallsScene.Round) with the balls'
+    /// "RollingRacers" and "Sumoballs", the bumper-ball games: Paint Balls' round (PaintBallsScene.Round) with the balls'
     /// spawns on a ring around the centre, each within the AI's reach of it (rangeFromCenter, 10) so the bots have
     /// targets from the start, and the game's manager with the centre, the explosion of two balls meeting and the AI's
     /// curve. A ball knocked off the edge falls below −15 and is put back at its spawn.
@@ -17,6 +17,14 @@ namespace Host
         public static void Build()
         {
             var game = Round<GameManager_RollingRacers>(out Transform center, out GameObject explosion);
+            game.center = center;
+            game.explosionPrefab = explosion;
+            game.aiCurve = AICurve;
+        }
+
+        public static void BuildSumoballs()
+        {
+            var game = Round<GameManager_Sumoballs>(out Transform center, out GameObject explosion);
             game.center = center;
             game.explosionPrefab = explosion;
             game.aiCurve = AICurve;

@@ -64,6 +64,7 @@ public class RollingRacersTests
     // after which the touch is forgotten.
     [Theory]
     [InlineData(11)]
+    [InlineData(15)]
     public void BallsThatMeetExplodeAndMarkEachOtherForThreeSeconds(int game)
     {
         using (var run = new HostRun(""))
@@ -92,6 +93,8 @@ public class RollingRacersTests
     [InlineData(11, 2, true, 100, 100)]
     [InlineData(11, 4, true, 150, 75)]
     [InlineData(11, 4, false, 0, 75)]
+    [InlineData(15, 2, true, 100, 100)]
+    [InlineData(15, 4, true, 150, 75)]
     public void AFallScoresForTheLastToucher(int game, int players, bool touched, int toucher, int faller)
     {
         using (var run = new HostRun(""))
