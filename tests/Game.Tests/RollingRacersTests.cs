@@ -5,7 +5,7 @@ using Xunit;
 
 public class RollingRacersTests
 {
-    // From the start: the lobby picks Rolling Racers alone; seat 0 rolls into its neighbour and dashes, the bots chase
+    // From the start: the lobby picks Rolling Racers alone; seat 0 rolls into the ball opposite and dashes, the bots chase
     // the balls near the centre (their inputs go out as PhysicsInputCommand). Every fall below −15 puts the ball back at
     // its spawn and, with four seats, costs the faller 25 and gives the ball that last touched it 150; the round
     // confirms those scores (each held within 0..1000 as it comes) at its time limit.
