@@ -13,6 +13,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble, BubblePrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Paperboy, PaperboyPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Paperboy_Package, PaperboyPrefab.BuildPackage());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Crosshairs, CrosshairsPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Falling_Head_Hazard, FallingHeadPrefab.Build());
         }
     }
 }

@@ -19,6 +19,11 @@ namespace Host
             SceneManager.RegisterScene("HotHurdles", HotHurdlesScene.Build);
             SceneManager.RegisterScene("PaintBalls", PaintBallsScene.Build);
             SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
+            SceneManager.RegisterScene("Spleef", SpleefScene.Build);
+            SceneManager.RegisterScene("TargetBrawl", TargetBrawlScene.Build);
+            SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
+            SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
+            SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
             SceneManager.RegisterScene("RollingRacers", RollingRacersScene.Build);
             SceneManager.RegisterScene("Sumoballs", RollingRacersScene.BuildSumoballs);
         }

@@ -9,9 +9,10 @@ namespace Host
     /// <summary>
     /// BoltPrefabs.Goober (PlayerType.GooberController): the walking, punching, ragdolling goober of the minigames, the
     /// lobby and the score scene. The root carries NetworkedGooberController with its Rigidbody, capsule, Animator,
-    /// Timeline, CharacterModel, LookAtIK and a TagForwarder (so punches find it); under it the model's bones and body,
-    /// the action volume (OverlappingTrigger) in front, the land particles, and the PuppetMaster ragdoll: 15 muscles,
-    /// each a joint with a rigidbody and a collider, following the bone of the same name (0 hips, 7 chest, 11 head).
+    /// Timeline, CharacterModel, LookAtIK, the BoneController that poses its hands round a weapon, and a TagForwarder (so
+    /// punches find it); under it the model's bones and body, the action volume (OverlappingTrigger) in front, the land
+    /// particles, and the PuppetMaster ragdoll: 15 muscles, each a joint with a rigidbody and a collider, following the
+    /// bone of the same name (0 hips, 7 chest, 11 head).
     /// </summary>
     public static class GooberPrefab
     {
@@ -73,6 +74,7 @@ namespace Host
             body0.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
             CharacterModel look = Body(root, bones, out CapsuleCollider capsule, out Animator animator);
             root.AddComponent<LookAtIK>();
+            root.AddComponent<com.ootii.Actors.BoneControllers.BoneController>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();
 
@@ -97,7 +99,9 @@ namespace Host
             goober.slopeLimit = 45f;
             goober.movingPlatformFriction = 1f;
             // Jump: jumpStrength * fixed step * jumpForceScale as a Force for one step, about 11 units/s up at 60 steps a second.
-            goober.jumpStrength = new Vector3(0f, 400f, 0f);
+            // The games that raise jumpForceScale for their round (Chicken Chase 770, Platform Peril 900) raise it from 700.
+            goober.jumpStrength = new Vector3(0f, 57f, 0f);
+            goober.jumpForceScale = 700f;
             goober.bounceSpeed = 600f;
             goober.punchForce = new Vector2(8f, 6f);
             goober.kickMovementScale = 6f;
@@ -174,8 +178,9 @@ namespace Host
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
     /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
-    /// when they end; the front flip pushes down as it turns into the pound). Also the physics layers' part: the goober's
-    /// own ragdoll and action volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
+    /// when they end; the front flip pushes down as it turns into the pound, and its curve holds GravityMultiplier at 1
+    /// while it plays, so the goober hangs in the air). Also the physics layers' part: the goober's own ragdoll and action
+    /// volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -301,6 +306,7 @@ namespace Host
             {
                 Enter(Idle);
             }
+            animator.SetFloat("GravityMultiplier", animator.GetCurrentStateName(0) == Frontflip ? 1f : 0f);
         }
 
         private bool Take(string trigger)
