@@ -16,6 +16,16 @@ namespace Host
             SceneManager.RegisterScene("GooberGrab", GooberGrabScene.Build);
             SceneManager.RegisterScene("Jumpman", GooberGrabScene.BuildJumpman);
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
+            SceneManager.RegisterScene("HotHurdles", HotHurdlesScene.Build);
+            SceneManager.RegisterScene("PaintBalls", PaintBallsScene.Build);
+            SceneManager.RegisterScene("Paperboy", PaperboyScene.Build);
+            SceneManager.RegisterScene("Spleef", SpleefScene.Build);
+            SceneManager.RegisterScene("TargetBrawl", TargetBrawlScene.Build);
+            SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
+            SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
+            SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
+            SceneManager.RegisterScene("RollingRacers", RollingRacersScene.Build);
+            SceneManager.RegisterScene("Sumoballs", RollingRacersScene.BuildSumoballs);
             SceneManager.RegisterScene("SwimmingRace", SwimmingRaceScene.Build);
             SceneManager.RegisterScene("TotemTower", TotemTowerScene.Build);
             SceneManager.RegisterScene("WhaleWashers", WhaleWashersScene.Build);

@@ -9,9 +9,10 @@ namespace Host
     /// <summary>
     /// BoltPrefabs.Goober (PlayerType.GooberController): the walking, punching, ragdolling goober of the minigames, the
     /// lobby and the score scene. The root carries NetworkedGooberController with its Rigidbody, capsule, Animator,
-    /// Timeline, CharacterModel, LookAtIK and a TagForwarder (so punches find it); under it the model's bones and body,
-    /// the action volume (OverlappingTrigger) in front, the land particles, and the PuppetMaster ragdoll: 15 muscles,
-    /// each a joint with a rigidbody and a collider, following the bone of the same name (0 hips, 7 chest, 11 head).
+    /// Timeline, CharacterModel, LookAtIK, the BoneController that poses its hands round a weapon, and a TagForwarder (so
+    /// punches find it); under it the model's bones and body, the action volume (OverlappingTrigger) in front, the land
+    /// particles, and the PuppetMaster ragdoll: 15 muscles, each a joint with a rigidbody and a collider, following the
+    /// bone of the same name (0 hips, 7 chest, 11 head).
     /// </summary>
     public static class GooberPrefab
     {
@@ -35,17 +36,7 @@ namespace Host
 
         public static GameObject Build()
         {
-            var root = new GameObject("Goober");
-            root.SetActive(false);
-            root.tag = "Player";
-            root.layer = LayerMask.NameToLayer("CharacterPhysics");
-
-            // The model: bones under one object, and the body that takes the colour.
-            GameObject model = SceneParts.Child(root, "Model", Vector3.zero);
-            var bones = new Transform[BoneNames.Length];
-            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
-            GameObject body = SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f));
-            body.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
+            GameObject root = Root("Goober", out Transform[] bones);
 
             // The ragdoll: kinematic muscles pinned to their bones until the goober is knocked down.
             GameObject ragdollRoot = SceneParts.Child(root, "Ragdoll", Vector3.zero);
@@ -81,19 +72,9 @@ namespace Host
             Rigidbody body0 = root.AddComponent<Rigidbody>();
             body0.mass = 1f;
             body0.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
-            CapsuleCollider capsule = root.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 1.025f, 0f);
-            capsule.radius = 0.5f;
-            capsule.height = 2.05f;
-            Animator animator = root.AddComponent<Animator>();
-            GooberAnimation.SetUp(animator);
-            root.AddComponent<Timeline>();
-            CharacterModel look = root.AddComponent<CharacterModel>();
-            look.rootBone = model.transform;
-            look.headBone = bones[11];
-            look.weaponAttachPosition = bones[14];
-            look.bodyRenderers.Add(body.GetComponent<MeshRenderer>());
+            CharacterModel look = Body(root, bones, out CapsuleCollider capsule, out Animator animator);
             root.AddComponent<LookAtIK>();
+            root.AddComponent<com.ootii.Actors.BoneControllers.BoneController>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();
 
@@ -118,7 +99,9 @@ namespace Host
             goober.slopeLimit = 45f;
             goober.movingPlatformFriction = 1f;
             // Jump: jumpStrength * fixed step * jumpForceScale as a Force for one step, about 11 units/s up at 60 steps a second.
-            goober.jumpStrength = new Vector3(0f, 400f, 0f);
+            // The games that raise jumpForceScale for their round (Chicken Chase 770, Platform Peril 900) raise it from 700.
+            goober.jumpStrength = new Vector3(0f, 57f, 0f);
+            goober.jumpForceScale = 700f;
             goober.bounceSpeed = 600f;
             goober.punchForce = new Vector2(8f, 6f);
             goober.kickMovementScale = 6f;
@@ -135,15 +118,50 @@ namespace Host
             return root;
         }
 
-        // A minigame's own goober: this body, model, ragdoll and animator, with the controller T in NetworkedGooberController's
-        // place.
-        internal static GameObject WithController<T>(string name) where T : Component
+        // The root of a goober prefab (inactive, tagged Player, on the characters' layer) and under it the model.
+        internal static GameObject Root(string name, out Transform[] bones)
         {
-            GameObject root = Build();
-            root.name = name;
-            Object.DestroyImmediate(root.GetComponent<NetworkedGooberController>());
-            root.AddComponent<T>();
+            var root = new GameObject(name);
+            root.SetActive(false);
+            root.tag = "Player";
+            root.layer = LayerMask.NameToLayer("CharacterPhysics");
+            bones = Model(root);
             return root;
+        }
+
+        // The model under owner: bones under one object, and the body that takes the colour.
+        internal static Transform[] Model(GameObject owner)
+        {
+            GameObject model = SceneParts.Child(owner, "Model", Vector3.zero);
+            var bones = new Transform[BoneNames.Length];
+            for (int i = 0; i < BoneNames.Length; i++) bones[i] = SceneParts.Child(model, BoneNames[i], BonePositions[i]).transform;
+            SceneParts.Child(model, "Body", new Vector3(0f, 1f, 0f)).AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Goober Body" };
+            return bones;
+        }
+
+        // On a goober root: the capsule it stands in, the animator with the stand-in controller's clips, its Timeline, and
+        // its look on the model's bones and body.
+        internal static CharacterModel Body(GameObject root, Transform[] bones, out CapsuleCollider capsule, out Animator animator)
+        {
+            capsule = root.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 1.025f, 0f);
+            capsule.radius = 0.5f;
+            capsule.height = 2.05f;
+            animator = root.AddComponent<Animator>();
+            GooberAnimation.SetUp(animator);
+            root.AddComponent<Timeline>();
+            return Look(root, bones);
+        }
+
+        // The CharacterModel on owner that dresses and colours the model Model built under it.
+        internal static CharacterModel Look(GameObject owner, Transform[] bones)
+        {
+            CharacterModel look = owner.AddComponent<CharacterModel>();
+            look.rootBone = bones[0].parent;
+            look.headBone = bones[11];
+            look.weaponAttachPosition = bones[14];
+            look.bodyRenderers.Add(look.rootBone.GetComponentInChildren<MeshRenderer>(true));
+            return look;
         }
 
         // A blank art asset (a particle effect, a banner) that scripts instantiate: inactive, kept across loads.
@@ -159,8 +177,10 @@ namespace Host
     /// <summary>
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
-    /// 0.2 s into its 0.5 s clip; kicks and swings free the next action when they end; the front flip pushes down as it
-    /// turns into the pound). Also the physics layers' part: the goober's own ragdoll and action volume don't push it.
+    /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
+    /// when they end; the front flip pushes down as it turns into the pound, and its curve holds GravityMultiplier at 1
+    /// while it plays, so the goober hangs in the air). Also the physics layers' part: the goober's own ragdoll and action
+    /// volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -205,12 +225,13 @@ namespace Host
 
         private void Start()
         {
-            foreach (Muscle m in puppet.muscles)
-                foreach (Collider c in m.joint.GetComponents<Collider>())
-                {
-                    Physics.IgnoreCollision(c, capsule);
-                    Physics.IgnoreCollision(c, actionVolume);
-                }
+            if (puppet != null)
+                foreach (Muscle m in puppet.muscles)
+                    foreach (Collider c in m.joint.GetComponents<Collider>())
+                    {
+                        Physics.IgnoreCollision(c, capsule);
+                        Physics.IgnoreCollision(c, actionVolume);
+                    }
             animator.Play(Idle);
         }
 
@@ -243,6 +264,11 @@ namespace Host
             }
             else if (state == Kick || state == Swing)
             {
+                if (state == Swing && !eventFired && t >= PunchHitTime)
+                {
+                    eventFired = true;
+                    Fire("Event_Throw");
+                }
                 if (t >= 1f)
                 {
                     Fire("Reset_CanDoAction");
@@ -280,6 +306,7 @@ namespace Host
             {
                 Enter(Idle);
             }
+            animator.SetFloat("GravityMultiplier", animator.GetCurrentStateName(0) == Frontflip ? 1f : 0f);
         }
 
         private bool Take(string trigger)

@@ -24,6 +24,16 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(BubbleBumper_Pickup evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerDieEvent evnt) { events.Add(evnt); }
-    public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
+    public override void OnEvent(TileBrawl_TargetEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_PaperboyThrow evnt) { events.Add(evnt); }
     public override void OnEvent(Game_ScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_DropHeadEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(CrumblingTiles_TileEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_CutShrubEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PhysicsInputCommand evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
 }
