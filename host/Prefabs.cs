@@ -15,6 +15,9 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Paperboy_Package, PaperboyPrefab.BuildPackage());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Crosshairs, CrosshairsPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Falling_Head_Hazard, FallingHeadPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Swimming, SwimmingGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Hammer, HammerGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.GooberTotem, TotemPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Networked_Bumpercar, BumpercarPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());

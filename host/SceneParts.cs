@@ -119,7 +119,7 @@ namespace Host
             return go;
         }
 
-        // Two balls meeting: a blank burst that shakes the screen as the game sets it and is gone a second later. The
+        // Two balls meeting: a blank burst that shakes the screen as the game sets it and is gone two seconds later. The
         // parked one sits under an inactive holder, so that, like a prefab asset, it neither shakes nor goes.
         internal static GameObject Explosion()
         {
@@ -127,7 +127,7 @@ namespace Host
             shelf.SetActive(false);
             GameObject go = Child(shelf, "Explosion", Vector3.zero);
             go.AddComponent<ScreenShaker>().intensity = 0f;
-            go.AddComponent<DestroyAfterTime>().time = 1f;
+            go.AddComponent<DestroyAfterTime>();
             return go;
         }
 

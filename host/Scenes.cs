@@ -24,6 +24,11 @@ namespace Host
             SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
             SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
             SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
+            SceneManager.RegisterScene("RollingRacers", RollingRacersScene.Build);
+            SceneManager.RegisterScene("Sumoballs", RollingRacersScene.BuildSumoballs);
+            SceneManager.RegisterScene("SwimmingRace", SwimmingRaceScene.Build);
+            SceneManager.RegisterScene("TotemTower", TotemTowerScene.Build);
+            SceneManager.RegisterScene("WhaleWashers", WhaleWashersScene.Build);
             SceneManager.RegisterScene("Bumpercars", BumpercarsScene.Build);
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);

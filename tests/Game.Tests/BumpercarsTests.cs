@@ -39,7 +39,7 @@ public class BumpercarsTests
     {
         using (var run = new HostRun(""))
         {
-            var game = run.Round<GameManager_Bumpercars>(25, 2);
+            var game = run.Round<GameManager_Bumpercars>(25, "HH--");
             Assert.Equal(1000, game.scores[1]);
             GameObject east = game.targets.First(b => b.GetComponent<SetColorFromCharacter>().playerNum == 1 && b.transform.localPosition.x > 0f);
             NetworkedBubbleControllerBehaviour car = game.controllers[1];
@@ -61,7 +61,7 @@ public class BumpercarsTests
     {
         using (var run = new HostRun(""))
         {
-            var game = run.Round<GameManager_Bumpercars>(25, 2);
+            var game = run.Round<GameManager_Bumpercars>(25, "HH--");
             if (popAll) game.targets.ForEach(b => Object.Destroy(b));
             else game.timeLimit = game.gameTime + 0.5f;
             Assert.True(run.Until(() => PlayerManager.scoreConfirmations.ContainsKey(0), 2f));

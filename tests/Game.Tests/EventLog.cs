@@ -32,4 +32,8 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_CutShrubEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PhysicsInputCommand evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
 }

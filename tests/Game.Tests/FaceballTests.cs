@@ -45,7 +45,7 @@ public class FaceballTests
     {
         using (var run = new HostRun(""))
         {
-            var game = run.Round<GameManager_Faceball>(29, 2);
+            var game = run.Round<GameManager_Faceball>(29, "HH--");
             Vector3 ball = game.faceball.transform.position;
             Place(game.controllers[1], ball + new Vector3(reach, 0f, 0f));
             run.Until(() => false, 0.1f);
@@ -73,7 +73,7 @@ public class FaceballTests
     {
         using (var run = new HostRun(""))
         {
-            var game = run.Round<GameManager_Faceball>(29, 2);
+            var game = run.Round<GameManager_Faceball>(29, "HH--");
             run.Until(() => false, 0.1f);
             Assert.True(game.faceball.localInputs.ContainsKey(PhysicsManager.instance.currentFrame));
             NetworkedBubbleControllerBehaviour bubble = game.controllers[1];
