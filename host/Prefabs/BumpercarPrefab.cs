@@ -10,7 +10,8 @@ namespace Host
     /// </summary>
     public static class BumpercarPrefab
     {
-        // From the car's centre to a balloon's, and the balloon's radius: a balloon reaches 2.5 out, past the body's 1.775.
+        // From the car's centre to a balloon's, and the balloon's radius: a balloon reaches 2.5 out, past the body
+        // (BubblePrefab.Radius).
         public const float BalloonOffset = 2f;
         public const float BalloonRadius = 0.5f;
 

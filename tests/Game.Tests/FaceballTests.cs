@@ -24,10 +24,10 @@ public class FaceballTests
                 return game.gameOver;
             }, 60f));
             Assert.True(Vector3.Distance(spawn, game.controllers[0].transform.position) > 3f, "seat 0 did not drive");
+            Assert.Contains(held, h => h > 0f);
             Color holder = PlayerManager.instance.colors[PlayerManager.instance.players[game.playerHasBall].PlayerColorIndex].color;
             Assert.Equal(holder, game.faceball.GetComponent<SetColor>().color);
             var confirmed = run.UntilConfirmed("Faceball");
-            Assert.Contains(held, h => h > 0f);
             for (int i = 0; i < 4; i++)
                 Assert.InRange(confirmed[i], Mathf.Min(1000, Mathf.RoundToInt(held[i] * 50)) - 1, Mathf.Min(1000, Mathf.RoundToInt(held[i] * 50)) + 1);
             run.AssertNoExceptions();
