@@ -10,6 +10,7 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.NetworkedPlayerManager, NetworkedPlayerManagerPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober, GooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Candy_1, CollectablePrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Thinking, LegacyGooberPrefab.Build());
         }
     }
 }

@@ -151,5 +151,14 @@ namespace Host
             float slope = (v1 - v0) / (t1 - t0);
             return new AnimationCurve(new Keyframe(t0, v0, slope, slope), new Keyframe(t1, v1, slope, slope));
         }
+
+        // A prefab asset with parts and scripts that the scene's scripts instantiate: held under an inactive object, so
+        // it does not play in the scene, while its copies come out active.
+        internal static GameObject Template(string name)
+        {
+            var holder = new GameObject(name + " Prefab");
+            holder.SetActive(false);
+            return Child(holder, name, Vector3.zero);
+        }
     }
 }

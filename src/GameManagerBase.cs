@@ -340,7 +340,7 @@ public class GameManagerBase : MonoBehaviour
         }
     }
 
-    protected void AssignController(int i)
+    public void AssignController(int i)
     {
         ControllerLogicBase c = PlayerManager.instance.players[i].player.GetComponent<ControllerLogicBase>();
         if (c != null)
@@ -1012,7 +1012,7 @@ public class GameManagerBase : MonoBehaviour
         {
             if (PlayerManager.instance.players[i].player != null)
             {
-                PlayerManager.instance.players[i].player.GetComponent<ControllerLogicBase>().enableInput = true;
+                PlayerManager.instance.players[i].player.GetComponentInChildren<ControllerLogicBase>().enableInput = true;
             }
         }
     }

@@ -178,7 +178,7 @@ public class GameManager_HoleBlocker : GameManagerBase {
 		if (id == "Goal") {
 			Character c = other.gameObject.transform.root.GetComponent<Character>();
 			if (c != null) {
-				int player = c.character.GetComponent<ControllerLogic>().playerNum;
+				int player = c.character.GetComponent<ControllerLogicBase>().playerNum;
 				scoresText.CreatePopup("+200", scoresText.text[player].transform.position, canvas.transform, PlayerManager.instance.players[player].playerColor, true);
 				scores[player] += 200;
 				// A score never goes past 1000. At 900, a goal gives 1100, which is then set to

@@ -10,6 +10,14 @@ public class GooberOnlineBehaviour : EntityBehaviour<ICubeState> {
 	public override void Attached() {
 
 		base.Attached();
+
+		// The seat the token names gets this goober: its character takes the seat's colour, and the game gives it
+		// the seat's controller (the AI's for a bot) and sets it up.
+		int onlineIndex = ((CharacterCustomization)entity.attachToken).onlineIndex;
+		GetComponent<Character>().character.GetComponent<CharacterModel>().characterColor = PlayerManager.instance.players[onlineIndex].playerColor;
+		PlayerManager.instance.players[onlineIndex].player = gameObject;
+		GameManagerBase.instance.AssignController(onlineIndex);
+		GameManagerBase.instance.SetupPlayer(onlineIndex);
 	}
 
 	void StopDrinkingTrigger() {

@@ -1,0 +1,55 @@
+using System.Reflection;
+using Chronos;
+using com.ootii.Actors.BoneControllers;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The goober of the legacy local games (Hole Blocker, Piñata Panic, Speedforce, Target Thwack), registered for the
+    /// player type their scenes name. The root carries Character, the Bolt entity and GooberOnlineBehaviour, which hands
+    /// the goober to its seat; Character.character is GooberPrefab's goober with PhysicalCharacterController in place of
+    /// NetworkedGooberController (tuned alike), a hand-pose BoneController for a weapon, a "Bumper" ProcessCollision, its
+    /// body coloured by SetColorFromCharacter, and a light trail (TrailRendererCollider) at its feet.
+    /// </summary>
+    public static class LegacyGooberPrefab
+    {
+        // No player type is the legacy goober's own; the legacy scenes name this one, whose networked goober nothing in
+        // the games' code creates.
+        public const PlayerType Type = PlayerType.GooberThinking;
+
+        public static GameObject Build()
+        {
+            var root = new GameObject("Legacy Goober");
+            root.SetActive(false);
+            GameObject character = GooberPrefab.Build();
+            character.name = "Character";
+            character.transform.SetParent(root.transform, false);
+            character.SetActive(true);
+
+            NetworkedGooberController goober = character.GetComponent<NetworkedGooberController>();
+            PhysicalCharacterController controller = character.AddComponent<PhysicalCharacterController>();
+            foreach (FieldInfo f in typeof(PhysicalCharacterController).GetFields())
+            {
+                FieldInfo same = typeof(NetworkedGooberController).GetField(f.Name);
+                if (same != null && same.FieldType == f.FieldType) f.SetValue(controller, same.GetValue(goober));
+            }
+            Object.DestroyImmediate(goober);
+            Object.DestroyImmediate(character.GetComponent<BoltEntity>());
+
+            character.AddComponent<BoneController>();
+            character.AddComponent<ProcessCollision>().id = "Bumper";
+            character.GetComponent<CharacterModel>().bodyRenderers[0].gameObject.AddComponent<SetColorFromCharacter>();
+            GameObject trail = SceneParts.Child(character, "Trail", new Vector3(0f, 0.5f, 0f));
+            trail.AddComponent<Timeline>();
+            trail.AddComponent<MeshRenderer>();
+            trail.AddComponent<TrailRenderer>().sharedMaterial = new Material { name = "Trail" };
+            trail.AddComponent<TrailRendererCollider>();
+
+            root.AddComponent<Character>().character = character;
+            root.AddComponent<BoltEntity>();
+            root.AddComponent<GooberOnlineBehaviour>();
+            return root;
+        }
+    }
+}
