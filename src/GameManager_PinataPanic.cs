@@ -44,5 +44,10 @@ public class GameManager_PinataPanic : GameManagerBase
 		{
 			scoreLabels[i].text = scores[i].ToString("D3");
 		}
+
+		if (gameTime > timeLimit && !TransitionManager.instance.isLoadingLevel)
+		{
+			GameOver(scores);
+		}
 	}
 }

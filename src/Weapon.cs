@@ -26,4 +26,17 @@ public class Weapon : MonoBehaviour
         lastPosition = position;
         hasLastPosition = true;
     }
+
+    /// <summary>
+    /// What the weapon hits goes to the controller of the goober holding it, which decides what the hit does (a bat
+    /// mid-swing knocks a goober down or knocks candy out of a piñata).
+    /// </summary>
+    void OnCollisionEnter(Collision other)
+    {
+        PhysicalCharacterController holder = GetComponentInParent<PhysicalCharacterController>();
+        if (holder != null)
+        {
+            holder.ProcessCollisionEvent(other);
+        }
+    }
 }
