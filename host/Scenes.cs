@@ -18,6 +18,7 @@ namespace Host
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
             SceneManager.RegisterScene("HoleBlocker", LegacyScenes.BuildHoleBlocker);
             SceneManager.RegisterScene("PinataPanic", LegacyScenes.BuildPinataPanic);
+            SceneManager.RegisterScene("Speedforce", LegacyScenes.BuildSpeedforce);
         }
     }
 }

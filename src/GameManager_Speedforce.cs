@@ -52,7 +52,7 @@ public class GameManager_Speedforce : GameManagerBase {
 		
 		// The controller is looked up again each frame if SetupPlayer has not yet filled the slot.
 		for (int n = 0; n < 4; n++) {
-			if (controllers[n] == null) {
+			if (controllers[n] == null && PlayerManager.instance.players[n].player != null) {
 				controllers[n] = PlayerManager.instance.players[n].player.GetComponent<Character>().character.GetComponent<PhysicalCharacterController>();
 			}
 			if (controllers[n] != null) {

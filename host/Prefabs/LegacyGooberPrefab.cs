@@ -42,8 +42,9 @@ namespace Host
             character.GetComponent<CharacterModel>().bodyRenderers[0].gameObject.AddComponent<SetColorFromCharacter>();
             GameObject trail = SceneParts.Child(character, "Trail", new Vector3(0f, 0.5f, 0f));
             trail.AddComponent<Timeline>();
-            trail.AddComponent<MeshRenderer>();
-            trail.AddComponent<TrailRenderer>().sharedMaterial = new Material { name = "Trail" };
+            var light = new Material { name = "Trail" };
+            trail.AddComponent<MeshRenderer>().sharedMaterial = light;
+            trail.AddComponent<TrailRenderer>().sharedMaterial = light;
             trail.AddComponent<TrailRendererCollider>();
 
             root.AddComponent<Character>().character = character;

@@ -74,12 +74,15 @@ namespace Host
             script.candy.Add(candy);
         }
 
-        // Every seat steers by its AI controller's direction, which the game sets from a human's stick.
+        // Every seat steers by its AI controller's direction, which the game sets from a human's stick. The seats start
+        // 6 apart along the back wall.
         public static void BuildSpeedforce()
         {
             GameManager_Speedforce game = Round<GameManager_Speedforce>();
             Object.DestroyImmediate(game.playerController);
             game.playerController = game.aiController;
+            for (int i = 0; i < 4; i++)
+                game.spawns[i].position = new Vector3(-9f + 6f * i, 0.05f, -6f);
         }
 
         // Ten targets in two rows, each a block that takes the colour of the goober that runs into it ("Color").
