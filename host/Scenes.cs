@@ -19,6 +19,7 @@ namespace Host
             SceneManager.RegisterScene("HoleBlocker", LegacyScenes.BuildHoleBlocker);
             SceneManager.RegisterScene("PinataPanic", LegacyScenes.BuildPinataPanic);
             SceneManager.RegisterScene("Speedforce", LegacyScenes.BuildSpeedforce);
+            SceneManager.RegisterScene("TargetThwack", LegacyScenes.BuildTargetThwack);
         }
     }
 }

@@ -47,10 +47,10 @@ public class GameManager_TargetThwack : GameManagerBase
                     // Each owned target is worth three times an even share of 1000, capped at
                     // 1000. For example, with 10 targets each one is worth 300.
                     scores[i] += (int)Mathf.Min((1000f/targets.Count) * 3f, 1000f);
-                    // A total above 1000 is reset to 0.
+                    // A total above 1000 is held at 1000.
                     if (scores[i] > 1000)
                     {
-                        scores[i] = 0;
+                        scores[i] = 1000;
                     }
                 }
             }

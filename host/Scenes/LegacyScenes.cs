@@ -85,14 +85,17 @@ namespace Host
                 game.spawns[i].position = new Vector3(-9f + 6f * i, 0.05f, -6f);
         }
 
-        // Ten targets in two rows, each a block that takes the colour of the goober that runs into it ("Color").
+        // Ten targets in a ring around the middle of the floor, each a block that takes the colour of the goober that
+        // runs into it ("Color"); the seats start in the middle, so each target can be reached straight away.
         public static void BuildTargetThwack()
         {
             GameManager_TargetThwack game = Round<GameManager_TargetThwack>();
+            for (int i = 0; i < 4; i++)
+                game.spawns[i].position = new Vector3(-3f + 2f * i, 0.05f, 0f);
             for (int i = 0; i < 10; i++)
             {
                 var target = new GameObject("Target " + (i + 1));
-                target.transform.position = new Vector3(-9f + 4.5f * (i % 5), 1f, i < 5 ? 0f : 5f);
+                target.transform.position = Quaternion.Euler(0f, 36f * i - 18f, 0f) * new Vector3(6.5f, 0f, 0f) + new Vector3(0f, 1f, 0f);
                 target.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
                 target.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Target" };
                 target.AddComponent<TargetVFX>();
