@@ -10,6 +10,14 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.NetworkedPlayerManager, NetworkedPlayerManagerPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober, GooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Candy_1, CollectablePrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble, BubblePrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Paperboy, PaperboyPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Paperboy_Package, PaperboyPrefab.BuildPackage());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Crosshairs, CrosshairsPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Falling_Head_Hazard, FallingHeadPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Swimming, SwimmingGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Hammer, HammerGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.GooberTotem, TotemPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Thinking, LegacyGooberPrefab.Build());
         }
     }
