@@ -50,7 +50,8 @@ namespace Host
                 game.scoreLabels.Add(SceneParts.Child(game.canvas.gameObject, "Candy " + (i + 1), new Vector3(-600f + 400f * i, 350f, 0f)).AddComponent<Text>());
             }
 
-            // The bat's reach: from the hand up over the goober's head and ahead of it.
+            // The bat's reach, from the hand up over the goober's head and ahead of it, on a kinematic body of its own: it
+            // rides the hand, pushing nothing and pushed by nothing.
             game.bat = SceneParts.Template("Bat");
             game.bat.AddComponent<Weapon>().weapon = "Bat";
             game.bat.AddComponent<Rigidbody>().isKinematic = true;
