@@ -29,6 +29,10 @@ namespace Host
             SceneManager.RegisterScene("SwimmingRace", SwimmingRaceScene.Build);
             SceneManager.RegisterScene("TotemTower", TotemTowerScene.Build);
             SceneManager.RegisterScene("WhaleWashers", WhaleWashersScene.Build);
+            SceneManager.RegisterScene("HoleBlocker", LegacyScenes.BuildHoleBlocker);
+            SceneManager.RegisterScene("PinataPanic", LegacyScenes.BuildPinataPanic);
+            SceneManager.RegisterScene("Speedforce", LegacyScenes.BuildSpeedforce);
+            SceneManager.RegisterScene("TargetThwack", LegacyScenes.BuildTargetThwack);
             SceneManager.RegisterScene("Bumpercars", BumpercarsScene.Build);
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);
