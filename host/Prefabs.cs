@@ -18,7 +18,7 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Swimming, SwimmingGooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Hammer, HammerGooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.GooberTotem, TotemPrefab.Build());
-            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Thinking, LegacyGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Custom_Gravity, LegacyGooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Networked_Bumpercar, BumpercarPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());

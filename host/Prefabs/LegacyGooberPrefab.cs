@@ -14,9 +14,9 @@ namespace Host
     /// </summary>
     public static class LegacyGooberPrefab
     {
-        // No player type is the legacy goober's own; the legacy scenes name this one, whose networked goober nothing in
-        // the games' code creates.
-        public const PlayerType Type = PlayerType.GooberThinking;
+        // No player type is the legacy goober's own; the legacy scenes name this one, which no game's code and no
+        // controller in the code is made for (Roll Call's thinking goober has Goober_Thinking).
+        public const PlayerType Type = PlayerType.GooberCustomGravity;
 
         public static GameObject Build()
         {
