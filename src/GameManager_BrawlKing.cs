@@ -76,7 +76,7 @@ public class GameManager_BrawlKing : GameManagerBase {
 		}
 
 		// Scores come only from the server; 50 points per second held, so 10 s gives 500.
-		if (BoltNetwork.isServer && !gameOver) {
+		if (BoltNetwork.isServer && !gameOver && gameTime < timeLimit) {
 			if (crowned != -1) {
 				scoreTimes[crowned] += delta;
 			}

@@ -32,4 +32,7 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_CutShrubEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_TriggerAction evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPunchedEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerKickedEvent evnt) { events.Add(evnt); }
 }
