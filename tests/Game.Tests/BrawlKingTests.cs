@@ -8,7 +8,8 @@ public class BrawlKingTests
     // From the start: the lobby picks Brawl King alone; seat 0 runs for the crown and punches about the middle, the bots
     // go for the crown and then chase and hit whoever holds it. The first goober to touch the pickup is crowned, and
     // after that the crown goes only to one who punched or kicked its holder. Each seat confirms 50 for each second it
-    // held the crown up to the time limit (at most 1000), and together they held it from the first crowning to the limit.
+    // held the crown up to the time limit (at most 1000; a seat crowned only after the limit has none), and together they
+    // held it from the first crowning to the limit.
     [Fact]
     public void ARoundOfBrawlKingScoresTheTimeEachSeatHeldTheCrownFromTheLobby()
     {
@@ -18,9 +19,11 @@ public class BrawlKingTests
             Assert.True(run.Until(() => HostRun.InScene("BrawlKing"), 60f));
             var game = (GameManager_BrawlKing)GameManagerBase.instance;
             float crownedAt = -1f;
+            var heldInTime = new HashSet<int>();
             Assert.True(run.Until(() =>
             {
                 if (crownedAt < 0f && game.crowned != -1) crownedAt = game.gameTime;
+                if (game.crowned != -1 && game.gameTime < game.timeLimit - 0.1f) heldInTime.Add(game.crowned);
                 return PlayerManager.scoreConfirmations.ContainsKey(0);
             }, 150f));
             var confirmed = PlayerManager.scoreConfirmations[0];
@@ -45,7 +48,7 @@ public class BrawlKingTests
             Assert.InRange(game.scoreTimes.Sum(), game.timeLimit - crownedAt - 0.06f, game.timeLimit - crownedAt + 0.06f);
             for (int i = 0; i < 4; i++)
             {
-                Assert.Equal(holders.Contains(i), game.scoreTimes[i] > 0f);
+                Assert.True(game.scoreTimes[i] > 0f ? holders.Contains(i) : !heldInTime.Contains(i));
                 Assert.Equal(System.Math.Min(1000, Mathf.RoundToInt(game.scoreTimes[i] * 50)), confirmed[i]);
             }
             run.AssertNoExceptions();
