@@ -26,6 +26,7 @@ namespace Host
             SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
             SceneManager.RegisterScene("BrawlKing", BrawlKingScene.Build);
             SceneManager.RegisterScene("ChasingGhosts", ChasingGhostsScene.Build);
+            SceneManager.RegisterScene("ChickenChase", ChickenChaseScene.Build);
         }
     }
 }

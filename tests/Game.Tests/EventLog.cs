@@ -35,4 +35,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_TriggerAction evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPunchedEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerKickedEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPickupEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerDropEvent evnt) { events.Add(evnt); }
 }
