@@ -36,6 +36,9 @@ namespace Host
             SceneManager.RegisterScene("Bumpercars", BumpercarsScene.Build);
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);
+            SceneManager.RegisterScene("BrawlKing", BrawlKingScene.Build);
+            SceneManager.RegisterScene("ChasingGhosts", ChasingGhostsScene.Build);
+            SceneManager.RegisterScene("ChickenChase", ChickenChaseScene.Build);
         }
     }
 }

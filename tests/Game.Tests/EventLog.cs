@@ -36,4 +36,9 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PhysicsInputCommand evnt) { events.Add(evnt); }
     public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_TriggerAction evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPunchedEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerKickedEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPickupEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerDropEvent evnt) { events.Add(evnt); }
 }
