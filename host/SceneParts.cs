@@ -145,6 +145,18 @@ namespace Host
             return game;
         }
 
+        // A trigger box (size at the object's position, world placed) whose ProcessTrigger tells the game manager its id.
+        internal static GameObject Trigger(GameObject parent, string id, Vector3 position, Vector3 size)
+        {
+            GameObject go = Child(parent, id, Vector3.zero);
+            go.transform.position = position;
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.size = size;
+            box.isTrigger = true;
+            go.AddComponent<ProcessTrigger>().id = id;
+            return go;
+        }
+
         // A straight line from (t0, v0) to (t1, v1), held beyond its ends.
         internal static AnimationCurve Line(float t0, float v0, float t1, float v1)
         {

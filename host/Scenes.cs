@@ -16,6 +16,7 @@ namespace Host
             SceneManager.RegisterScene("GooberGrab", GooberGrabScene.Build);
             SceneManager.RegisterScene("Jumpman", GooberGrabScene.BuildJumpman);
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
+            SceneManager.RegisterScene("QualityControl", QualityControlScene.Build);
         }
     }
 }

@@ -122,7 +122,7 @@ public class GameManager_QualityControl : GameManagerBase
 
                 // Gives the head to the player with the fewest spawned heads, with ties broken at
                 // random. For example, counts {3,2,2,4} with all players enabled pick slot 1 or 2.
-                int lowest = 0;
+                int lowest = PlayerManager.instance.players.FindIndex(p => p.isEnabled);
 
                 for (int j = 0; j < 4; j++)
                 {
@@ -133,7 +133,7 @@ public class GameManager_QualityControl : GameManagerBase
 
                 for (int j = 0; j < 4; j++)
                 {
-                    if (spawnCounts[j] == spawnCounts[lowest]) lowestChoices.Add(j);
+                    if (spawnCounts[j] == spawnCounts[lowest] && PlayerManager.instance.players[j].isEnabled) lowestChoices.Add(j);
                 }
 
                 int chosen = lowestChoices[UnityEngine.Random.Range(0, lowestChoices.Count)];

@@ -234,6 +234,10 @@ namespace Bolt
         {
         }
 
+        public virtual void OnEvent(PlayerScoreEvent evnt)
+        {
+        }
+
         public virtual void OnEvent(Player_GauntletRespawnEvent evnt)
         {
         }

@@ -61,6 +61,8 @@ public class HoldableObject : Bolt.EntityBehaviour
         else if (entity.attachToken is HoldableHeadToken headToken)
         {
             tokenIndex = headToken.arrayIndex;
+            // A goober head is dealt to a player, and takes that player's colour.
+            GetComponentInChildren<SetHeadColor>().player = headToken.onlineIndex;
         }
         Register(tokenIndex >= 0 ? tokenIndex : GetNextAvailableIndex());
     }

@@ -921,6 +921,13 @@ public class NetworkCallbacks : GlobalEventListener
 		GameManagerBase.instance.ReceiveScoreEvent(evnt.onlineIndex, evnt.score);
 	}
 
+	public override void OnEvent(PlayerScoreEvent evnt)
+	{
+		base.OnEvent (evnt);
+
+		GameManagerBase.instance.scoresText.CreatePopupEvent(evnt.score, evnt.onlineIndex);
+	}
+
 	public override void OnEvent(Game_TriggerAction evnt)
 	{
 		base.OnEvent (evnt);

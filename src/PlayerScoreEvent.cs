@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkCallbacks receives it).
 /// </summary>
 public class PlayerScoreEvent : Bolt.Event
 {
@@ -20,5 +20,14 @@ public class PlayerScoreEvent : Bolt.Event
     public static PlayerScoreEvent Create(GlobalTargets targets)
     {
         return new PlayerScoreEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

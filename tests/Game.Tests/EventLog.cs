@@ -23,4 +23,7 @@ internal sealed class EventLog : Bolt.GlobalEventListener
 
     public override void OnEvent(BubbleBumper_Pickup evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerPickupEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(PlayerScoreEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
 }
