@@ -17,6 +17,7 @@ namespace Host
             SceneManager.RegisterScene("Jumpman", GooberGrabScene.BuildJumpman);
             SceneManager.RegisterScene("OnlineScoreScene", OnlineScoreSceneBuilder.Build);
             SceneManager.RegisterScene("QualityControl", QualityControlScene.Build);
+            SceneManager.RegisterScene("ZombieBrawl", ZombieBrawlScene.Build);
         }
     }
 }

@@ -26,4 +26,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerPickupEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerScoreEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_EnableZombie evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_DisableZombie evnt) { events.Add(evnt); }
 }
