@@ -145,7 +145,7 @@ namespace Host
             return game;
         }
 
-        // A trigger box (size at the object's position, world placed) whose ProcessTrigger tells the game manager its id.
+        // A trigger box of the given size at a world position, whose ProcessTrigger tells the game manager its id.
         internal static GameObject Trigger(GameObject parent, string id, Vector3 position, Vector3 size)
         {
             GameObject go = Child(parent, id, Vector3.zero);
