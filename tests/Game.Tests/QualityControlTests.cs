@@ -96,13 +96,13 @@ public class QualityControlTests
             if (score != 0)
             {
                 Assert.Equal((funnel, score), log.Of<PlayerScoreEvent>().Select(e => (e.onlineIndex, e.score)).Single(e => e.onlineIndex == funnel));
-                Assert.Equal(score > 0 ? "+100" : score.ToString(), game.scoresText.popups.Last().text);
+                Color seat = PlayerManager.instance.players[funnel].playerColor;
+                Assert.Contains(game.scoresText.popups, p => p.text == (score > 0 ? "+100" : score.ToString()) && p.color == seat);
             }
             Assert.Equal(score == 100, game.funnels[funnel].GetComponent<MeshRenderer>().material.GetFloat("_GlowStrength") > 0f);
             Assert.Equal(headOf >= 0 && score != 0, item.transform.position.y < -39f);
-            Transform blast = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "Explosion(Clone)");
-            Assert.Equal(score == -100, blast != null);
-            if (blast != null) Assert.True(Vector3.Distance(dropped + new Vector3(0f, 1.3f, 2f), blast.position) < 0.1f);
+            Vector3 blast = dropped + new Vector3(0f, 1.3f, 2f);
+            Assert.Equal(score == -100, Object.FindObjectsOfType<Transform>().Any(t => t.name == "Explosion(Clone)" && Vector3.Distance(t.position, blast) < 0.1f));
             run.AssertNoExceptions();
         }
     }
