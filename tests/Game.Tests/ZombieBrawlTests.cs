@@ -82,7 +82,7 @@ public class ZombieBrawlTests
     }
 
     // The server wakes two zombies on the round's first frame, two more 5 s later, then one every 5 s, each at random
-    // among those still asleep: its spotlight comes on and a brain lands at the brain spawn.
+    // among those still asleep: its spotlight comes on and a brain falls from the brain spawn.
     [Fact]
     public void ZombiesWakeTwoTwoThenOneEveryFiveSecondsEachWithABrain()
     {
@@ -104,7 +104,8 @@ public class ZombieBrawlTests
                     Assert.Equal(game.zombiesDone[k], game.zombies[k].GetComponent<ZombieEating>().canEat);
                 }
                 Assert.Equal(awake[loop - 1], game.activeBrains.Count);
-                Assert.All(game.activeBrains, b => Assert.True(Vector3.Distance(b.transform.position, game.brainSpawn.position) < 2f));
+                Vector3 spawn = game.brainSpawn.position;
+                Assert.All(game.activeBrains, b => Assert.True(Mathf.Abs(b.transform.position.x - spawn.x) < 1f && Mathf.Abs(b.transform.position.z - spawn.z) < 1f));
             }
             run.AssertNoExceptions();
         }
