@@ -23,6 +23,9 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Ghost, GhostPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Holdable_Goober_Head, HoldablePrefab.BuildHead());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Quality_Control_Bomb, HoldablePrefab.BuildBomb());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Holdable_Brain, HoldablePrefab.BuildBrain());
         }
     }
 }

@@ -39,6 +39,8 @@ namespace Host
             SceneManager.RegisterScene("BrawlKing", BrawlKingScene.Build);
             SceneManager.RegisterScene("ChasingGhosts", ChasingGhostsScene.Build);
             SceneManager.RegisterScene("ChickenChase", ChickenChaseScene.Build);
+            SceneManager.RegisterScene("QualityControl", QualityControlScene.Build);
+            SceneManager.RegisterScene("ZombieBrawl", ZombieBrawlScene.Build);
         }
     }
 }

@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkCallbacks receives it).
 /// </summary>
 public class PlayerScoreEvent : Bolt.Event
 {

@@ -41,4 +41,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerKickedEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPickupEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerDropEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_EnableZombie evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_DisableZombie evnt) { events.Add(evnt); }
 }
