@@ -24,6 +24,7 @@ namespace Host
             SceneManager.RegisterScene("PlatformPeril", PlatformPerilScene.Build);
             SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
             SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
+            SceneManager.RegisterScene("Avalanche", AvalancheScene.Build);
         }
     }
 }
