@@ -25,6 +25,7 @@ namespace Host
             SceneManager.RegisterScene("RupeeRuckus", RupeeRuckusScene.Build);
             SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
             SceneManager.RegisterScene("Avalanche", AvalancheScene.Build);
+            SceneManager.RegisterScene("Booksquirm", BooksquirmScene.Build);
         }
     }
 }

@@ -38,7 +38,8 @@ namespace Host
         {
             GameObject root = Root("Goober", out Transform[] bones);
 
-            // The ragdoll: kinematic muscles pinned to their bones until the goober is knocked down.
+            // The ragdoll: muscles pinned to their bones until the goober is knocked down. Active, so they touch what is
+            // solid (Booksquirm's walls meet the head); the games that want them kinematic set that in SetupPlayer.
             GameObject ragdollRoot = SceneParts.Child(root, "Ragdoll", Vector3.zero);
             var muscles = new Muscle[BoneNames.Length];
             for (int i = 0; i < BoneNames.Length; i++)
@@ -55,7 +56,7 @@ namespace Host
             PuppetMaster puppet = ragdollRoot.AddComponent<PuppetMaster>();
             puppet.targetRoot = root.transform;
             puppet.muscles = muscles;
-            puppet.mode = PuppetMaster.Mode.Kinematic;
+            puppet.mode = PuppetMaster.Mode.Active;
 
             // The action volume: what a punch or a pickup can reach, in front of the goober.
             GameObject action = SceneParts.Child(root, "ActionVolume", new Vector3(0f, 1f, 0.8f));

@@ -53,26 +53,31 @@ public class AvalancheTests
         }
     }
 
-    // Boots to the lobby and starts Avalanche with two seats, players who do nothing, and returns its manager once the
-    // round's clock runs.
-    private static GameManager_Avalanche StartAvalanche(HostRun run)
+    // Boots to the lobby and starts the game of that index with the given number of seats, players who do nothing, and
+    // returns its manager once the round's clock runs.
+    internal static T StartRound<T>(HostRun run, int gameIndex, string scene, int seats) where T : GameManagerBase
     {
         Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
         INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
         state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
         state.bots = 0;
-        state.totalPlayers = 2;
+        state.totalPlayers = seats;
         for (int i = 0; i < 4; i++)
         {
             PlayerManager.instance.players[i].isAI = false;
-            PlayerManager.instance.players[i].isEnabled = i < 2;
+            PlayerManager.instance.players[i].isEnabled = i < seats;
         }
-        state.nextGame = 21;
+        state.nextGame = gameIndex;
         GamesManager.instance.LoadNextGame();
-        Assert.True(run.Until(() => HostRun.InScene("Avalanche"), 10f));
-        var game = (GameManager_Avalanche)GameManagerBase.instance;
+        Assert.True(run.Until(() => HostRun.InScene(scene), 10f));
+        var game = (T)GameManagerBase.instance;
         Assert.True(run.Until(() => game.gameTime > 0f, 10f));
         return game;
+    }
+
+    private static GameManager_Avalanche StartAvalanche(HostRun run)
+    {
+        return StartRound<GameManager_Avalanche>(run, 21, "Avalanche", 2);
     }
 
     // From the start the camera root goes down at cameraSpeed (10 a second), the avalanche with it. It reaches the two

@@ -32,4 +32,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerPunchEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_CutShrubEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Booksquirm_ChangeBlocks evnt) { events.Add(evnt); }
 }
