@@ -15,6 +15,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Paperboy_Package, PaperboyPrefab.BuildPackage());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Crosshairs, CrosshairsPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Falling_Head_Hazard, FallingHeadPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock, RockPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock_Head, RockPrefab.BuildHead());
         }
     }
 }

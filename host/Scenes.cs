@@ -26,6 +26,7 @@ namespace Host
             SceneManager.RegisterScene("SlipperySprint", SlipperySprintScene.Build);
             SceneManager.RegisterScene("Avalanche", AvalancheScene.Build);
             SceneManager.RegisterScene("Booksquirm", BooksquirmScene.Build);
+            SceneManager.RegisterScene("BoulderDash", BoulderDashScene.Build);
         }
     }
 }

@@ -1,8 +1,9 @@
 using Bolt;
 
 /// <summary>
-/// A head or item the server drops (Goober Grab's and Jumpman's collectables, Spleef's falling heads): it takes the
-/// size its HeadRockToken carries, and a head takes the token's seat as its player (SetHeadColor).
+/// A head or item the server drops (Goober Grab's and Jumpman's collectables, Spleef's falling heads, Boulder Dash's
+/// rocks): it takes the size its HeadRockToken or ObjectScaleToken carries, and a head takes the token's seat as its
+/// player (SetHeadColor).
 /// </summary>
 public class Collectable : EntityBehaviour
 {
@@ -17,6 +18,11 @@ public class Collectable : EntityBehaviour
             {
                 head.player = token.onlineIndex;
             }
+        }
+        ObjectScaleToken scaled = entity.attachToken as ObjectScaleToken;
+        if (scaled != null)
+        {
+            transform.localScale = scaled.scale;
         }
     }
 }

@@ -186,6 +186,14 @@ namespace Bolt
         {
         }
 
+        public virtual void OnEvent(NInputState evnt)
+        {
+        }
+
+        public virtual void OnEvent(NInputStateEmpty evnt)
+        {
+        }
+
         public virtual void OnEvent(PlayerDashEvent evnt)
         {
         }

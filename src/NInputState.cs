@@ -2,7 +2,7 @@ using Bolt;
 using UnityEngine;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkCallbacks hands it to the game manager).
 /// </summary>
 public class NInputState : Bolt.Event
 {
@@ -21,5 +21,14 @@ public class NInputState : Bolt.Event
     public static NInputState Create(GlobalTargets targets)
     {
         return new NInputState(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

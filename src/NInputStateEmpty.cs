@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets (NetworkCallbacks hands it to the game manager).
 /// </summary>
 public class NInputStateEmpty : Bolt.Event
 {
@@ -19,5 +19,14 @@ public class NInputStateEmpty : Bolt.Event
     public static NInputStateEmpty Create(GlobalTargets targets)
     {
         return new NInputStateEmpty(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

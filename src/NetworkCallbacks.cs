@@ -921,6 +921,20 @@ public class NetworkCallbacks : GlobalEventListener
 		GameManagerBase.instance.ReceiveScoreEvent(evnt.onlineIndex, evnt.score);
 	}
 
+	public override void OnEvent(NInputState evnt)
+	{
+		base.OnEvent (evnt);
+
+		GameManagerBase.instance.ReceiveInputEvent(evnt);
+	}
+
+	public override void OnEvent(NInputStateEmpty evnt)
+	{
+		base.OnEvent (evnt);
+
+		GameManagerBase.instance.ReceiveInputEvent(evnt);
+	}
+
 	public override void OnEvent(Game_TriggerAction evnt)
 	{
 		base.OnEvent (evnt);

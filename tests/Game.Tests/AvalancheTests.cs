@@ -53,19 +53,19 @@ public class AvalancheTests
         }
     }
 
-    // Boots to the lobby and starts the game of that index with the given number of seats, players who do nothing, and
-    // returns its manager once the round's clock runs.
-    internal static T StartRound<T>(HostRun run, int gameIndex, string scene, int seats) where T : GameManagerBase
+    // Boots to the lobby and starts the game of that index with a seat for each entry (true: a bot, false: a player who
+    // does nothing), and returns its manager once the round's clock runs.
+    internal static T StartRound<T>(HostRun run, int gameIndex, string scene, params bool[] bots) where T : GameManagerBase
     {
         Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
         INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
         state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
-        state.bots = 0;
-        state.totalPlayers = seats;
+        state.bots = bots.Contains(true) ? 2 : 0;
+        state.totalPlayers = bots.Count(b => !b);
         for (int i = 0; i < 4; i++)
         {
-            PlayerManager.instance.players[i].isAI = false;
-            PlayerManager.instance.players[i].isEnabled = i < seats;
+            PlayerManager.instance.players[i].isAI = i < bots.Length && bots[i];
+            PlayerManager.instance.players[i].isEnabled = i < bots.Length;
         }
         state.nextGame = gameIndex;
         GamesManager.instance.LoadNextGame();
@@ -77,7 +77,7 @@ public class AvalancheTests
 
     private static GameManager_Avalanche StartAvalanche(HostRun run)
     {
-        return StartRound<GameManager_Avalanche>(run, 21, "Avalanche", 2);
+        return StartRound<GameManager_Avalanche>(run, 21, "Avalanche", false, false);
     }
 
     // From the start the camera root goes down at cameraSpeed (10 a second), the avalanche with it. It reaches the two

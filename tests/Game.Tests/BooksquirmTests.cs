@@ -66,7 +66,7 @@ public class BooksquirmTests
         using (var run = new HostRun(""))
         {
             EventLog log = EventLog.Start();
-            var game = AvalancheTests.StartRound<GameManager_Booksquirm>(run, 22, "Booksquirm", 1);
+            var game = AvalancheTests.StartRound<GameManager_Booksquirm>(run, 22, "Booksquirm", false);
             game.speedCurve = new AnimationCurve(new Keyframe(0f, 300f));
             game.blocksCurve = new AnimationCurve(new Keyframe(0f, 3f));
             run.Until(() => false, 0.05f);
@@ -106,7 +106,7 @@ public class BooksquirmTests
         using (var run = new HostRun(""))
         {
             EventLog log = EventLog.Start();
-            var game = AvalancheTests.StartRound<GameManager_Booksquirm>(run, 22, "Booksquirm", 2);
+            var game = AvalancheTests.StartRound<GameManager_Booksquirm>(run, 22, "Booksquirm", false, false);
             BooksquirmWall wall = game.spinner.walls[game.nextWall];
             int gap = wall.blocks.FindIndex(b => !b.activeSelf), block = wall.blocks.FindIndex(b => b.activeSelf);
             game.controllers[0].transform.position = game.aiTargets[gap].position;

@@ -33,4 +33,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(PlayerPoundEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_CutShrubEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Booksquirm_ChangeBlocks evnt) { events.Add(evnt); }
+    public override void OnEvent(NInputState evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
 }
