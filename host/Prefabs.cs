@@ -26,6 +26,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Holdable_Goober_Head, HoldablePrefab.BuildHead());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Quality_Control_Bomb, HoldablePrefab.BuildBomb());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Holdable_Brain, HoldablePrefab.BuildBrain());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock, RockPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock_Head, RockPrefab.BuildHead());
         }
     }
 }

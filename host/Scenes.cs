@@ -41,6 +41,9 @@ namespace Host
             SceneManager.RegisterScene("ChickenChase", ChickenChaseScene.Build);
             SceneManager.RegisterScene("QualityControl", QualityControlScene.Build);
             SceneManager.RegisterScene("ZombieBrawl", ZombieBrawlScene.Build);
+            SceneManager.RegisterScene("Avalanche", AvalancheScene.Build);
+            SceneManager.RegisterScene("Booksquirm", BooksquirmScene.Build);
+            SceneManager.RegisterScene("BoulderDash", BoulderDashScene.Build);
         }
     }
 }
