@@ -23,6 +23,7 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Thinking, ThinkingGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Car_Twisted_System, TwistedSystemCarPrefab.Build());
         }
     }
 }

@@ -2,13 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// A Twisted System car, the avatar of one seat. It takes its seat from the attach token
-/// (CharacterCustomization), registers as that seat's goober, and its owner drives it with the left
-/// stick of the local player; pressing A sounds the horn for everyone (Game_TriggerAction).
+/// (CharacterCustomization), registers as that seat's goober, and gets its own controller, a copy
+/// of the game manager's template, whose input the round's start enables. Its owner drives it with
+/// the local player's left stick and sounds the horn for everyone with jump (A) (Game_TriggerAction);
+/// a bot's car has no pad and stands.
 /// </summary>
 public class TwistedSystemCarBehaviour : Bolt.EntityBehaviour
 {
     public int onlineIndex = -1;
     public float acceleration = 20f;
+    public ControllerLogicBase controller;
 
     private int localIndex = -1;
 
@@ -32,14 +35,17 @@ public class TwistedSystemCarBehaviour : Bolt.EntityBehaviour
         {
             return;
         }
-        localIndex = entity != null && entity.isOwner ? PlayerManager.instance.GetLocalFromOnline(onlineIndex) : -1;
+        localIndex = entity != null && entity.isOwner && !PlayerManager.instance.players[onlineIndex].isAI ? PlayerManager.instance.GetLocalFromOnline(onlineIndex) : -1;
+        controller = gameObject.AddComponent(GameManagerBase.instance.playerController.GetType()) as ControllerLogicBase;
+        controller.Copy(GameManagerBase.instance.playerController);
+        controller.Setup(localIndex);
         PlayerManager.instance.players[onlineIndex].player = gameObject;
         GameManagerBase.instance.SetupPlayer(onlineIndex);
     }
 
     void Update()
     {
-        if (localIndex != -1 && ControllerInput.instance.GetButtonDown("A", localIndex))
+        if (localIndex != -1 && controller.GetJump(false))
         {
             Game_TriggerAction horn = Game_TriggerAction.Create();
             horn.onlineIndex = onlineIndex;
@@ -56,8 +62,7 @@ public class TwistedSystemCarBehaviour : Bolt.EntityBehaviour
         Rigidbody body = GetComponent<Rigidbody>();
         if (body != null)
         {
-            Vector3 input = new Vector3(ControllerInput.instance.GetAxis("Left Stick X", localIndex), 0f, ControllerInput.instance.GetAxis("Left Stick Y", localIndex));
-            body.AddForce(input * acceleration, ForceMode.Acceleration);
+            body.AddForce(controller.GetMovement(false) * acceleration, ForceMode.Acceleration);
         }
     }
 }

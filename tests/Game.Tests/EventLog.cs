@@ -38,4 +38,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
     public override void OnEvent(Game_SendRandomSeed evnt) { events.Add(evnt); }
     public override void OnEvent(Game_ConfirmationEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_TriggerAction evnt) { events.Add(evnt); }
 }
