@@ -28,6 +28,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Holdable_Brain, HoldablePrefab.BuildBrain());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock, RockPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock_Head, RockPrefab.BuildHead());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Thinking, ThinkingGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Car_Twisted_System, TwistedSystemCarPrefab.Build());
         }
     }
 }

@@ -44,6 +44,8 @@ namespace Host
             SceneManager.RegisterScene("Avalanche", AvalancheScene.Build);
             SceneManager.RegisterScene("Booksquirm", BooksquirmScene.Build);
             SceneManager.RegisterScene("BoulderDash", BoulderDashScene.Build);
+            SceneManager.RegisterScene("RollCall", RollCallScene.Build);
+            SceneManager.RegisterScene("TwistedSystem", TwistedSystemScene.Build);
         }
     }
 }

@@ -45,4 +45,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_DisableZombie evnt) { events.Add(evnt); }
     public override void OnEvent(Booksquirm_ChangeBlocks evnt) { events.Add(evnt); }
     public override void OnEvent(NInputState evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_SendRandomSeed evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_ConfirmationEvent evnt) { events.Add(evnt); }
 }
