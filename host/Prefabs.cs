@@ -22,6 +22,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Networked_Bumpercar, BumpercarPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Fingerguns, FingergunsPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.FingergunsCrosshair, FingergunsPrefab.BuildCrosshair());
         }
     }
 }

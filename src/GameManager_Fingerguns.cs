@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Fingerguns' manager, as far as the shared network code and the fingerguns goober reach it: each
-/// seat may shoot again once its timer runs out (sooner while it has a powerup), a special event
-/// gives a seat a powerup, and a claimed target scores for the shooter.
+/// seat may shoot again once its timer runs out, and shoots at once while it has a powerup; a shot
+/// finds the target under its crosshair, and a hit target takes the shooter's colour. The first
+/// commit holds no score rule for it, so every seat keeps 0.
 /// </summary>
 public class GameManager_Fingerguns : GameManagerBase
 {
@@ -17,10 +18,8 @@ public class GameManager_Fingerguns : GameManagerBase
     /// </summary>
     public List<float> shootTimers = new List<float> { 0f, 0f, 0f, 0f };
     public float shootDelay = 0.5f;
-    public float powerupShootDelay = 0.15f;
     public float powerupTime = 5f;
     public List<TargetVFX> targets = new List<TargetVFX>();
-    public int pointsPerTarget = 100;
 
     public override void Update()
     {
@@ -31,31 +30,63 @@ public class GameManager_Fingerguns : GameManagerBase
             shootTimers[i] -= dt;
             hasPowerup[i] = Mathf.Max(0f, hasPowerup[i] - dt);
         }
+
+        UpdateScores();
+
+        if (gameTime > timeLimit)
+        {
+            GameOver(scores);
+        }
     }
 
     public void ResetShootTimer(int onlineIndex)
     {
-        shootTimers[onlineIndex] = hasPowerup[onlineIndex] > 0f ? powerupShootDelay : shootDelay;
+        shootTimers[onlineIndex] = shootDelay;
     }
 
+    /// <summary>
+    /// Every peer shows the shot; the crosshair's owner sends the target the shot meets on its way
+    /// from the goober's hand through the crosshair.
+    /// </summary>
     public void ReceiveShootEvent(int onlineIndex)
     {
-        AudioManager.instance.PlayFingergunsShoot(characters[onlineIndex] != null ? characters[onlineIndex].transform : transform);
+        NetworkedGooberFingergunsController shooter = characters[onlineIndex].GetComponent<NetworkedGooberFingergunsController>();
+        AudioManager.instance.PlayFingergunsShoot(shooter.transform);
+        shooter.SpawnMuzzleFlash();
+
+        GameObject crosshair = characterObjects[onlineIndex];
+        if (crosshair == null || !crosshair.GetComponent<FingergunsCrosshairsBehaviour>().entity.isOwner)
+        {
+            return;
+        }
+
+        Vector3 from = shooter.muzzleFlashSpawn.position;
+        RaycastHit hit;
+        if (Physics.Raycast(from, crosshair.transform.position - from, out hit, 100f) && hit.collider.GetComponent<TargetVFX>() != null)
+        {
+            TileBrawl_TargetEvent ev = TileBrawl_TargetEvent.Create();
+            ev.onlineIndex = onlineIndex;
+            ev.tileNum = hit.collider.GetComponent<TargetVFX>().index;
+            ev.Send();
+        }
     }
 
     public void ReceiveTileEvent(int onlineIndex, int tileNum)
     {
-        if (tileNum < 0 || tileNum >= targets.Count || targets[tileNum] == null || !targets[tileNum].gameObject.activeSelf)
+        characters[onlineIndex].GetComponent<NetworkedGooberFingergunsController>().SpawnImpactFlash();
+
+        Renderer r = targets[tileNum].r;
+        if (PlayerManager.instance.players[onlineIndex].playerColor != r.material.color)
         {
-            return;
+            r.material.color = PlayerManager.instance.players[onlineIndex].playerColor;
+            targets[tileNum].owner = onlineIndex;
+            targets[tileNum].Glow();
         }
-        targets[tileNum].owner = onlineIndex;
-        targets[tileNum].gameObject.SetActive(false);
-        AddScore(onlineIndex, pointsPerTarget);
     }
 
     public void RecieveSpecialEvent(int onlineIndex)
     {
         hasPowerup[onlineIndex] = powerupTime;
+        characters[onlineIndex].GetComponent<NetworkedGooberFingergunsController>().SpawnSpecialImpactFlash();
     }
 }

@@ -36,4 +36,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PhysicsInputCommand evnt) { events.Add(evnt); }
     public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_TriggerAction evnt) { events.Add(evnt); }
 }
