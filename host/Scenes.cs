@@ -37,6 +37,7 @@ namespace Host
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);
             SceneManager.RegisterScene("Fingerguns", FingergunsScene.Build);
+            SceneManager.RegisterScene("TileDriver", TileDriverScene.Build);
         }
     }
 }
