@@ -30,6 +30,8 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Networked_Rock_Head, RockPrefab.BuildHead());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Thinking, ThinkingGooberPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Car_Twisted_System, TwistedSystemCarPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Fingerguns, FingergunsPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.FingergunsCrosshair, FingergunsPrefab.BuildCrosshair());
         }
     }
 }

@@ -46,6 +46,8 @@ namespace Host
             SceneManager.RegisterScene("BoulderDash", BoulderDashScene.Build);
             SceneManager.RegisterScene("RollCall", RollCallScene.Build);
             SceneManager.RegisterScene("TwistedSystem", TwistedSystemScene.Build);
+            SceneManager.RegisterScene("Fingerguns", FingergunsScene.Build);
+            SceneManager.RegisterScene("TileDriver", TileDriverScene.Build);
         }
     }
 }
