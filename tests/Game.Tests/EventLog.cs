@@ -36,4 +36,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_ScoreConfirmationEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PhysicsInputCommand evnt) { events.Add(evnt); }
     public override void OnEvent(Game_EatingInput evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_UnderwaterPickup evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_UnderwaterStun evnt) { events.Add(evnt); }
 }
