@@ -39,7 +39,7 @@ namespace Host
                 chest.AddComponent<ProcessTrigger>().id = "CrownPickup";
                 chest.AddComponent<BoltEntity>();
                 game.treasures.Add(chest.AddComponent<UnderwaterTreasureBehaviour>());
-                game.wanderTargets.Add(SceneParts.Point(game.gameObject, "Wander " + (i + 1), new Vector3(x, 1.5f, 0f), Quaternion.identity));
+                game.wanderTargets.Add(SceneParts.Point(game.gameObject, "Wander " + (i + 1), new Vector3(x, 0.8f, 0f), Quaternion.identity));
             }
 
             // Seat 0 bottom left, 1 top left, 2 top right, 3 bottom right.

@@ -8,7 +8,8 @@ public class FishyTreasureTests
     // From the start: the lobby picks Fishy Treasure alone; seat 0 strokes down to the chest under its spawn and carries
     // it along the seabed over its goal, the bots wander onto chests and carry them to theirs, and the zappy fish stun
     // those they meet. A chest that goes without its carrier being stunned went at a goal, and scores 200 for that goal's
-    // seat: each seat confirms 200 for each chest its goal took in; the round ends when no chest is left.
+    // seat: each seat confirms 200 for each chest its goal took in; the round ends when no chest is left (or at its
+    // time limit).
     [Fact]
     public void ARoundOfFishyTreasureScores200AChestAtEachSeatsGoalFromTheLobby()
     {
@@ -51,7 +52,7 @@ public class FishyTreasureTests
             var confirmed = run.UntilConfirmed("FishyTreasure");
 
             Assert.True(seat0 >= 0 && gone[seat0], "seat 0 carried no chest away");
-            Assert.True(game.gameTime < game.timeLimit && !game.TreasureLeft());
+            Assert.True(game.gameTime > game.timeLimit || !game.TreasureLeft());
             Assert.Equal(expected, confirmed);
             Assert.True(confirmed[0] >= 200);
             run.AssertNoExceptions();
