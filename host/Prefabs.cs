@@ -22,6 +22,7 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Networked_Bumpercar, BumpercarPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Bubble_Face, FaceballPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Faceball_Ball, FaceballPrefab.BuildBall());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Eating, EatingGooberPrefab.Build());
         }
     }
 }

@@ -179,8 +179,10 @@ namespace Host
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
     /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
     /// when they end; the front flip pushes down as it turns into the pound, and its curve holds GravityMultiplier at 1
-    /// while it plays, so the goober hangs in the air). Also the physics layers' part: the goober's own ragdoll and action
-    /// volume don't push it (a goober without a ragdoll, such as the paperboy, has neither).
+    /// while it plays, so the goober hangs in the air; the eating goober, once the intro is done and after each dish,
+    /// reaches for its food and takes it (PickupItem) halfway through its clip, then eats on). Also the physics layers'
+    /// part: the goober's own ragdoll and action volume don't push it (a goober without a ragdoll, such as the paperboy,
+    /// has neither).
     /// </summary>
     public sealed class GooberAnimation : MonoBehaviour
     {
@@ -194,8 +196,10 @@ namespace Host
         public const string GetUpSupine = "Base Layer. GetUpSupine";
         public const string Dance = "Base Layer.Dance";
         public const string Drinking = "Base Layer.Drinking";
+        public const string Eating = "Base Layer.Eating";
         public const float PunchHitTime = 0.4f;
         public const float FootstepInterval = 0.3f;
+        public const float PickupItemTime = 0.5f;
 
         public Animator animator;
         public CapsuleCollider capsule;
@@ -218,6 +222,7 @@ namespace Host
             animator.SetStateLength(GetUpSupine, 1f);
             animator.SetStateLength(Dance, 1f);
             animator.SetStateLength(Drinking, 1f);
+            animator.SetStateLength(Eating, 1f);
             SubStateMonitor swing = ScriptableObject.CreateInstance<SubStateMonitor>();
             swing.stateName = "SwingWeapon";
             animator.AddBehaviour("Base Layer.SwingWeapon", swing);
@@ -251,6 +256,7 @@ namespace Host
             else if (Take("Frontflip")) Enter(Frontflip);
             else if (Take("StartDrinking")) Enter(Drinking);
             else if (Take("StopDrinking") && state == Drinking) Enter(Idle);
+            else if (Take("IntroDone") || Take("DoneEating")) Enter(Eating);
             else if (animator.GetInteger("Dancing") > 0 && state != Dance) Enter(Dance);
             else if (animator.GetInteger("Dancing") == 0 && state == Dance) Enter(Idle);
             else if (state == Punch)
@@ -281,6 +287,14 @@ namespace Host
                 {
                     Fire("Event_PoundForce");
                     Enter(Pound);
+                }
+            }
+            else if (state == Eating)
+            {
+                if (!eventFired && t >= PickupItemTime)
+                {
+                    eventFired = true;
+                    Fire("PickupItem");
                 }
             }
             else if (state == Pound)

@@ -40,6 +40,7 @@ namespace Host
             OptionsManager options = Add<OptionsManager>(managers, "OptionsManager");
             options.textFile = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Data", "Localization.txt")));
             options.languages = new[] { "EN", "FR", "DE", "ES", "JA" }.Select(id => new LanguageID { id = id }).ToArray();
+            options.buttonPrefab = ButtonPrompt(managers);
 
             Add<SaveManager>(managers, "SaveManager").saveFileName = "SaveData";
             Add<ControllerInput>(managers, "ControllerInput");
@@ -81,6 +82,18 @@ namespace Host
             var go = new GameObject(name);
             go.transform.SetParent(games.transform, false);
             return go;
+        }
+
+        // The button prompt ControllerButton shows (a button combo's letters): its image, overlay and label, children 0, 1
+        // and 2, as a prefab kept with the managers.
+        private static GameObject ButtonPrompt(GameObject managers)
+        {
+            GameObject prompt = SceneParts.Template("Button Prompt");
+            prompt.transform.parent.SetParent(managers.transform, false);
+            SceneParts.Child(prompt, "Image", Vector3.zero).AddComponent<UnityEngine.UI.Image>();
+            SceneParts.Child(prompt, "Overlay", Vector3.zero).AddComponent<UnityEngine.UI.Image>();
+            SceneParts.Text(prompt, "Label", Vector3.zero);
+            return prompt;
         }
 
         private static T Add<T>(GameObject parent, string name) where T : Component
