@@ -32,6 +32,7 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Car_Twisted_System, TwistedSystemCarPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Fingerguns, FingergunsPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.FingergunsCrosshair, FingergunsPrefab.BuildCrosshair());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Eating, EatingGooberPrefab.Build());
         }
     }
 }

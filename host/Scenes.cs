@@ -48,6 +48,8 @@ namespace Host
             SceneManager.RegisterScene("TwistedSystem", TwistedSystemScene.Build);
             SceneManager.RegisterScene("Fingerguns", FingergunsScene.Build);
             SceneManager.RegisterScene("TileDriver", TileDriverScene.Build);
+            SceneManager.RegisterScene("FishyTreasure", FishyTreasureScene.Build);
+            SceneManager.RegisterScene("FoodRace", FoodRaceScene.Build);
         }
     }
 }

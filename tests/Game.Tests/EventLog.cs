@@ -47,4 +47,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(NInputState evnt) { events.Add(evnt); }
     public override void OnEvent(Game_SendRandomSeed evnt) { events.Add(evnt); }
     public override void OnEvent(Game_ConfirmationEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_UnderwaterPickup evnt) { events.Add(evnt); }
+    public override void OnEvent(Game_UnderwaterStun evnt) { events.Add(evnt); }
 }
