@@ -36,6 +36,7 @@ namespace Host
             SceneManager.RegisterScene("Bumpercars", BumpercarsScene.Build);
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);
+            SceneManager.RegisterScene("BubbleBumper", BubbleBumperScene.Build);
         }
     }
 }

@@ -29,6 +29,15 @@ namespace Host
             Template = root;
             return root;
         }
+
+        // A collectable lying in the scene from its start: a copy of the template, which Bolt attaches with the scene's
+        // other networked objects on the server.
+        internal static GameObject Place(Vector3 position)
+        {
+            GameObject go = Object.Instantiate(Template, position, Quaternion.identity);
+            go.SetActive(true);
+            return go;
+        }
     }
 
     /// <summary>
