@@ -37,6 +37,7 @@ namespace Host
             SceneManager.RegisterScene("DerpyDerby", DerpyDerbyScene.Build);
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);
             SceneManager.RegisterScene("BubbleBumper", BubbleBumperScene.Build);
+            SceneManager.RegisterScene("CandyBrawl", CandyBrawlScene.Build);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Host
             Build(Round<GameManager_Jumpman>());
         }
 
-        private static T Round<T>() where T : GameManagerBase
+        internal static T Round<T>() where T : GameManagerBase
         {
             SceneParts.Arena(new Vector3(24f, 1f, 16f));
             SceneParts.CameraRig(new Vector3(0f, 13f, -13f), Quaternion.Euler(45f, 0f, 0f));
