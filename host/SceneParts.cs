@@ -47,6 +47,22 @@ namespace Host
             return go;
         }
 
+        // A floor of n by n blocks under "Blocks", each 2 units square with its top at y = 0, centred on the origin, with
+        // nothing below them.
+        internal static System.Collections.Generic.List<GameObject> Blocks(int n)
+        {
+            var floor = new GameObject("Blocks");
+            var blocks = new System.Collections.Generic.List<GameObject>();
+            for (int x = 0; x < n; x++)
+                for (int z = 0; z < n; z++)
+                {
+                    GameObject block = Child(floor, "Block " + (x * n + z + 1), new Vector3(1f - n + 2f * x, -0.5f, 1f - n + 2f * z));
+                    block.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
+                    blocks.Add(block);
+                }
+            return blocks;
+        }
+
         private static void Box(GameObject parent, string name, Vector3 position, Vector3 size)
         {
             Child(parent, name, position).AddComponent<BoxCollider>().size = size;

@@ -38,6 +38,7 @@ namespace Host
             SceneManager.RegisterScene("Faceball", FaceballScene.Build);
             SceneManager.RegisterScene("BubbleBumper", BubbleBumperScene.Build);
             SceneManager.RegisterScene("CandyBrawl", CandyBrawlScene.Build);
+            SceneManager.RegisterScene("LavaFalls", LavaFallsScene.Build);
         }
     }
 }

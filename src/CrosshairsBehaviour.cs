@@ -2,11 +2,12 @@ using Bolt;
 using UnityEngine;
 
 /// <summary>
-/// The crosshair of a seat that went down in Spleef (BoltPrefabs.Crosshairs, instantiated by its seat's peer with a
-/// HeadRockToken naming the seat). It stands in the manager's crosshairs list, where DropHead reads its position. Its
-/// owner steers it over the floor with the seat's stick and drops a head below it on a jump press
-/// (Game_DropHeadEvent); a bot's crosshair follows a goober still standing (crosshairsTargets) and drops when over it,
-/// one bot drop at most every aiDropDelay seconds (timeSinceLastAiDrop).
+/// The crosshair of a seat that went down in Spleef or Lava Falls (BoltPrefabs.Crosshairs, instantiated by its seat's
+/// peer with a HeadRockToken naming the seat). It stands in the manager's characterObjects, and in Spleef's crosshairs
+/// list, where DropHead reads its position. Its owner steers it over the floor with the seat's stick and drops a head
+/// below it on a jump press (Game_DropHeadEvent); in Spleef a bot's crosshair follows a goober still standing
+/// (crosshairsTargets) and drops when over it, one bot drop at most every aiDropDelay seconds (timeSinceLastAiDrop).
+/// Lava Falls has no AI: a bot's crosshair there stays where it is.
 /// </summary>
 public class CrosshairsBehaviour : EntityBehaviour
 {
@@ -17,13 +18,17 @@ public class CrosshairsBehaviour : EntityBehaviour
     {
         HeadRockToken token = (HeadRockToken)entity.attachToken;
         onlineIndex = token.onlineIndex;
-        (GameManagerBase.instance as GameManager_Spleef).crosshairs[onlineIndex] = gameObject;
+        GameManagerBase.instance.characterObjects[onlineIndex] = gameObject;
+        GameManager_Spleef spleef = GameManagerBase.instance as GameManager_Spleef;
+        if (spleef != null)
+            spleef.crosshairs[onlineIndex] = gameObject;
     }
 
     public override void SimulateOwner()
     {
         GameManager_Spleef game = GameManagerBase.instance as GameManager_Spleef;
-        if (game == null || game.gameTime > game.timeLimit)
+        GameManager_LavaFalls lavaFalls = GameManagerBase.instance as GameManager_LavaFalls;
+        if ((game == null && lavaFalls == null) || GameManagerBase.instance.gameTime > GameManagerBase.instance.timeLimit)
             return;
 
         Vector3 movement;
@@ -31,6 +36,9 @@ public class CrosshairsBehaviour : EntityBehaviour
 
         if (PlayerManager.instance.players[onlineIndex].isAI)
         {
+            if (game == null)
+                return;
+
             GameObject target = game.crosshairsTargets[onlineIndex];
             if (target == null || target.GetComponent<NetworkedGooberController>().dead)
             {
@@ -56,7 +64,7 @@ public class CrosshairsBehaviour : EntityBehaviour
             drop = controller.GetJump(false);
         }
 
-        transform.position += movement * game.crosshairsSpeed * BoltNetwork.frameDeltaTime;
+        transform.position += movement * (game != null ? game.crosshairsSpeed : lavaFalls.crosshairsSpeed) * BoltNetwork.frameDeltaTime;
 
         if (drop)
         {

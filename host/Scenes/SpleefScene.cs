@@ -15,17 +15,13 @@ namespace Host
             SceneParts.CameraRig(new Vector3(0f, 16f, -15f), Quaternion.Euler(50f, 0f, 0f));
             GameManager_Spleef game = SceneParts.Round<GameManager_Spleef>(SceneParts.Canvas(), PlayerType.GooberController, new Vector3(-5f, 0.05f, -1f), new Vector3(4f, 0f, 0f), Quaternion.Euler(0f, 180f, 0f));
 
-            var floor = new GameObject("Blocks");
-            for (int x = 0; x < 8; x++)
-                for (int z = 0; z < 8; z++)
-                {
-                    GameObject block = SceneParts.Child(floor, "Block " + (x * 8 + z + 1), new Vector3(-7f + 2f * x, -0.5f, -7f + 2f * z));
-                    block.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
-                    block.AddComponent<ProcessCollision>().id = "Block";
-                    DisappearingBlock crumble = block.AddComponent<DisappearingBlock>();
-                    crumble.stepTime = 1f;
-                    game.blocks.Add(crumble);
-                }
+            foreach (GameObject block in SceneParts.Blocks(8))
+            {
+                block.AddComponent<ProcessCollision>().id = "Block";
+                DisappearingBlock crumble = block.AddComponent<DisappearingBlock>();
+                crumble.stepTime = 1f;
+                game.blocks.Add(crumble);
+            }
 
             game.headHeight = 12f;
             game.headScale = new Vector2(1.5f, 2.5f);
