@@ -50,6 +50,9 @@ namespace Host
             SceneManager.RegisterScene("TileDriver", TileDriverScene.Build);
             SceneManager.RegisterScene("FishyTreasure", FishyTreasureScene.Build);
             SceneManager.RegisterScene("FoodRace", FoodRaceScene.Build);
+            SceneManager.RegisterScene("BubbleBumper", BubbleBumperScene.Build);
+            SceneManager.RegisterScene("CandyBrawl", CandyBrawlScene.Build);
+            SceneManager.RegisterScene("LavaFalls", LavaFallsScene.Build);
         }
     }
 }
