@@ -18,6 +18,8 @@ internal sealed class HostRun : IDisposable
 
     public HostRun(string inputScript = "")
     {
+        // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
+        UnityEngine.Random.InitState(1);
         GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f });
         Application.logMessageReceived += OnLog;
     }
