@@ -38,6 +38,7 @@ namespace Host
             Scenes.Register();
             Prefabs.Register();
             Report.Attach();
+            if (!string.IsNullOrEmpty(options.Scene)) SceneStart.Begin(options.Scene);
             SceneManager.LoadScene(FirstScene);
         }
 

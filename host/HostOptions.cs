@@ -18,6 +18,8 @@ namespace Host
         public string InputScript = string.Empty;
         // Print the game's log.
         public bool Verbose = true;
+        // A scene no menu loads, played in place of the menu once the boot has registered the seats (see SceneStart).
+        public string Scene;
 
         public static HostOptions Parse(string[] args)
         {
@@ -32,6 +34,7 @@ namespace Host
                     case "--frame": o.FrameTime = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--max-seconds": o.MaxSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--quiet": o.Verbose = false; break;
+                    case "--scene": o.Scene = value; i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -16,9 +16,9 @@ internal sealed class HostRun : IDisposable
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "")
+    public HostRun(string inputScript = "", string scene = null)
     {
-        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f });
+        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene });
         Application.logMessageReceived += OnLog;
     }
 
@@ -26,6 +26,20 @@ internal sealed class HostRun : IDisposable
     public static HostRun Game(string script)
     {
         return new HostRun(InputScript.Read(RepoFile("host", "games", script)));
+    }
+
+    // Starts a scene that no menu loads, as the host's --scene option does, with an input script under host/scenes (or
+    // none): seat 0 a human, the other seats bots.
+    public static HostRun Scene(string scene, string script = null)
+    {
+        return new HostRun(script == null ? "" : InputScript.Read(RepoFile("host", "scenes", script)), scene);
+    }
+
+    // Runs until the scene's manager T has started its round, and returns it.
+    public T Started<T>() where T : GameManagerBase
+    {
+        Assert.True(Until(() => GameManagerBase.instance is T && GameManagerBase.instance.gameStarted, 30f), typeof(T).Name + " did not start");
+        return (T)GameManagerBase.instance;
     }
 
     // Runs until the scene has loaded and its round has confirmed its scores (the first round of the match).
