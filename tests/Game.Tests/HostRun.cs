@@ -18,6 +18,7 @@ internal sealed class HostRun : IDisposable
 
     public HostRun(string inputScript = "", string scene = null)
     {
+        PlayerManager.scoreConfirmations.Clear();
         GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene });
         Application.logMessageReceived += OnLog;
     }
@@ -38,7 +39,7 @@ internal sealed class HostRun : IDisposable
     // Runs until the scene's manager T has started its round, and returns it.
     public T Started<T>() where T : GameManagerBase
     {
-        Assert.True(Until(() => GameManagerBase.instance is T && GameManagerBase.instance.gameStarted, 30f), typeof(T).Name + " did not start");
+        Assert.True(Until(() => GameManagerBase.instance != null && GameManagerBase.instance is T && GameManagerBase.instance.gameStarted, 30f), typeof(T).Name + " did not start");
         return (T)GameManagerBase.instance;
     }
 
