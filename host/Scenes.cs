@@ -54,6 +54,7 @@ namespace Host
             SceneManager.RegisterScene("CandyBrawl", CandyBrawlScene.Build);
             SceneManager.RegisterScene("LavaFalls", LavaFallsScene.Build);
             SceneManager.RegisterScene("TimerGame", TimerGameScene.Build);
+            SceneManager.RegisterScene("Skeeball", SkeeballScene.Build);
         }
     }
 }
