@@ -55,6 +55,7 @@ namespace Host
             SceneManager.RegisterScene("LavaFalls", LavaFallsScene.Build);
             SceneManager.RegisterScene("TimerGame", TimerGameScene.Build);
             SceneManager.RegisterScene("Skeeball", SkeeballScene.Build);
+            SceneManager.RegisterScene("ShowerSimulator", ShowerSimulatorScene.Build);
         }
     }
 }

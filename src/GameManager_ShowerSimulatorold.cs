@@ -48,7 +48,7 @@ public class GameManager_ShowerSimulatorold : GameManagerBase
         for (int i = 0; i < 4; ++i)
         {
             // Controllers that were not set during setup are looked up again each frame.
-            if (controllers[i] == null)
+            if (controllers[i] == null && PlayerManager.instance.players[i].player != null)
             {
                 controllers[i] = PlayerManager.instance.players[i].player.GetComponent<Character>().character.GetComponent<PhysicalCharacterController>();
             }

@@ -10,7 +10,8 @@ namespace Host
     /// player type their scenes name. The root carries Character, the Bolt entity and GooberOnlineBehaviour, which hands
     /// the goober to its seat; Character.character is GooberPrefab's goober with PhysicalCharacterController in place of
     /// NetworkedGooberController (tuned alike), a hand-pose BoneController for a weapon, a "Bumper" ProcessCollision, its
-    /// body coloured by SetColorFromCharacter, and a light trail (TrailRendererCollider) at its feet.
+    /// body coloured by SetColorFromCharacter, a light trail (TrailRendererCollider) at its feet, and the dust a dirty
+    /// goober gives off (a particle system under its ragdoll, which Shower Simulator tints by the goober's dirt).
     /// </summary>
     public static class LegacyGooberPrefab
     {
@@ -40,6 +41,9 @@ namespace Host
             character.AddComponent<BoneController>();
             character.AddComponent<ProcessCollision>().id = "Bumper";
             character.GetComponent<CharacterModel>().bodyRenderers[0].gameObject.AddComponent<SetColorFromCharacter>();
+            GameObject dust = SceneParts.Child(controller.ragdoll.gameObject, "Dust", Vector3.zero);
+            dust.AddComponent<ParticleSystem>();
+            dust.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Dust" };
             GameObject trail = SceneParts.Child(character, "Trail", new Vector3(0f, 0.5f, 0f));
             trail.AddComponent<Timeline>();
             var light = new Material { name = "Trail" };

@@ -105,7 +105,7 @@ namespace Host
             }
         }
 
-        private static T Round<T>() where T : GameManagerBase
+        internal static T Round<T>() where T : GameManagerBase
         {
             SceneParts.Arena(new Vector3(24f, 1f, 16f));
             SceneParts.CameraRig(new Vector3(0f, 13f, -13f), Quaternion.Euler(45f, 0f, 0f));
@@ -124,8 +124,8 @@ namespace Host
     }
 
     /// <summary>
-    /// The physics layers' part for a hole's goal: a ball drops into it with its body, not with its ragdoll's limbs or
-    /// the reach of its action volume.
+    /// The physics layers' part for a hole's goal (and the shower's triggers): a ball drops into it (a goober stands in
+    /// it) with its body, not with its ragdoll's limbs or the reach of its action volume.
     /// </summary>
     public sealed class GoalLayers : MonoBehaviour
     {
