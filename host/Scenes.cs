@@ -56,6 +56,7 @@ namespace Host
             SceneManager.RegisterScene("TimerGame", TimerGameScene.Build);
             SceneManager.RegisterScene("Skeeball", SkeeballScene.Build);
             SceneManager.RegisterScene("ShowerSimulator", ShowerSimulatorScene.Build);
+            SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
         }
     }
 }
