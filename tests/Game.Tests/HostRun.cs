@@ -29,11 +29,11 @@ internal sealed class HostRun : IDisposable
         return new HostRun(InputScript.Read(RepoFile("host", "games", script)));
     }
 
-    // Starts a scene that no menu loads, as the host's --scene option does, with an input script under host/scenes (or
-    // none): seat 0 a human, the other seats bots.
+    // Starts a scene that no menu loads, as the host's --scene option does, with an input script under
+    // host/scene-scripts (or none): seat 0 a human, the other seats bots.
     public static HostRun Scene(string scene, string script = null)
     {
-        return new HostRun(script == null ? "" : InputScript.Read(RepoFile("host", "scenes", script)), scene);
+        return new HostRun(script == null ? "" : InputScript.Read(RepoFile("host", "scene-scripts", script)), scene);
     }
 
     // Runs until the scene's manager T has started its round, and returns it.
