@@ -53,6 +53,10 @@ namespace Host
             SceneManager.RegisterScene("BubbleBumper", BubbleBumperScene.Build);
             SceneManager.RegisterScene("CandyBrawl", CandyBrawlScene.Build);
             SceneManager.RegisterScene("LavaFalls", LavaFallsScene.Build);
+            SceneManager.RegisterScene("TimerGame", TimerGameScene.Build);
+            SceneManager.RegisterScene("Skeeball", SkeeballScene.Build);
+            SceneManager.RegisterScene("ShowerSimulator", ShowerSimulatorScene.Build);
+            SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
         }
     }
 }

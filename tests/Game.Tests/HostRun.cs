@@ -16,11 +16,12 @@ internal sealed class HostRun : IDisposable
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "")
+    public HostRun(string inputScript = "", string scene = null)
     {
         // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
         UnityEngine.Random.InitState(1);
-        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f });
+        PlayerManager.scoreConfirmations.Clear();
+        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene });
         Application.logMessageReceived += OnLog;
     }
 
@@ -28,6 +29,20 @@ internal sealed class HostRun : IDisposable
     public static HostRun Game(string script)
     {
         return new HostRun(InputScript.Read(RepoFile("host", "games", script)));
+    }
+
+    // Starts a scene that no menu loads, as the host's --scene option does, with an input script under
+    // host/scene-scripts (or none): seat 0 a human, the other seats bots.
+    public static HostRun Scene(string scene, string script = null)
+    {
+        return new HostRun(script == null ? "" : InputScript.Read(RepoFile("host", "scene-scripts", script)), scene);
+    }
+
+    // Runs until the scene's manager T has started its round, and returns it.
+    public T Started<T>() where T : GameManagerBase
+    {
+        Assert.True(Until(() => GameManagerBase.instance != null && GameManagerBase.instance is T && GameManagerBase.instance.gameStarted, 30f), typeof(T).Name + " did not start");
+        return (T)GameManagerBase.instance;
     }
 
     // Runs until the scene has loaded and its round has confirmed its scores (the first round of the match).
