@@ -48,6 +48,23 @@ namespace Host
                 string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore)), GamesManager.instance.scoreNeeded);
         }
 
+        // A board has paid the last minigame out (or, on its first load, handed out the starting money).
+        public static void Board(int turn, int turns)
+        {
+            Out.WriteLine("   board at {0:F1} s, {1}: money {2}, trophies {3}", GameHost.Now,
+                turn > turns ? "game over after " + turns + " turns" : "turn " + turn + " of " + turns,
+                string.Join(", ", Enumerable.Range(0, 4).Select(i => GameManagerBase.instance.GetPlayerBGScore(i))),
+                string.Join(", ", GamesManager.instance.boardGameTrophies));
+        }
+
+        // A board's ending has named its winner: most trophies with the bonus ones, then most money.
+        public static void BoardWinner(int seat, System.Collections.Generic.List<int> bonus)
+        {
+            Out.WriteLine("   board winner at {0:F1} s: seat {1} {2} with {3} trophies ({4} bonus) and {5} money", GameHost.Now, seat,
+                PlayerManager.instance.players[seat].playerName, GamesManager.instance.boardGameTrophies[seat] + bonus[seat], bonus[seat],
+                GameManagerBase.instance.GetPlayerBGScore(seat));
+        }
+
         // The score scene has declared the match's winner.
         public static void Winner(int seat)
         {

@@ -163,18 +163,7 @@ namespace Host
         // the countdown. The players it creates are of the given type.
         internal static T Round<T>(Canvas canvas, PlayerType players, Vector3 firstSpawn, Vector3 step, Quaternion facing) where T : GameManagerBase
         {
-            var go = new GameObject("GameManager");
-            ControllerPlayer player = go.AddComponent<ControllerPlayer>();
-            ControllerAI ai = go.AddComponent<ControllerAI>();
-            T game = go.AddComponent<T>();
-            game.gamePlayerPrefab = players;
-            game.audio = new System.Collections.Generic.List<AudioSource>();
-            game.playerController = player;
-            game.aiController = ai;
-            game.spawns = new Transform[4];
-            for (int i = 0; i < 4; i++)
-                game.spawns[i] = Point(go, "Respawn " + (i + 1), firstSpawn + step * i, facing);
-
+            T game = Manager<T>(players, i => firstSpawn + step * i, facing);
             game.canvas = canvas;
             game.scoresText = Scores(canvas);
             game.gameTimer = Text(canvas.gameObject, "Timer", new Vector3(0f, 500f, 0f));
@@ -185,6 +174,24 @@ namespace Host
             game.winnerTextPrefab = WinnerBanner();
             game.winnerVFXPrefab = Prop("Winner VFX");
             game.countdownPrefab = TextProp("Countdown");
+            return game;
+        }
+
+        // The manager T on "GameManager" with the controller templates and the seats' spawns ("Respawn 1..4" at spawn(i),
+        // all facing the same way); the players it creates are of the given type.
+        internal static T Manager<T>(PlayerType players, System.Func<int, Vector3> spawn, Quaternion facing) where T : GameManagerBase
+        {
+            var go = new GameObject("GameManager");
+            ControllerPlayer player = go.AddComponent<ControllerPlayer>();
+            ControllerAI ai = go.AddComponent<ControllerAI>();
+            T game = go.AddComponent<T>();
+            game.gamePlayerPrefab = players;
+            game.audio = new System.Collections.Generic.List<AudioSource>();
+            game.playerController = player;
+            game.aiController = ai;
+            game.spawns = new Transform[4];
+            for (int i = 0; i < 4; i++)
+                game.spawns[i] = Point(go, "Respawn " + (i + 1), spawn(i), facing);
             return game;
         }
 

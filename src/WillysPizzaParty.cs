@@ -2087,7 +2087,7 @@ public class WillysPizzaParty : GameManagerBase {
 			scoreEvnt.onlineIndex = punchee;
 			scoreEvnt.scoreDelta = -takeAmount;
 			scoreEvnt.isGameScore = true;
-			scoreEvnt0.playSFX = true;
+			scoreEvnt.playSFX = true;
 			scoreEvnt.Send();
 
 			var stealCoinsEvent = BG_StealCoins.Create(Bolt.GlobalTargets.OnlyServer);

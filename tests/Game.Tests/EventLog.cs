@@ -49,4 +49,6 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_ConfirmationEvent evnt) { events.Add(evnt); }
     public override void OnEvent(Game_UnderwaterPickup evnt) { events.Add(evnt); }
     public override void OnEvent(Game_UnderwaterStun evnt) { events.Add(evnt); }
+    public override void OnEvent(BG_DiceRoll evnt) { events.Add(evnt); }
+    public override void OnEvent(BG_ScoreChange evnt) { events.Add(evnt); }
 }
