@@ -57,6 +57,7 @@ namespace Host
             SceneManager.RegisterScene("Skeeball", SkeeballScene.Build);
             SceneManager.RegisterScene("ShowerSimulator", ShowerSimulatorScene.Build);
             SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
+            SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
         }
     }
 }
