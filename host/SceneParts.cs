@@ -63,7 +63,7 @@ namespace Host
             return blocks;
         }
 
-        private static void Box(GameObject parent, string name, Vector3 position, Vector3 size)
+        internal static void Box(GameObject parent, string name, Vector3 position, Vector3 size)
         {
             Child(parent, name, position).AddComponent<BoxCollider>().size = size;
         }

@@ -53,6 +53,7 @@ namespace Host
             SceneManager.RegisterScene("BubbleBumper", BubbleBumperScene.Build);
             SceneManager.RegisterScene("CandyBrawl", CandyBrawlScene.Build);
             SceneManager.RegisterScene("LavaFalls", LavaFallsScene.Build);
+            SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
         }
     }
 }

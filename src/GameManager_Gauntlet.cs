@@ -73,7 +73,7 @@ public class GameManager_Gauntlet : GameManagerBase
     public System.Random rnd;
 
     public int numRooms;
-    public List<int> deaths = new List<int>();
+    public List<int> deaths = new List<int>() { 0, 0, 0, 0 };
     public GameObject start;
     public GameObject end;
 
@@ -946,7 +946,7 @@ public class GameManager_Gauntlet : GameManagerBase
             int localPlayerOrderedIndex = -1;
             for (int j = 0; j < 4; j++)
             {
-                if (PlayerManager.instance.players[j].isLocal)
+                if (PlayerManager.instance.players[j].isLocal && PlayerManager.instance.players[j].isEnabled)
                 {
                     localPlayerOrderedIndex += 1;
                 }

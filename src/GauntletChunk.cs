@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// One room of a gauntlet course: start and end markers to chain rooms, the respawn point, the
-/// goober type used inside, the finish target (finish room only) and whether it may be hidden.
-/// A goober walking into the room's trigger tells the game manager which room that seat is in.
+/// goober type used inside, the start or finish target (start and finish rooms only) and whether
+/// it may be hidden. A goober walking into the room's trigger tells the game manager which room
+/// that seat is in.
 /// </summary>
 public class GauntletChunk : MonoBehaviour
 {
@@ -18,20 +19,10 @@ public class GauntletChunk : MonoBehaviour
     public void OnTriggerEnter(Collider other)
     {
         int seat = PlayerManager.instance.GetOnlineIndexFromController(other.transform.root.gameObject);
-        if (seat == -1)
-        {
-            return;
-        }
-
         GameManager_Gauntlet gauntlet = GameManagerBase.instance as GameManager_Gauntlet;
-        if (gauntlet != null)
+        if (seat != -1 && gauntlet != null)
         {
             gauntlet.OnEnterChunk(chunkNum, seat);
-        }
-        GameManager_Gauntletold gauntletOld = GameManagerBase.instance as GameManager_Gauntletold;
-        if (gauntletOld != null)
-        {
-            gauntletOld.OnEnterChunk(chunkNum, seat);
         }
     }
 }

@@ -266,6 +266,10 @@ namespace Bolt
         {
         }
 
+        public virtual void OnEvent(Player_GauntletDoneServerEvent evnt)
+        {
+        }
+
         public virtual void OnEvent(InitializePlayerData evnt)
         {
         }

@@ -906,6 +906,31 @@ public class NetworkCallbacks : GlobalEventListener
 		}
 	}
 
+	public override void OnEvent(Player_GauntletDoneServerEvent evnt)
+	{
+		base.OnEvent (evnt);
+
+		if(GameManagerBase.instance.GetType() == typeof(GameManager_Gauntlet))
+		{
+			(GameManagerBase.instance as GameManager_Gauntlet).ReceiveGauntletDoneServer(evnt.onlineIndex);
+		}
+	}
+
+	public override void OnEvent(Player_GauntletRespawnEvent evnt)
+	{
+		base.OnEvent (evnt);
+
+		if(GameManagerBase.instance.GetType() == typeof(GameManager_Gauntlet))
+		{
+			(GameManagerBase.instance as GameManager_Gauntlet).ReceiveRespawnEvent(evnt.onlineIndex, evnt.position);
+		}
+
+		if(GameManagerBase.instance.GetType() == typeof(GameManager_Adventure))
+		{
+			(GameManagerBase.instance as GameManager_Adventure).ReceiveRespawnEvent(evnt.onlineIndex, evnt.position);
+		}
+	}
+
 	public override void OnEvent(Booksquirm_ChangeBlocks evnt)
 	{
 		base.OnEvent (evnt);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Carries out the goober actions that the owning peer announces as global events (jump, pound, punch, kick, ragdoll,
-/// die, pickup, drop, respawn, and the punched/kicked notices) on the goober of that online index, on every peer that
+/// die, pickup, drop, and the punched/kicked notices) on the goober of that online index, on every peer that
 /// receives them. Pickup requests are answered by the server, which picks up and announces the object it took.
 /// </summary>
 [BoltGlobalBehaviour]
@@ -218,21 +218,6 @@ public class NetworkedGooberEvents : GlobalEventListener
         if (adventurer != null)
         {
             adventurer.KickedEventCallback(evnt.puncher, evnt.onlineIndex);
-        }
-    }
-
-    public override void OnEvent(Player_GauntletRespawnEvent evnt)
-    {
-        NetworkedGooberController goober = Standard(evnt.onlineIndex);
-        if (goober != null)
-        {
-            goober.DoRespawn(evnt.position);
-        }
-
-        NetworkedGooberAdventureController adventurer = Adventure(evnt.onlineIndex);
-        if (adventurer != null)
-        {
-            adventurer.DoRespawn(evnt.position);
         }
     }
 }

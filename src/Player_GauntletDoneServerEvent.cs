@@ -1,7 +1,7 @@
 using Bolt;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (no listener in src receives it).
+/// Bolt global event generated from the project's Bolt assets.
 /// </summary>
 public class Player_GauntletDoneServerEvent : Bolt.Event
 {
@@ -19,5 +19,14 @@ public class Player_GauntletDoneServerEvent : Bolt.Event
     public static Player_GauntletDoneServerEvent Create(GlobalTargets targets)
     {
         return new Player_GauntletDoneServerEvent(targets);
+    }
+
+    protected override void Dispatch(GlobalEventListenerBase listener)
+    {
+        GlobalEventListener receiver = listener as GlobalEventListener;
+        if (receiver != null)
+        {
+            receiver.OnEvent(this);
+        }
     }
 }

@@ -2,7 +2,7 @@ using Bolt;
 using UnityEngine;
 
 /// <summary>
-/// Bolt global event generated from the project's Bolt assets (NetworkedGooberEvents receives it).
+/// Bolt global event generated from the project's Bolt assets.
 /// </summary>
 public class Player_GauntletRespawnEvent : Bolt.Event
 {
