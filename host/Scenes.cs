@@ -58,6 +58,7 @@ namespace Host
             SceneManager.RegisterScene("ShowerSimulator", ShowerSimulatorScene.Build);
             SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
             SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
+            SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
         }
     }
 }
