@@ -26,7 +26,7 @@ public class BoltMenu : GlobalEventListener {
 			if (NetworkManager.instance.simulatedLag) {
 				config.simulatedRandomFunction = BoltRandomFunction.PerlinNoise;
 				config.simulatedPingJitter = 10;
-				config.simulatedPingMean = NetworkManager.instance.simulatedPacketLoss;
+				config.simulatedPingMean = NetworkManager.instance.simulatedPing;
 				config.simulatedLoss = NetworkManager.instance.simulatedPacketLoss;
 			}
 
@@ -39,7 +39,7 @@ public class BoltMenu : GlobalEventListener {
 			if (NetworkManager.instance.simulatedLag) {
 				config.simulatedRandomFunction = BoltRandomFunction.PerlinNoise;
 				config.simulatedPingJitter = 10;
-				config.simulatedPingMean = NetworkManager.instance.simulatedPacketLoss;
+				config.simulatedPingMean = NetworkManager.instance.simulatedPing;
 				config.simulatedLoss = NetworkManager.instance.simulatedPacketLoss;
 			}
 

@@ -6,6 +6,6 @@ public enum BoltStatus
     IS_STOPPED,
     IS_STARTING,
     IS_STARTED,
-    IS_CLIENT,
+    IS_CLIENT = IS_STARTED,
     IS_STOPPING
 }

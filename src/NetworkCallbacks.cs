@@ -259,9 +259,9 @@ public class NetworkCallbacks : GlobalEventListener
 	{
 		base.ConnectFailed (endpoint, token);
 
-		DLog.Log ("NetworkCallbacks::ConnectFailed: " + connectAttemptType + " : token direct: " + (token as ServerConnectToken).direct);
+		bool direct = token != null && (token as ServerConnectToken).direct;
 
-		bool direct = (token as ServerConnectToken).direct;
+		DLog.Log ("NetworkCallbacks::ConnectFailed: " + connectAttemptType + " : token direct: " + direct);
 
 		NetworkManager.instance.LogGoogleEvent ("NetworkCallbacks", "ConnectFailed", string.Empty);
 

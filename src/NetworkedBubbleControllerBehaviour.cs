@@ -78,7 +78,7 @@ public class NetworkedBubbleControllerBehaviour : Bolt.EntityBehaviour<INetworke
 
 		if (entity.isOwner) {
 			var eInit	= InitializePlayerDataUnready.Create ();
-			eInit.onlineIndex = onlineIndex;
+			eInit.onlineIndex = state.onlineIndex;
 			eInit.Send ();
 		}
 

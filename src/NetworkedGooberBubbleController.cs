@@ -51,10 +51,9 @@ public class NetworkedGooberBubbleController : Bolt.EntityBehaviour<INetworkedGo
         state.AddCallback("velocity", VelocityChanged);
         state.AddCallback("rotation", RotationChanged);
 
-        // Sends the field onlineIndex, which Start sets later, rather than state.onlineIndex.
         if (entity.isOwner) {
             var evnt = InitializePlayerDataUnready.Create();
-            evnt.onlineIndex = onlineIndex;
+            evnt.onlineIndex = state.onlineIndex;
             evnt.Send();
         }
     }
