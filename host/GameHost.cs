@@ -28,6 +28,8 @@ namespace Host
             ReInput.Reset();
             Directory.CreateDirectory(options.DataFolder);
             Application.dataPath = options.DataFolder;
+            SteamManager.personaName = options.SteamName;
+            UdpKit.PhotonPoller.roomFolder = options.Lobby ?? Path.Combine(Path.GetTempPath(), "goober-lobby");
             Now = 0f;
             Quit = false;
             input = new InputScript(options.InputScript);

@@ -20,6 +20,12 @@ namespace Host
         public bool Verbose = true;
         // A scene no menu loads, played in place of the menu once the boot has registered the seats (see SceneStart).
         public string Scene;
+        // Online play: this instance's Bolt port (NetworkManager.serverPort), the folder that stands in for the Photon
+        // cloud's room list (the same for every instance that should see the others' rooms), and the Steam persona
+        // name (Steam is signed in only when one is given).
+        public int Port;
+        public string Lobby;
+        public string SteamName;
 
         public static HostOptions Parse(string[] args)
         {
@@ -35,6 +41,9 @@ namespace Host
                     case "--max-seconds": o.MaxSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--quiet": o.Verbose = false; break;
                     case "--scene": o.Scene = value; i++; break;
+                    case "--port": o.Port = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
+                    case "--lobby": o.Lobby = value; i++; break;
+                    case "--steam-name": o.SteamName = value; i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -613,7 +613,7 @@ public class OnlineSetup : MonoBehaviour
 		totalServers = photonSessions.Count;
 		// Page count is zero-based: 0 servers gives -1/10 floored to 0 for one page, 10 servers
 		// gives 0, and 11 servers gives 1, so the label shows "Page 1 of 2".
-		totalPages = Mathf.FloorToInt ((totalServers - 1) / 10f);
+		totalPages = Mathf.FloorToInt ((totalServers - 1) / 10);
 
 		ClearServers ();
 		if (totalServers == 0) {

@@ -57,7 +57,8 @@ namespace Host
             camera.AddComponent<Camera>();
             camera.AddComponent<AudioListener>();
 
-            Add<NetworkManager>(managers, "NetworkManager");
+            NetworkManager network = Add<NetworkManager>(managers, "NetworkManager");
+            if (GameHost.Options.Port != 0) network.serverPort = GameHost.Options.Port;
 
             RulesPanels(games);
         }

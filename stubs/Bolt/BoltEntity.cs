@@ -16,6 +16,8 @@ public class BoltEntity : MonoBehaviour
     internal IProtocolToken token;
     internal NetworkId id;
     internal NetworkState state;
+    // The connection that sent this entity, on the peers that don't own it.
+    internal BoltConnection source;
     internal List<EntityBehaviour> behaviours = new List<EntityBehaviour>();
 
     public bool isAttached { get { return attached; } }

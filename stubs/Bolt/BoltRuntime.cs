@@ -1,9 +1,10 @@
 // Stand-in for Photon Bolt's core (Photon Bolt): the one place where this process's Bolt session lives. Start and shutdown,
 // the listeners and their callbacks, the [BoltGlobalBehaviour] scripts, event delivery, entity attach and detach, state
 // changes, triggers and Bolt scene loads all go through here; BoltNetwork, BoltLauncher, BoltEntity, the states and the
-// events only call in. A transport between two game instances feeds the same methods: Deliver for an incoming event,
-// Attach for an entity another peer created, StateChanged/TriggerFired as the places to send from, ReceiveConnectRequest
-// for a client knocking. Without one, Bolt is a lone peer: a server with no connections, or a client nobody answers.
+// events only call in. The transport between game instances (BoltTransport) feeds the same methods: Deliver for an
+// incoming event, Attach for an entity another peer created, LoadLocal for the server's scene, ReceiveConnectRequest for a
+// client knocking, Dropped for a peer gone. Without it, Bolt is a lone peer: a server with no connections, or a client
+// nobody answers.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -35,13 +36,15 @@ namespace Bolt
         private static readonly List<BoltEntity> entities = new List<BoltEntity>();
         private static readonly Dictionary<PrefabId, GameObject> templates = new Dictionary<PrefabId, GameObject>();
         private static readonly List<Event> queuedEvents = new List<Event>();
-        private static readonly Dictionary<UdpEndPoint, IProtocolToken> connectRequests = new Dictionary<UdpEndPoint, IProtocolToken>();
+        internal static readonly Dictionary<UdpEndPoint, IProtocolToken> connectRequests = new Dictionary<UdpEndPoint, IProtocolToken>();
         private static readonly List<(UdpEndPoint endpoint, IProtocolToken token)> unansweredConnects = new List<(UdpEndPoint, IProtocolToken)>();
         private static readonly Dictionary<Type, MonoBehaviour> globalBehaviours = new Dictionary<Type, MonoBehaviour>();
         private static readonly Dictionary<Type, Type> stateClasses = new Dictionary<Type, Type>();
         private static List<Type> globalBehaviourTypes;
         private static GameObject behaviourObject;
-        private static string loadingScene;
+        internal static string loadingScene;
+        // The Bolt scene this peer is in (the one a connecting client loads).
+        internal static string currentScene;
         private static ulong lastNetworkId;
         private static uint lastConnectionId;
         private static bool sceneHooked;
@@ -60,7 +63,10 @@ namespace Bolt
             localEndPoint = endpoint;
             config = startConfig ?? BoltRuntimeSettings.instance.GetConfigCopy();
             frame = 0;
+            currentScene = null;
             Time.fixedDeltaTime = FrameDeltaTime;
+            if (platform is PhotonPlatform || startConfig != null) BoltTransport.Start(endpoint);
+            if (BoltTransport.Open) localEndPoint = BoltTransport.LocalEndPoint();
 
             behaviourObject = new GameObject("BoltBehaviours");
             Object.DontDestroyOnLoad(behaviourObject);
@@ -91,11 +97,12 @@ namespace Bolt
             queuedEvents.Clear();
             connectRequests.Clear();
             unansweredConnects.Clear();
+            BoltTransport.Stop();
             connections.Clear();
             serverConnection = null;
             loadingScene = null;
-            BoltMatchmaking.Clear();
             PhotonPoller.Disconnect();
+            BoltMatchmaking.Clear();
 
             running = false;
             foreach (MonoBehaviour behaviour in globalBehaviours.Values)
@@ -113,6 +120,7 @@ namespace Bolt
         {
             if (!running || !ReferenceEquals(destroyed, behaviourObject)) return;
             running = false;
+            BoltTransport.Stop();
             entities.Clear();
             queuedEvents.Clear();
             connectRequests.Clear();
@@ -122,8 +130,8 @@ namespace Bolt
             loadingScene = null;
             globalBehaviours.Clear();
             behaviourObject = null;
-            BoltMatchmaking.Clear();
             PhotonPoller.Disconnect();
+            BoltMatchmaking.Clear();
         }
 
         // ---- listeners and callbacks ----
@@ -217,6 +225,7 @@ namespace Bolt
                 foreach (EntityBehaviour behaviour in entity.behaviours)
                     if (behaviour && behaviour.isActiveAndEnabled && entity.attached) Invoke(behaviour.SimulateOwner);
             }
+            BoltTransport.Sync(entities.ToArray());
         }
 
         // Run from Update.
@@ -224,6 +233,7 @@ namespace Bolt
         {
             if (!running) return;
             DeliverQueuedEvents();
+            BoltTransport.Poll();
             PhotonPoller.Poll();
             var unanswered = unansweredConnects.ToArray();
             unansweredConnects.Clear();
@@ -243,6 +253,7 @@ namespace Bolt
                 || (evnt.targets == GlobalTargets.OnlyServer && isServer)
                 || (evnt.targets == GlobalTargets.AllClients && !isServer);
             if (raisedHere) queuedEvents.Add(evnt);
+            BoltTransport.SendEvent(evnt, null);
         }
 
         private static void DeliverQueuedEvents()
@@ -272,6 +283,7 @@ namespace Bolt
         internal static void TriggerFired(NetworkState state, string name, Action callback)
         {
             if (callback != null) Invoke(callback);
+            if (state.entity != null && state.entity.owner) BoltTransport.SendTrigger(state, name);
         }
 
         private static NetworkState CreateState(List<EntityBehaviour> behaviours)
@@ -343,14 +355,16 @@ namespace Bolt
         }
 
         // Gives the entity its id, token, owner and state, then calls Attached on its behaviours.
-        internal static void Attach(BoltEntity entity, PrefabId prefabId, IProtocolToken token, bool owner)
+        // An entity from another peer comes with its id, and its state values are filled in before Attached.
+        internal static void Attach(BoltEntity entity, PrefabId prefabId, IProtocolToken token, bool owner, NetworkId? id = null, Action<NetworkState> fill = null)
         {
             if (entities.Contains(entity)) return;
             entity.prefabId = prefabId;
             entity.token = token;
             entity.owner = owner;
             entity.controlled = false;
-            entity.id = new NetworkId(++lastNetworkId);
+            // Ids carry the peer that made the entity, so that they are the same on every peer.
+            entity.id = id ?? new NetworkId(((ulong)BoltTransport.localPeer << 40) | ++lastNetworkId);
             entity.behaviours = new List<EntityBehaviour>();
             foreach (EntityBehaviour behaviour in entity.GetComponentsInChildren<EntityBehaviour>(true))
                 if (behaviour.GetComponentInParent<BoltEntity>() == entity)
@@ -360,6 +374,7 @@ namespace Bolt
                 }
             entity.state = CreateState(entity.behaviours);
             if (entity.state != null) entity.state.entity = entity;
+            if (entity.state != null && fill != null) fill(entity.state);
             entity.attached = true;
             entities.Add(entity);
             if (entity.persistThroughSceneLoads) Object.DontDestroyOnLoad(entity.gameObject);
@@ -371,6 +386,7 @@ namespace Bolt
         {
             if (!entities.Remove(entity)) return;
             entity.attached = false;
+            BoltTransport.Detached(entity);
             foreach (EntityBehaviour behaviour in entity.behaviours.ToArray()) Invoke(behaviour.Detached);
         }
 
@@ -411,6 +427,13 @@ namespace Bolt
                 Debug.LogError("Only the server loads scenes through Bolt; clients follow it.");
                 return;
             }
+            BoltTransport.SendScene(scene);
+            LoadLocal(scene);
+        }
+
+        // This peer's part of a Bolt scene load (a client's when the server loads a scene).
+        internal static void LoadLocal(string scene)
+        {
             // The scene's global behaviours come (and the others go) as its load begins, so that they have started by the
             // time it is done (BoltSetup.Start clears the old roster before its SceneLoadLocalDone makes the new one).
             UpdateGlobalBehaviours(scene);
@@ -418,7 +441,7 @@ namespace Bolt
             // Entities go with the scene they were made in, unless they persist through scene loads.
             foreach (BoltEntity entity in entities.ToArray())
                 if (!entity.persistThroughSceneLoads) Detach(entity);
-            loadingScene = scene;
+            loadingScene = currentScene = scene;
             SceneManager.LoadScene(scene);
         }
 
@@ -432,6 +455,7 @@ namespace Bolt
                     foreach (BoltEntity entity in root.GetComponentsInChildren<BoltEntity>())
                         if (!entity.attached) Attach(entity, default(PrefabId), null, true);
             Raise(l => l.SceneLoadLocalDone(scene.name));
+            BoltTransport.SceneLoaded();
         }
 
         // ---- connections ----
@@ -449,8 +473,9 @@ namespace Bolt
                 return;
             }
             Raise(l => l.ConnectAttempt(endpoint, token));
-            // No transport carries the request, so nobody answers: the attempt fails at the next update.
-            unansweredConnects.Add((endpoint, token));
+            if (BoltTransport.Open) BoltTransport.Connect(endpoint, token);
+            // Without a transport nobody answers: the attempt fails at the next update.
+            else unansweredConnects.Add((endpoint, token));
         }
 
         // A client asks this server to connect; a ConnectRequest listener answers with Accept or Refuse.
@@ -470,12 +495,28 @@ namespace Bolt
             connectRequests.Remove(endpoint);
             var connection = new BoltConnection(++lastConnectionId, endpoint, connectToken, acceptToken);
             connections.Add(connection);
+            BoltTransport.Accept(endpoint, connection);
             Raise(l => l.Connected(connection));
         }
 
         internal static void Refuse(UdpEndPoint endpoint, IProtocolToken refuseToken)
         {
             if (!connectRequests.Remove(endpoint)) Debug.LogWarning("No connect request from " + endpoint + " is waiting for an answer.");
+            else BoltTransport.Refuse(endpoint, refuseToken);
+        }
+
+        // A peer went away: the server forgets the client and its entities; a client loses its server. Then Disconnected.
+        internal static void Dropped(BoltConnection connection)
+        {
+            connections.Remove(connection);
+            foreach (BoltEntity entity in entities.ToArray())
+                if (entity.source == connection)
+                {
+                    Detach(entity);
+                    if (entity) Object.Destroy(entity.gameObject);
+                }
+            Raise(l => l.Disconnected(connection));
+            if (serverConnection == connection) serverConnection = null;
         }
     }
 }

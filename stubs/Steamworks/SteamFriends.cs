@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.SteamFriends (Steamworks.NET): the local user's Steam profile. No Steam client runs here, so there is no name.
+// Stand-in for Steamworks.SteamFriends (Steamworks.NET): the local user's Steam profile, the persona the host signed in.
 namespace Steamworks
 {
     public static class SteamFriends
@@ -6,7 +6,7 @@ namespace Steamworks
         // The user's Steam display name; empty without a Steam client (callers check SteamManager.Initialized and treat "" as none).
         public static string GetPersonaName()
         {
-            return string.Empty;
+            return SteamManager.personaName ?? string.Empty;
         }
     }
 }

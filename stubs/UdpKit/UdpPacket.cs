@@ -69,6 +69,17 @@ namespace UdpKit
             return new Vector3(x, y, z);
         }
 
+        internal void WriteBytes(byte[] bytes)
+        {
+            WriteInt(bytes.Length);
+            Put(bytes);
+        }
+
+        internal byte[] ReadBytes()
+        {
+            return Take(ReadInt());
+        }
+
         private void Put(byte[] bytes)
         {
             if (length + bytes.Length > buffer.Length) Array.Resize(ref buffer, Math.Max(buffer.Length * 2, length + bytes.Length));

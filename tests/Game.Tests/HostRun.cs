@@ -16,12 +16,20 @@ internal sealed class HostRun : IDisposable
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "", string scene = null)
+    public HostRun(string inputScript = "", string scene = null) : this(new HostOptions { InputScript = inputScript, Scene = scene })
+    {
+    }
+
+    // Boots with the given options (an online instance's port, room list and Steam name), in its own data folder.
+    public HostRun(HostOptions options)
     {
         // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
         UnityEngine.Random.InitState(1);
         PlayerManager.scoreConfirmations.Clear();
-        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene });
+        options.DataFolder = DataFolder;
+        options.Verbose = false;
+        options.FrameTime = 0.05f;
+        GameHost.Boot(options);
         Application.logMessageReceived += OnLog;
     }
 

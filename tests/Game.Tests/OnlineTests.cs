@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Host;
+using Xunit;
+
+/// <summary>
+/// Online play between two instances on this machine: this test process is one (HostRun), the other is the host program
+/// started with `dotnet Host.dll` and an input script under host/online. Both share a room-list folder (the Photon
+/// cloud's stand-in), each has its own port, data folder and Steam name.
+/// </summary>
+public class OnlineTests
+{
+    // The other instance: its report lines as it prints them.
+    private sealed class Instance : IDisposable
+    {
+        private readonly Process process;
+        private readonly string data = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+        public readonly List<string> Lines = new List<string>();
+
+        public Instance(string script, int port, string lobby, string steamName)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--input", HostRun.RepoFile("host", "online", script),
+                "--frame", "0.05", "--max-seconds", "200", "--quiet", "--port", port.ToString(), "--lobby", lobby, "--steam-name", steamName, "--data", data })
+                start.ArgumentList.Add(arg);
+            process = Process.Start(start);
+            process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+        }
+
+        public bool Printed(string text)
+        {
+            lock (Lines) return Lines.Any(l => l.Contains(text));
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited) process.Kill();
+            process.WaitForExit();
+            if (Directory.Exists(data)) Directory.Delete(data, true);
+        }
+    }
+
+    private readonly string lobby = Path.Combine(Path.GetTempPath(), "host-tests-lobby-" + Guid.NewGuid().ToString("N"));
+
+    private HostRun Browser(string script, int port)
+    {
+        return new HostRun(new HostOptions { InputScript = InputScript.Read(HostRun.RepoFile("host", "online", script)), Port = port, Lobby = lobby, SteamName = "Alice" });
+    }
+
+    // Steps this instance until done() holds or the real seconds pass (the other instance runs in its own time).
+    private static bool Within(Func<bool> done, double seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            GameHost.Step();
+        }
+        return true;
+    }
+
+    // Browse: the region found by the code's fallback with its ping text, an empty list's message, then the room the
+    // other instance creates, as its row shows it.
+    [Fact]
+    public void TheBrowserListsTheRoomAnotherInstanceHosts()
+    {
+        using (var run = Browser("browse.txt", 27201))
+        {
+            Assert.True(run.Until(() => OnlineSetup.instance != null && OnlineSetup.instance.currentState == OnlineSetup.ServerBrowserState.READY, 30f));
+            OnlineSetup setup = OnlineSetup.instance;
+            Assert.Equal("< Europe (Ping failed) >", setup.regionSelector.text);
+            Assert.Equal("No games found :(", setup.serversUI[0].currentGameMode.text);
+            Assert.Equal("< Page 1 of 1 >", setup.pageSelector.text);
+            using (var host = new Instance("host.txt", 27202, lobby, "Bob"))
+            {
+                Assert.True(Within(() => !setup.serversUI[0].cleared, 60), "the hosted room never showed");
+                ServerBrowserRoomUI row = setup.serversUI[0];
+                Assert.Equal(new[] { "Bob", "1/4", GamesManager.instance.GetGameModeStringFromInt(0), "0m", "Public", "Open" },
+                    new[] { row.gameName.text, row.numPlayers.text, row.currentGameMode.text, row.serverAge.text, row.roomType.text, row.roomStatus.text });
+                Assert.True(host.Printed("== scene BoltSetup"));
+            }
+            run.AssertNoExceptions();
+        }
+        Directory.Delete(lobby, true);
+    }
+}
