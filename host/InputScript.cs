@@ -10,11 +10,12 @@ namespace Host
     /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
     /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment. A line
-    /// "include file" stands for that file's lines (its path taken from the including file's folder).
+    /// "include file" stands for that file's lines (its path taken from the including file's folder). A line
+    /// "time player Type field text" clicks the input field of that name and types the text into it.
     /// </summary>
     public sealed class InputScript
     {
-        private List<(float time, int player, string action, float value)> steps = new List<(float, int, string, float)>();
+        private List<(float time, int player, string action, float value, string text)> steps = new List<(float, int, string, float, string)>();
         private int next;
 
         public InputScript(string text)
@@ -33,14 +34,18 @@ namespace Host
                 float every = range.Length == 3 ? float.Parse(range[2], CultureInfo.InvariantCulture) : 1f;
                 for (float t = time; t <= end; t += every)
                 {
-                    if (parts.Length > 3)
+                    if (action == "Type")
                     {
-                        steps.Add((t, player, action, float.Parse(parts[3], CultureInfo.InvariantCulture)));
+                        steps.Add((t, player, parts[3], 0f, parts.Length > 4 ? parts[4] : ""));
+                    }
+                    else if (parts.Length > 3)
+                    {
+                        steps.Add((t, player, action, float.Parse(parts[3], CultureInfo.InvariantCulture), null));
                     }
                     else
                     {
-                        steps.Add((t, player, action, 1f));
-                        steps.Add((t + 0.1f, player, action, 0f));
+                        steps.Add((t, player, action, 1f, null));
+                        steps.Add((t + 0.1f, player, action, 0f, null));
                     }
                 }
                 last = time;
@@ -69,6 +74,11 @@ namespace Host
             while (next < steps.Count && steps[next].time <= now)
             {
                 var s = steps[next++];
+                if (s.text != null)
+                {
+                    UnityEngine.Object.FindObjectsOfType<TMPro.TMP_InputField>().First(f => f.name == s.action).text = s.text;
+                    continue;
+                }
                 Player player = ReInput.players.GetPlayer(s.player);
                 if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
                 else player.SetButton(s.action, s.value > 0.5f);

@@ -60,6 +60,7 @@ namespace Host
             SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
             SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
             SceneManager.RegisterScene("OnlineSetup", OnlineSetupScene.Build);
+            SceneManager.RegisterScene("OnlineCharacterSetup", OnlineCharacterSetupScene.Build);
         }
     }
 }

@@ -522,9 +522,10 @@ public class NetworkCallbacks : GlobalEventListener
 		if(slot == -1)
 		{
 			for(int i = 0; i < state.playerData.Length && slot == -1; i++)
-				if(!state.playerData[i].isAssigned) slot = i;
+				if(!state.playerData[i].isAssigned && state.playerData[i].guid == Guid.Empty) slot = i;
 			if(slot == -1) return;
-			state.playerData[slot].isAssigned = true;
+			// Online, the host only fills the slots' data: a slot is assigned when a player takes it (OnlineCharacterSetup, ConnectRequest).
+			state.playerData[slot].isAssigned = NetworkManager.instance.isSinglePlayer;
 			state.playerData[slot].guid = evnt.guid;
 			state.playerData[slot].playerColor = PlayerManager.instance.GetPlayerDefaultColor(slot);
 		}

@@ -75,6 +75,7 @@ namespace Host
             body0.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
             CharacterModel look = Body(root, bones, out CapsuleCollider capsule, out Animator animator);
             root.AddComponent<LookAtIK>();
+            root.AddComponent<LookAtTargetController>();
             root.AddComponent<com.ootii.Actors.BoneControllers.BoneController>();
             root.AddComponent<TagForwarder>().obj = root;
             root.AddComponent<BoltEntity>();

@@ -117,7 +117,7 @@ namespace Host
 
         // GameSelectPopup, closed until pick-your-games is accepted: the toggle-all and apply rows, the browsed game's
         // screenshot, on/off marks and rules.
-        private static GameObject GameList(GameObject canvas)
+        internal static GameObject GameList(GameObject canvas)
         {
             var go = new GameObject("Game List");
             go.transform.SetParent(canvas.transform, false);
@@ -143,7 +143,7 @@ namespace Host
 
         // GameRulesController: the rules of the next game go in the container; the panel slides in and out with the
         // sequencer (0 hidden, 1 shown, 2 hidden), its title with the text sequencer. Usable from the start (Y toggles).
-        private static GameRulesController RulesPanel(GameObject canvas)
+        internal static GameRulesController RulesPanel(GameObject canvas)
         {
             var go = new GameObject("Rules Panel");
             go.transform.SetParent(canvas.transform, false);
@@ -168,7 +168,7 @@ namespace Host
         }
 
         // A MovementSequencer on the object with three key poses as children: off at 0, on at 1 (a pause), off at 2.
-        private static MovementSequencer Slide(GameObject go, Vector3 on, Vector3 off)
+        internal static MovementSequencer Slide(GameObject go, Vector3 on, Vector3 off)
         {
             MovementSequencer sequencer = go.AddComponent<MovementSequencer>();
             Key(go, 0f, off, false);
@@ -187,7 +187,7 @@ namespace Host
             key.pause = pause;
         }
 
-        private static TextMeshProUGUI Text(GameObject parent, string name, string id, Vector3 position)
+        internal static TextMeshProUGUI Text(GameObject parent, string name, string id, Vector3 position)
         {
             TextMeshProUGUI text = SceneParts.Text(parent, name, position);
             if (id != null) text.gameObject.AddComponent<SetLocalizedText>().id = id;

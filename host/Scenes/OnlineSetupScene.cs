@@ -24,6 +24,7 @@ namespace Host
             OnlineSetup setup = go.AddComponent<OnlineSetup>();
             setup.selectedColor = Color.white;
             setup.unselectedColor = new Color(0.5f, 0.5f, 0.5f);
+            setup.currentServerIndex = -1;
 
             GameObject popup = SceneParts.Child(canvas, "Players Popup", Vector3.zero);
             PlayersPopupController players = popup.AddComponent<PlayersPopupController>();

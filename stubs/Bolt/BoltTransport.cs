@@ -3,7 +3,7 @@
 // accept and refuse, global events by their GlobalTargets, the server's scene loads, and entities (created by their owner,
 // with their attach token, their state properties, bound transforms and triggers). A peer that says goodbye or goes quiet
 // raises Disconnected on the other side. The instances run faster than real time, so connected peers keep their clocks
-// together: one that gets ahead of another waits for it. Bolt opens a socket only when started on the Photon platform or
+// together (one that gets ahead of another waits for it), and a connect attempt waits for its answer in real time. Bolt opens a socket only when started on the Photon platform or
 // with a config (the online and BoltMenu starts); the plain single-player server stays a lone peer.
 using System;
 using System.Collections.Generic;
@@ -179,9 +179,10 @@ namespace Bolt
         {
             if (socket == null) return;
             Receive();
-            double now = clock.Elapsed.TotalSeconds;
-            if (connecting is var (endpoint, token, started, sent))
+            // A connect attempt waits, in real time, for the server's answer (or fails).
+            while (connecting is var (endpoint, token, started, sent))
             {
+                double now = clock.Elapsed.TotalSeconds;
                 if (now - started > ConnectSeconds)
                 {
                     connecting = null;
@@ -194,14 +195,17 @@ namespace Bolt
                     SendTo(endpoint, packet);
                     connecting = (endpoint, token, started, now);
                 }
+                System.Threading.Thread.Sleep(1);
+                Receive();
             }
-            if (now - lastKeepAlive > KeepAliveSeconds)
+            double time = clock.Elapsed.TotalSeconds;
+            if (time - lastKeepAlive > KeepAliveSeconds)
             {
-                lastKeepAlive = now;
+                lastKeepAlive = time;
                 foreach (UdpEndPoint to in peers.Keys.ToArray()) SendTo(to, Packet(Kind.KeepAlive));
             }
             foreach (var pair in peers.ToArray())
-                if (now - pair.Value.heard > TimeoutSeconds) Drop(pair.Key);
+                if (time - pair.Value.heard > TimeoutSeconds) Drop(pair.Key);
             // Wait while this peer is ahead of one it is connected to.
             while (socket != null && BoltRuntime.loadingScene == null && peers.Values.Any(p => Elapsed(p) > p.remoteTime + LeadSeconds))
             {

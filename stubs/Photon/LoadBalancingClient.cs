@@ -1,10 +1,10 @@
 // Stand-in for ExitGames.Client.Photon.LoadBalancing.LoadBalancingClient and ClientState (Photon Realtime): the Photon
-// client's connection state (driven by PhotonPoller) and leaving the room it is in.
+// client's connection state (driven by PhotonPoller: made, in the lobby, in a room, disconnected) and leaving the room it is in.
 namespace ExitGames.Client.Photon.LoadBalancing
 {
     public class LoadBalancingClient
     {
-        public ClientState State { get; internal set; } = ClientState.Disconnected;
+        public ClientState State { get; internal set; } = ClientState.PeerCreated;
 
         // Leaves the room and goes back to the lobby.
         public void OpLeaveRoom()
@@ -15,6 +15,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
     public enum ClientState
     {
+        PeerCreated,
         Disconnected,
         JoinedLobby,
         Joined,

@@ -2,9 +2,8 @@
 // Photon cloud is a game's server, not rebuilt here: its room list is a folder on this machine that the host names
 // (roomFolder), shared by the instances that should see each other's rooms. The lobby is joined a moment after Bolt starts
 // (as a connection to a region takes a moment); a server's SetHostInfo makes its room (Joined) and keeps the room's file
-// fresh with its token; a client in the lobby reads the fresh room files and reports the list when it changes; shutdown
-// disconnects and takes the room away. The instance is made by the first start on the Photon platform and kept, as Bolt
-// keeps its poller.
+// fresh with its token; a client in the lobby reads the fresh room files and reports the list when it changes. The poller
+// lives as long as the Bolt session it was made for: shutdown takes the room away and the poller with it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +46,7 @@ namespace UdpKit
 
         internal static void Connect(PhotonPlatform platform)
         {
-            if (Instance == null) Instance = new PhotonPoller();
+            Instance = new PhotonPoller();
             Instance._connectState = ConnectState.Idle;
             Instance.lobbyJoinTime = Time.time + LobbyJoinSeconds;
             Instance.listed = "";
@@ -80,8 +79,8 @@ namespace UdpKit
         {
             if (BoltMatchmaking.hosted != null) File.Delete(RoomFile(BoltMatchmaking.hosted.Id));
             if (Instance == null) return;
-            Instance.lobbyJoinTime = -1f;
             Instance.LoadBalancerClient.State = ClientState.Disconnected;
+            Instance = null;
         }
 
         private static string RoomFile(Guid id)

@@ -63,6 +63,39 @@ public class OnlineTests
         return true;
     }
 
+    // Waits (in real time) for the other instance's room, then boots this one with the script.
+    private HostRun JoinerOf(Instance host, string script, int port)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!(Directory.Exists(lobby) && Directory.GetFiles(lobby, "*.room").Length > 0) && clock.Elapsed.TotalSeconds < 30) System.Threading.Thread.Sleep(50);
+        return Browser(script, port);
+    }
+
+    // Host with a password and join: the private room refuses a join without it, as the code words it, and lets the right
+    // one in: the client gets the next free seat, follows the host into the online lobby, sees the host's goober in seat
+    // 0 and spawns its own in seat 1.
+    [Fact]
+    public void APrivateRoomRefusesAWrongPasswordAndLetsTheRightOneIn()
+    {
+        using (var host = new Instance("host-password.txt", 27204, lobby, "Alice"))
+        using (var run = JoinerOf(host, "join-password.txt", 27203))
+        {
+            var statuses = new List<string>();
+            Assert.True(Within(() =>
+            {
+                if (OnlineSetup.instance != null) statuses.Add(OnlineSetup.instance.statusText.text);
+                return HostRun.InScene("OnlineCharacterSetup") && GameManagerBase.instance.characters[0] != null && GameManagerBase.instance.characters[1] != null;
+            }, 60), "the client never got into the lobby with both goobers: " + string.Join(",", statuses.Where((s, i) => i == 0 || statuses[i - 1] != s)) + " / " + string.Join("\n", host.Lines.Skip(host.Lines.Count - 30)));
+            Assert.Contains("Failure: Wrong Password", statuses);
+            Assert.Equal(new[] { 1, -1, -1, -1 }, PlayerManager.instance.localToOnline);
+            Assert.False(GameManagerBase.instance.characters[0].GetComponent<BoltEntity>().isOwner);
+            Assert.True(GameManagerBase.instance.characters[1].GetComponent<BoltEntity>().isOwner);
+            Assert.Equal(0, GameManagerBase.instance.characters[0].GetComponent<NetworkedGooberController>().onlineIndex);
+            run.AssertNoExceptions();
+        }
+        Directory.Delete(lobby, true);
+    }
+
     // Browse: the region found by the code's fallback with its ping text, an empty list's message, then the room the
     // other instance creates, as its row shows it.
     [Fact]
