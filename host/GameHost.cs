@@ -29,6 +29,7 @@ namespace Host
             Directory.CreateDirectory(options.DataFolder);
             Application.dataPath = options.DataFolder;
             SteamManager.personaName = options.SteamName;
+            if (options.Seed != 0) UnityEngine.Random.InitState(options.Seed);
             UdpKit.PhotonPoller.roomFolder = options.Lobby ?? Path.Combine(Path.GetTempPath(), "goober-lobby");
             Now = 0f;
             Quit = false;

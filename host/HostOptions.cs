@@ -26,6 +26,8 @@ namespace Host
         public int Port;
         public string Lobby;
         public string SteamName;
+        // Seeds Unity's random numbers, so that a run plays the same way each time (0: unseeded).
+        public int Seed;
 
         public static HostOptions Parse(string[] args)
         {
@@ -44,6 +46,7 @@ namespace Host
                     case "--port": o.Port = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--lobby": o.Lobby = value; i++; break;
                     case "--steam-name": o.SteamName = value; i++; break;
+                    case "--seed": o.Seed = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

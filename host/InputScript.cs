@@ -11,7 +11,8 @@ namespace Host
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
     /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment. A line
     /// "include file" stands for that file's lines (its path taken from the including file's folder). A line
-    /// "time player Type field text" clicks the input field of that name and types the text into it.
+    /// "time player Type field text" clicks the input field of that name and types the text into it; "time player Keys
+    /// text" types on the keyboard ('_' for a space), and "time player Key name" taps a key (Return also types a line end).
     /// </summary>
     public sealed class InputScript
     {
@@ -37,6 +38,10 @@ namespace Host
                     if (action == "Type")
                     {
                         steps.Add((t, player, parts[3], 0f, parts.Length > 4 ? parts[4] : ""));
+                    }
+                    else if (action == "Keys" || action == "Key")
+                    {
+                        steps.Add((t, player, action, 0f, parts[3]));
                     }
                     else if (parts.Length > 3)
                     {
@@ -74,6 +79,24 @@ namespace Host
             while (next < steps.Count && steps[next].time <= now)
             {
                 var s = steps[next++];
+                if (s.action == "Keys")
+                {
+                    UnityEngine.Input.TypeText(s.text.Replace('_', ' '));
+                    continue;
+                }
+                if (s.action == "Key")
+                {
+                    var key = (UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.text);
+                    UnityEngine.Input.SetKey(key, true);
+                    if (key == UnityEngine.KeyCode.Return) UnityEngine.Input.TypeText("\r");
+                    steps.Insert(next, (now + 0.05f, s.player, "Keyup", 0f, s.text));
+                    continue;
+                }
+                if (s.action == "Keyup")
+                {
+                    UnityEngine.Input.SetKey((UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.text), false);
+                    continue;
+                }
                 if (s.text != null)
                 {
                     UnityEngine.Object.FindObjectsOfType<TMPro.TMP_InputField>().First(f => f.name == s.action).text = s.text;

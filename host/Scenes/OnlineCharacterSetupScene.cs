@@ -44,7 +44,11 @@ namespace Host
 
             Canvas canvas = SceneParts.Canvas();
             GameObject ui = canvas.gameObject;
-            game.uiPrefab = PlayerSetupPanel.Build(ui);
+            // The panel is a prefab here (the lobby's copies come out active), held under an inactive object.
+            var panels = new GameObject("PlayerSetupUI Prefab");
+            panels.SetActive(false);
+            game.uiPrefab = PlayerSetupPanel.Build(panels);
+            game.uiPrefab.SetActive(true);
             game.ping = SceneParts.Text(ui, "Ping", new Vector3(-800f, 500f, 0f));
             game.gameSetup = SetupPopup(ui);
             game.gameSelectPopup = CharacterSetupScene.GameList(ui);

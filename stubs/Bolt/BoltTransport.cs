@@ -3,7 +3,8 @@
 // accept and refuse, global events by their GlobalTargets, the server's scene loads, and entities (created by their owner,
 // with their attach token, their state properties, bound transforms and triggers). A peer that says goodbye or goes quiet
 // raises Disconnected on the other side. The instances run faster than real time, so connected peers keep their clocks
-// together (one that gets ahead of another waits for it), and a connect attempt waits for its answer in real time. Bolt opens a socket only when started on the Photon platform or
+// together (one that gets ahead of another waits for it), a connect attempt waits for its answer in real time, and a
+// server whose room waits for its first player runs in real time. Bolt opens a socket only when started on the Photon platform or
 // with a config (the online and BoltMenu starts); the plain single-player server stays a lone peer.
 using System;
 using System.Collections.Generic;
@@ -40,6 +41,8 @@ namespace Bolt
         private static (UdpEndPoint endpoint, IProtocolToken token, double started, double sent)? connecting;
         private static readonly List<byte[]> heldBack = new List<byte[]>();
         private static double lastKeepAlive;
+        // While a published server has no peers: the real and game times it began waiting at.
+        private static (double real, float game)? alone;
         // This peer's number in network ids (0 on the server, the connection id the server gave a client).
         internal static uint localPeer;
 
@@ -69,6 +72,7 @@ namespace Bolt
             peers.Clear();
             heldBack.Clear();
             connecting = null;
+            alone = null;
         }
 
         internal static UdpEndPoint LocalEndPoint()
@@ -206,6 +210,13 @@ namespace Bolt
             }
             foreach (var pair in peers.ToArray())
                 if (time - pair.Value.heard > TimeoutSeconds) Drop(pair.Key);
+            if (BoltRuntime.isServer && peers.Count == 0 && Bolt.Matchmaking.BoltMatchmaking.hosted != null)
+            {
+                if (alone == null) alone = (time, Time.time);
+                double ahead = (Time.time - alone.Value.game) - (clock.Elapsed.TotalSeconds - alone.Value.real);
+                if (ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
+            }
+            else alone = null;
             // Wait while this peer is ahead of one it is connected to.
             while (socket != null && BoltRuntime.loadingScene == null && peers.Values.Any(p => Elapsed(p) > p.remoteTime + LeadSeconds))
             {

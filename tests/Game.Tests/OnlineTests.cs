@@ -63,11 +63,11 @@ public class OnlineTests
         return true;
     }
 
-    // Waits (in real time) for the other instance's room, then boots this one with the script.
+    // Waits (in real time) for the other instance to host its room and open its lobby, then boots this one with the script.
     private HostRun JoinerOf(Instance host, string script, int port)
     {
         var clock = Stopwatch.StartNew();
-        while (!(Directory.Exists(lobby) && Directory.GetFiles(lobby, "*.room").Length > 0) && clock.Elapsed.TotalSeconds < 30) System.Threading.Thread.Sleep(50);
+        while (!host.Printed("== scene OnlineCharacterSetup") && clock.Elapsed.TotalSeconds < 30) System.Threading.Thread.Sleep(50);
         return Browser(script, port);
     }
 
@@ -91,6 +91,32 @@ public class OnlineTests
             Assert.False(GameManagerBase.instance.characters[0].GetComponent<BoltEntity>().isOwner);
             Assert.True(GameManagerBase.instance.characters[1].GetComponent<BoltEntity>().isOwner);
             Assert.Equal(0, GameManagerBase.instance.characters[0].GetComponent<NetworkedGooberController>().onlineIndex);
+            run.AssertNoExceptions();
+        }
+        Directory.Delete(lobby, true);
+    }
+
+    // A minigame together: the host picks Goober Grab alone and readies, the client readies, the host holds A; after
+    // the countdown Goober Grab loads on both with seats 0 (host) and 1 (client) human and the others bots, both seats
+    // jump and run about, and both instances confirm the same scores and count the same tally in the score scene.
+    [Fact]
+    public void TwoInstancesPlayGooberGrabThroughTheScoreScene()
+    {
+        using (var host = new Instance("host-match.txt", 27206, lobby, "Alice"))
+        using (var run = JoinerOf(host, "join-match.txt", 27205))
+        {
+            EventLog log = EventLog.Start();
+            Assert.True(Within(() => HostRun.InScene("GooberGrab"), 60), "Goober Grab never loaded");
+            Assert.Equal(1, PlayerManager.instance.localToOnline[0]);
+            Assert.All(PlayerManager.instance.players, p => Assert.True(p.isEnabled));
+            Assert.True(Within(() => PlayerManager.scoreConfirmations.ContainsKey(0), 90), "the round confirmed no scores");
+            List<int> confirmed = PlayerManager.scoreConfirmations[0];
+            Assert.Contains(log.Of<PlayerJumpEvent>(), e => e.onlineIndex == 0);
+            Assert.Contains(log.Of<PlayerJumpEvent>(), e => e.onlineIndex == 1);
+            Assert.True(Within(() => HostRun.InScene("OnlineScoreScene") && ((OnlineScoreScene)UnityEngine.Object.FindObjectsOfType<OnlineScoreScene>()[0]).doneScores, 30));
+            string tally = "round " + string.Join(", ", confirmed) + " -> totals " + string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore));
+            Assert.True(Within(() => host.Printed(tally), 30), "the host's tally differs from " + tally);
+            Assert.True(host.Printed("confirmed game 0: " + string.Join(", ", confirmed)));
             run.AssertNoExceptions();
         }
         Directory.Delete(lobby, true);
