@@ -51,7 +51,12 @@ namespace Host
             new GameObject("GameTimeManager").AddComponent<GameTimeManager>();
             new GameObject("QuitGameMenu").AddComponent<QuitGameMenu>();
             new GameObject("ChatFilter").AddComponent<ChatFilter>().dirtyWordList = new List<string>(File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "Data", "DirtyWords.txt")));
-            new GameObject("ChatManager").AddComponent<ChatManager>();
+            ChatManager chat = new GameObject("ChatManager").AddComponent<ChatManager>();
+            chat.chatPanel = SceneParts.Child(chat.gameObject, "Chat Panel", Vector3.zero);
+            chat.chatLog = SceneParts.Text(chat.chatPanel, "Chat Log", Vector3.zero);
+            chat.inputText = SceneParts.Text(chat.chatPanel, "Chat Input", new Vector3(0f, -200f, 0f));
+            chat.chatPanel.SetActive(false);
+            chat.gameObject.AddComponent<ChatReport>().chat = chat;
 
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
@@ -95,6 +100,20 @@ namespace Host
             SceneParts.Child(prompt, "Overlay", Vector3.zero).AddComponent<UnityEngine.UI.Image>();
             SceneParts.Text(prompt, "Label", Vector3.zero);
             return prompt;
+        }
+
+        // Prints the line the chat log gains (its last) each time it changes.
+        public sealed class ChatReport : MonoBehaviour
+        {
+            public ChatManager chat;
+            private string shown = "";
+
+            private void LateUpdate()
+            {
+                if (chat.chatLog.text == shown) return;
+                shown = chat.chatLog.text;
+                Report.Out.WriteLine("   chat at {0:F1} s: {1}", GameHost.Now, shown.Split('\n').Last());
+            }
         }
 
         private static T Add<T>(GameObject parent, string name) where T : Component

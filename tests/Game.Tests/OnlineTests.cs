@@ -20,11 +20,11 @@ public class OnlineTests
         private readonly string data = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Lines = new List<string>();
 
-        public Instance(string script, int port, string lobby, string steamName)
+        public Instance(string script, int port, string lobby, string steamName, int maxSeconds = 200)
         {
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
             foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--input", HostRun.RepoFile("host", "online", script),
-                "--frame", "0.05", "--max-seconds", "200", "--quiet", "--port", port.ToString(), "--lobby", lobby, "--steam-name", steamName, "--data", data })
+                "--frame", "0.05", "--max-seconds", maxSeconds.ToString(), "--quiet", "--port", port.ToString(), "--lobby", lobby, "--steam-name", steamName, "--data", data })
                 start.ArgumentList.Add(arg);
             process = Process.Start(start);
             process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
@@ -117,6 +117,31 @@ public class OnlineTests
             string tally = "round " + string.Join(", ", confirmed) + " -> totals " + string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore));
             Assert.True(Within(() => host.Printed(tally), 30), "the host's tally differs from " + tally);
             Assert.True(host.Printed("confirmed game 0: " + string.Join(", ", confirmed)));
+            run.AssertNoExceptions();
+        }
+        Directory.Delete(lobby, true);
+    }
+
+    // Chat and leaving the lobby: this instance hosts; the other joins, chats a line with a dirty word and quits. The
+    // line reaches the host filtered, in the joined seat's name; the dropped client frees its seat, and the host's chat
+    // says it left.
+    [Fact]
+    public void ChatReachesTheHostFilteredAndAClientThatLeavesTheLobbyFreesItsSeat()
+    {
+        using (var run = Browser("host.txt", 27207))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("OnlineCharacterSetup"), 30f));
+            using (var client = new Instance("join-chat.txt", 27208, lobby, "Bob", 26))
+            {
+                INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
+                Assert.True(Within(() => state.playerData[1].isAssigned, 30), "the client never took seat 1");
+                ChatManager chat = ChatManager.instance;
+                Assert.True(Within(() => chat.chatLog.text.Contains("hello ****"), 30), "no chat line came: " + chat.chatLog.text);
+                Assert.Contains(PlayerManager.instance.players[1].playerName + "</color>: hello ****", chat.chatLog.text);
+                Assert.True(Within(() => !state.playerData[1].isAssigned, 30), "the seat stayed taken");
+                Assert.False(PlayerManager.instance.players[1].isAssigned);
+                Assert.True(Within(() => chat.chatLog.text.EndsWith("</color>: left the game"), 5), chat.chatLog.text);
+            }
             run.AssertNoExceptions();
         }
         Directory.Delete(lobby, true);
