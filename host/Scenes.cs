@@ -61,6 +61,7 @@ namespace Host
             SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
             SceneManager.RegisterScene("OnlineSetup", OnlineSetupScene.Build);
             SceneManager.RegisterScene("OnlineCharacterSetup", OnlineCharacterSetupScene.Build);
+            SceneManager.RegisterScene("ShutdownNetwork", ShutdownNetworkScene.Build);
         }
     }
 }

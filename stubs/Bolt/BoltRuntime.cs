@@ -48,6 +48,9 @@ namespace Bolt
         private static ulong lastNetworkId;
         private static uint lastConnectionId;
         private static bool sceneHooked;
+        private static int raising;
+        private static bool shutdownAsked;
+        private static bool stopping;
 
         // ---- start and shutdown ----
 
@@ -83,9 +86,17 @@ namespace Bolt
             Raise(l => l.BoltStartDone());
         }
 
+        // A shutdown asked for inside a Bolt callback begins once the callbacks being raised have returned.
         internal static void Shutdown()
         {
-            if (!running) return;
+            if (!running || stopping) return;
+            if (raising > 0)
+            {
+                shutdownAsked = true;
+                return;
+            }
+            shutdownAsked = false;
+            stopping = true;
             var doneCallbacks = new List<Action>();
             Raise(l => l.BoltShutdownBegin(callback => doneCallbacks.Add(callback)));
 
@@ -105,6 +116,7 @@ namespace Bolt
             BoltMatchmaking.Clear();
 
             running = false;
+            stopping = false;
             foreach (MonoBehaviour behaviour in globalBehaviours.Values)
                 if (behaviour) behaviour.enabled = false;
             globalBehaviours.Clear();
@@ -120,6 +132,7 @@ namespace Bolt
         {
             if (!running || !ReferenceEquals(destroyed, behaviourObject)) return;
             running = false;
+            shutdownAsked = stopping = false;
             BoltTransport.Stop();
             entities.Clear();
             queuedEvents.Clear();
@@ -149,8 +162,17 @@ namespace Bolt
         // Calls every enabled listener, in the order they registered; an exception is logged and the next listener goes on.
         internal static void Raise(Action<GlobalEventListenerBase> callback)
         {
-            foreach (GlobalEventListenerBase listener in listeners.ToArray())
-                if (listener && listeners.Contains(listener)) Invoke(() => callback(listener));
+            raising++;
+            try
+            {
+                foreach (GlobalEventListenerBase listener in listeners.ToArray())
+                    if (listener && listeners.Contains(listener)) Invoke(() => callback(listener));
+            }
+            finally
+            {
+                raising--;
+            }
+            if (raising == 0 && shutdownAsked) Shutdown();
         }
 
         private static void Invoke(Action action)

@@ -41,8 +41,9 @@ namespace Bolt
         private static (UdpEndPoint endpoint, IProtocolToken token, double started, double sent)? connecting;
         private static readonly List<byte[]> heldBack = new List<byte[]>();
         private static double lastKeepAlive;
-        // While a published server has no peers: the real and game times it began waiting at.
+        // While a published server waits for its first player: the real and game times it began waiting at.
         private static (double real, float game)? alone;
+        private static bool joined;
         // This peer's number in network ids (0 on the server, the connection id the server gave a client).
         internal static uint localPeer;
 
@@ -61,6 +62,7 @@ namespace Bolt
                 socket = null;
             }
             localPeer = 0;
+            joined = false;
         }
 
         internal static void Stop()
@@ -91,6 +93,7 @@ namespace Bolt
         internal static void Accept(UdpEndPoint endpoint, BoltConnection connection)
         {
             peers[endpoint] = new Peer { connection = connection, heard = clock.Elapsed.TotalSeconds, connectedAt = Time.time };
+            joined = true;
             UdpPacket packet = Packet(Kind.Accept);
             packet.WriteInt((int)connection.ConnectionId);
             WriteToken(packet, connection.AcceptToken);
@@ -210,7 +213,7 @@ namespace Bolt
             }
             foreach (var pair in peers.ToArray())
                 if (time - pair.Value.heard > TimeoutSeconds) Drop(pair.Key);
-            if (BoltRuntime.isServer && peers.Count == 0 && Bolt.Matchmaking.BoltMatchmaking.hosted != null)
+            if (BoltRuntime.isServer && !joined && Bolt.Matchmaking.BoltMatchmaking.hosted != null)
             {
                 if (alone == null) alone = (time, Time.time);
                 double ahead = (Time.time - alone.Value.game) - (clock.Elapsed.TotalSeconds - alone.Value.real);

@@ -147,6 +147,42 @@ public class OnlineTests
         Directory.Delete(lobby, true);
     }
 
+    // Disconnects: a client that quits during Goober Grab is replaced by a bot and the round goes on to its confirmed
+    // scores; a server that goes away sends its client to ShutdownNetwork, which shows the error and leads back to the
+    // menu with four local seats.
+    [Fact]
+    public void AClientThatLeavesARoundIsReplacedByABotAndAServerThatGoesAwaySendsItsClientBackToTheMenu()
+    {
+        using (var run = Browser("host-match.txt", 27209))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("OnlineCharacterSetup"), 30f));
+            using (var client = new Instance("join-match.txt", 27210, lobby, "Bob", 50))
+            {
+                Assert.True(Within(() => HostRun.InScene("GooberGrab") && GameManagerBase.instance.gameStarted, 60), "Goober Grab never started");
+                Assert.False(PlayerManager.instance.players[1].isAI);
+                Assert.True(Within(() => PlayerManager.instance.players[1].isAI, 30), "the client's seat was not handed to a bot");
+                Assert.True(PlayerManager.instance.players[1].isLocal);
+                Assert.True(Within(() => ChatManager.instance.chatLog.text.Contains("left the game and will be replaced by a bot"), 5));
+                Assert.True(Within(() => PlayerManager.scoreConfirmations.ContainsKey(0), 60), "the round did not go on to its scores");
+                Assert.Equal(4, PlayerManager.scoreConfirmations[0].Count);
+            }
+            run.AssertNoExceptions();
+        }
+        using (var host = new Instance("host.txt", 27212, lobby, "Alice", 24))
+        using (var run = JoinerOf(host, "join.txt", 27211))
+        {
+            Assert.True(Within(() => HostRun.InScene("OnlineCharacterSetup"), 30));
+            Assert.True(Within(() => HostRun.InScene("ShutdownNetwork"), 30), "the client stayed after its server went away");
+            Assert.Equal(1, NetworkManager.instance.lastError);
+            Assert.True(Within(() => UnityEngine.Object.FindObjectsOfType<ShutdownNetwork>()[0].error.text == "Could not connect. Returning to the menu...", 2));
+            Assert.True(Within(() => HostRun.InScene("CharacterSetupScene") && BoltNetwork.isServer, 20), "no way back to the menu");
+            Assert.True(NetworkManager.instance.isSinglePlayer);
+            Assert.Equal(4, PlayerManager.instance.localPlayers);
+            run.AssertNoExceptions();
+        }
+        Directory.Delete(lobby, true);
+    }
+
     // Browse: the region found by the code's fallback with its ping text, an empty list's message, then the room the
     // other instance creates, as its row shows it.
     [Fact]
