@@ -63,11 +63,12 @@ public class OnlineTests
         return true;
     }
 
-    // Waits (in real time) for the other instance to host its room and open its lobby, then boots this one with the script.
-    private HostRun JoinerOf(Instance host, string script, int port)
+    // Waits (in real time) for the other instance to host its room and open its lobby (or print another line), then
+    // boots this one with the script.
+    private HostRun JoinerOf(Instance host, string script, int port, string waitFor = "== scene OnlineCharacterSetup")
     {
         var clock = Stopwatch.StartNew();
-        while (!host.Printed("== scene OnlineCharacterSetup") && clock.Elapsed.TotalSeconds < 30) System.Threading.Thread.Sleep(50);
+        while (!host.Printed(waitFor) && clock.Elapsed.TotalSeconds < 60) System.Threading.Thread.Sleep(50);
         return Browser(script, port);
     }
 
@@ -178,6 +179,34 @@ public class OnlineTests
             Assert.True(Within(() => HostRun.InScene("CharacterSetupScene") && BoltNetwork.isServer, 20), "no way back to the menu");
             Assert.True(NetworkManager.instance.isSinglePlayer);
             Assert.Equal(4, PlayerManager.instance.localPlayers);
+            run.AssertNoExceptions();
+        }
+        Directory.Delete(lobby, true);
+    }
+
+    // The admission rules as the joining instance meets them: Find game gets into the one open room; four local players
+    // don't fit beside the host's one; a room whose match has started (the host readied alone and started) is refused;
+    // a room of another version is refused. Each refusal shows as the code words it.
+    [Theory]
+    [InlineData("host.txt", "== scene OnlineCharacterSetup", "find.txt", null, null)]
+    [InlineData("host.txt", "== scene OnlineCharacterSetup", "join-four.txt", null, "Failure: Room is full!")]
+    [InlineData("host-match.txt", "== scene GooberGrab", "join.txt", null, "Failure: Game already started!")]
+    [InlineData("host.txt", "== scene OnlineCharacterSetup", "join.txt", "0.9.7", "Failure: Version mismatch")]
+    public void TheJoiningInstanceMeetsTheRoomsAdmissionRules(string hostScript, string waitFor, string joinScript, string version, string refusal)
+    {
+        using (var host = new Instance(hostScript, 27214, lobby, "Alice"))
+        using (var run = JoinerOf(host, joinScript, 27213, waitFor))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene"), 10f));
+            if (version != null) OptionsManager.instance.version = version;
+            var statuses = new List<string>();
+            Assert.True(Within(() =>
+            {
+                if (OnlineSetup.instance != null) statuses.Add(OnlineSetup.instance.statusText.text);
+                return HostRun.InScene("OnlineCharacterSetup") || statuses.Any(s => s.StartsWith("Failure"));
+            }, 60), "neither joined nor refused");
+            if (refusal == null) Assert.Equal(1, PlayerManager.instance.localToOnline[0]);
+            else Assert.Equal(refusal, statuses.First(s => s.StartsWith("Failure")));
             run.AssertNoExceptions();
         }
         Directory.Delete(lobby, true);
