@@ -113,6 +113,15 @@ public class ChickenChaseTests
             int seat = bot ? 1 : 0;
             if (bot)
             {
+                // GetChicken draws from a shuffle seeded by the clock: all chickens but one keep their flight timers
+                // running, none runs off, and the calm one stands between the bot's spawn and its pen.
+                foreach (Transform chicken in game.chickens)
+                {
+                    chicken.GetComponent<AvoidController>().enabled = false;
+                    chicken.GetComponent<AvoidController>().timer = chicken == game.chickens[0] ? 0f : 100f;
+                }
+                game.chickens[0].position = new Vector3(-8f, 0.35f, 0f);
+                AI.instance.targets[1] = null;
                 Assert.False(run.Until(() => log.Of<PlayerPickupEvent>().Any(), 2f));
                 game.dontPickUpTimer = 0f;
                 Assert.True(run.Until(() => game.goals[1].objectCount > 0, 20f));
