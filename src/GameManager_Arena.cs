@@ -102,7 +102,7 @@ public class GameManager_Arena : GameManagerBase
                     }
                 }
                 players.Add(i);
-                CreatePlayer(i);
+                CreatePlayer(i, spawns[i]);
                 scoresText.text[i].gameObject.SetActive(true);
             }else
             {
@@ -110,7 +110,7 @@ public class GameManager_Arena : GameManagerBase
                 {
                     numPlayers += 1;
                     players.Add(i);
-                    CreatePlayer(i);
+                    CreatePlayer(i, spawns[i]);
                     scoresText.text[i].gameObject.SetActive(true);
                 }
             }
@@ -305,7 +305,7 @@ public class GameManager_Arena : GameManagerBase
             {
                 if (PlayerManager.instance.players[i].isAI == false)
                 {
-                    if (!controllers[i].dead || !controllers[i].ragdolling)
+                    if (!controllers[i].dead && !controllers[i].ragdolling)
                     {
                         fires[i].transform.position = controllers[i].transform.position;
 
@@ -714,7 +714,7 @@ public class GameManager_Arena : GameManagerBase
                 // that hierarchy must stay as it is.
                 int attacker = velColl.gameObject.transform.parent.parent.GetComponent<Weapon>().owner;
 
-                if (!fps.ragdolling || !fps.dead)
+                if (!fps.ragdolling && !fps.dead)
                 {
                    ((GameManager_Arena)GameManagerBase.instance).AddScore(attacker, target, 1);
                 }
@@ -741,7 +741,7 @@ public class GameManager_Arena : GameManagerBase
 
                 float scale = hammerForceScale;
 
-                if (!fps.dead || !fps.ragdolling)
+                if (!fps.dead && !fps.ragdolling)
                 {
                     // Hazards pass target -1 and score -1, so the victim loses a point and nobody
                     // gains one.
@@ -769,7 +769,7 @@ public class GameManager_Arena : GameManagerBase
 
                 float scale = hammerForceScale;
 
-                if (!fps.dead || !fps.ragdolling)
+                if (!fps.dead && !fps.ragdolling)
                 {
                     AddScore(fps.controller.playerNum, -1, -1);
                 }
@@ -792,7 +792,7 @@ public class GameManager_Arena : GameManagerBase
 
                 int target = fps.controller.playerNum;
 
-                if (!fps.ragdolling || !fps.dead)
+                if (!fps.ragdolling && !fps.dead)
                 {
                     ((GameManager_Arena)GameManagerBase.instance).AddScore(target, -1, -1);
                 }
@@ -821,7 +821,7 @@ public class GameManager_Arena : GameManagerBase
 
                 if (target != null)
                 {
-                    if (!target.dead || !target.ragdolling)
+                    if (!target.dead && !target.ragdolling)
                     {
                         int attacker = caller.GetComponent<Owner>().index;
 

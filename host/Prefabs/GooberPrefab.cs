@@ -178,10 +178,11 @@ namespace Host
     /// <summary>
     /// The goober's animator controller, which Unity would run from the asset: the states the code asks about, the
     /// transitions its triggers and parameters start, and the clips' animation events at their times (the punch lands
-    /// 0.2 s into its 0.5 s clip, and the swing throws at the same point of its own; kicks and swings free the next action
-    /// when they end; the front flip pushes down as it turns into the pound, and its curve holds GravityMultiplier at 1
-    /// while it plays, so the goober hangs in the air; the eating goober, once the intro is done and after each dish,
-    /// reaches for its food and takes it (PickupItem) halfway through its clip, then eats on). Also the physics layers'
+    /// 0.2 s into its 0.5 s clip, and the swing and the throw throw at the same point of their own; a swing's hammer is
+    /// live from its start to its end; kicks, swings and throws free the next action when they end; the front flip
+    /// pushes down as it turns into the pound, and its curve holds GravityMultiplier at 1 while it plays, so the goober
+    /// hangs in the air; the eating goober, once the intro is done and after each dish, reaches for its food and takes it
+    /// (PickupItem) halfway through its clip, then eats on). Also the physics layers'
     /// part: the goober's own ragdoll and action volume don't push it (a goober without a ragdoll, such as the paperboy,
     /// has neither).
     /// </summary>
@@ -191,6 +192,7 @@ namespace Host
         public const string Punch = "Base Layer.Punch";
         public const string Kick = "Base Layer.Kick";
         public const string Swing = "Base Layer.SwingWeapon.Swing";
+        public const string Throw = "Base Layer.Throw";
         public const string Frontflip = "Base Layer.frontflip";
         public const string Pound = "Base Layer.Pound";
         public const string GetUpProne = "Base Layer. GetUpProne";
@@ -217,6 +219,7 @@ namespace Host
             animator.SetStateLength(Punch, 0.5f);
             animator.SetStateLength(Kick, 0.6f);
             animator.SetStateLength(Swing, 0.5f);
+            animator.SetStateLength(Throw, 0.5f);
             animator.SetStateLength(Frontflip, 0.4f);
             animator.SetStateLength(Pound, 0.3f);
             animator.SetStateLength(GetUpProne, 1f);
@@ -253,7 +256,12 @@ namespace Host
             }
             else if (Take("Punching")) Enter(Punch);
             else if (Take("Kicking")) Enter(Kick);
-            else if (Take("Swing")) Enter(Swing);
+            else if (Take("Swing"))
+            {
+                Enter(Swing);
+                Fire("Event_HammerStart");
+            }
+            else if (Take("Throwing")) Enter(Throw);
             else if (Take("Frontflip")) Enter(Frontflip);
             else if (Take("StartDrinking")) Enter(Drinking);
             else if (Take("StopDrinking") && state == Drinking) Enter(Idle);
@@ -269,15 +277,16 @@ namespace Host
                 }
                 if (t >= 1f) Enter(Idle);
             }
-            else if (state == Kick || state == Swing)
+            else if (state == Kick || state == Swing || state == Throw)
             {
-                if (state == Swing && !eventFired && t >= PunchHitTime)
+                if (state != Kick && !eventFired && t >= PunchHitTime)
                 {
                     eventFired = true;
                     Fire("Event_Throw");
                 }
                 if (t >= 1f)
                 {
+                    if (state == Swing) Fire("Event_HammerStop");
                     Fire("Reset_CanDoAction");
                     Enter(Idle);
                 }

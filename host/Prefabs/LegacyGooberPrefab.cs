@@ -21,24 +21,8 @@ namespace Host
 
         public static GameObject Build()
         {
-            var root = new GameObject("Legacy Goober");
-            root.SetActive(false);
-            GameObject character = GooberPrefab.Build();
-            character.name = "Character";
-            character.transform.SetParent(root.transform, false);
-            character.SetActive(true);
-
-            NetworkedGooberController goober = character.GetComponent<NetworkedGooberController>();
-            PhysicalCharacterController controller = character.AddComponent<PhysicalCharacterController>();
-            foreach (FieldInfo f in typeof(PhysicalCharacterController).GetFields())
-            {
-                FieldInfo same = typeof(NetworkedGooberController).GetField(f.Name);
-                if (same != null && same.FieldType == f.FieldType) f.SetValue(controller, same.GetValue(goober));
-            }
-            Object.DestroyImmediate(goober);
-            Object.DestroyImmediate(character.GetComponent<BoltEntity>());
-
-            character.AddComponent<BoneController>();
+            GameObject root = Build("Legacy Goober", out PhysicalCharacterController controller);
+            GameObject character = controller.gameObject;
             character.AddComponent<ProcessCollision>().id = "Bumper";
             character.GetComponent<CharacterModel>().bodyRenderers[0].gameObject.AddComponent<SetColorFromCharacter>();
             GameObject dust = SceneParts.Child(controller.ragdoll.gameObject, "Dust", Vector3.zero);
@@ -50,7 +34,32 @@ namespace Host
             trail.AddComponent<MeshRenderer>().sharedMaterial = light;
             trail.AddComponent<TrailRenderer>().sharedMaterial = light;
             trail.AddComponent<TrailRendererCollider>();
+            return root;
+        }
 
+        // The root (Character, the Bolt entity, GooberOnlineBehaviour) over GooberPrefab's goober, its
+        // NetworkedGooberController swapped for the controller T with the same-named settings, and a hand-pose
+        // BoneController.
+        internal static GameObject Build<T>(string name, out T controller) where T : CharacterControllerBase
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            GameObject character = GooberPrefab.Build();
+            character.name = "Character";
+            character.transform.SetParent(root.transform, false);
+            character.SetActive(true);
+
+            NetworkedGooberController goober = character.GetComponent<NetworkedGooberController>();
+            controller = character.AddComponent<T>();
+            foreach (FieldInfo f in typeof(T).GetFields())
+            {
+                FieldInfo same = typeof(NetworkedGooberController).GetField(f.Name);
+                if (same != null && same.FieldType == f.FieldType) f.SetValue(controller, same.GetValue(goober));
+            }
+            Object.DestroyImmediate(goober);
+            Object.DestroyImmediate(character.GetComponent<BoltEntity>());
+
+            character.AddComponent<BoneController>();
             root.AddComponent<Character>().character = character;
             root.AddComponent<BoltEntity>();
             root.AddComponent<GooberOnlineBehaviour>();

@@ -35,7 +35,10 @@ namespace Host
 
             var audio = new GameObject("AudioManagerContainer");
             audio.AddComponent<AudioSource>();
-            audio.AddComponent<AudioManagerContainer>().audioManager = Placeholders.Fill(ScriptableObject.CreateInstance<AudioManager>());
+            AudioManager sounds = Placeholders.Fill(ScriptableObject.CreateInstance<AudioManager>());
+            // The mixer's group for each seat's sounds, where a split-screen game (the Arena) sends them.
+            for (int i = 0; i < 4; i++) sounds.playerMixerGroups.Add(new UnityEngine.Audio.AudioMixerGroup { name = "Player " + (i + 1) });
+            audio.AddComponent<AudioManagerContainer>().audioManager = sounds;
 
             OptionsManager options = Add<OptionsManager>(managers, "OptionsManager");
             options.textFile = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Data", "Localization.txt")));
