@@ -1181,6 +1181,10 @@ public class NetworkCallbacks : GlobalEventListener
 		{
 			(GameManagerBase.instance as WillysPizzaParty).ReceiveBuyPizza(evnt);
 		}
+		else if (GameManagerBase.instance.GetType () == typeof(TempleOfGoobers))
+		{
+			(GameManagerBase.instance as TempleOfGoobers).ReceiveBuyPizza(evnt);
+		}
 	}
 
 	public override void OnEvent (BG_UseItem evnt)

@@ -54,14 +54,14 @@ public class WillysPizzaPartyTests
         }
     }
 
-    // From the lobby, the setup's own board mode rules (CharacterSetupGame.UpdateGameRules) for Willy's Pizza Party of
-    // `turns` turns, seat 0 a human and three bots; then `setup` on what the board keeps between its loads, and the load.
-    private static WillysPizzaParty Load(HostRun run, int turns, Action setup)
+    // From the lobby, the setup's own board mode rules (CharacterSetupGame.UpdateGameRules) for the board T of `turns`
+    // turns, seat 0 a human and three bots; then `setup` on what the board keeps between its loads, and the load.
+    internal static T Load<T>(HostRun run, int turns, Action setup) where T : GameManagerBase
     {
         Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
         INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
         state.gameMode = GamesManager.GAMEMODE_BOARDGAME;
-        state.mapNum = 1;
+        state.mapNum = GamesManager.instance.boards.FindIndex(b => b.sceneName == typeof(T).Name);
         state.boardNumTurns = turns;
         state.bots = 2;
         state.totalPlayers = 1;
@@ -73,23 +73,23 @@ public class WillysPizzaPartyTests
         ((CharacterSetupGame)GameManagerBase.instance).UpdateGameRules();
         setup();
         GamesManager.instance.LoadBoardGame();
-        Assert.True(run.Until(() => GameManagerBase.instance is WillysPizzaParty && GameManagerBase.instance.gameStarted, 20f));
-        return (WillysPizzaParty)GameManagerBase.instance;
+        Assert.True(run.Until(() => GameManagerBase.instance is T && GameManagerBase.instance.gameStarted, 20f));
+        return (T)GameManagerBase.instance;
     }
 
     // A later load of the board: the intro is over and the seats take their turns in seat order.
-    private static void Ordered()
+    internal static void Ordered()
     {
         GamesManager.instance.boardGameFirstLoad = false;
         GamesManager.instance.boardGameTurnOrder = new List<int> { 0, 1, 2, 3 };
     }
 
-    private static void SetMoney(params int[] money)
+    internal static void SetMoney(params int[] money)
     {
         PlayerManager.bg_scoreChanges = Enumerable.Range(0, 4).ToDictionary(i => i, i => new List<int> { money[i] });
     }
 
-    private static int[] Money()
+    internal static int[] Money()
     {
         return Enumerable.Range(0, 4).Select(i => GameManagerBase.instance.GetPlayerBGScore(i)).ToArray();
     }
@@ -103,7 +103,7 @@ public class WillysPizzaPartyTests
     {
         using (var run = new HostRun(""))
         {
-            WillysPizzaParty board = Load(run, 10, () => { });
+            WillysPizzaParty board = Load<WillysPizzaParty>(run, 10, () => { });
             for (int i = 0; i < 4; i++) board.SendDiceRollEvent(i, rolls[i]);
             Assert.True(run.Until(() => GamesManager.instance.boardGameTurnOrder.Count == 4, 20f));
             Assert.Equal(order, GamesManager.instance.boardGameTurnOrder);
@@ -135,7 +135,7 @@ public class WillysPizzaPartyTests
     {
         using (var run = new HostRun(""))
         {
-            WillysPizzaParty board = Load(run, 10, Ordered);
+            WillysPizzaParty board = Load<WillysPizzaParty>(run, 10, Ordered);
             GamesManager games = GamesManager.instance;
             BG_Tile tile = board.allTiles.First(t => t.dialog != null && t.dialog.dType == type);
             int other = board.pizzaTiles.First(t => t != tile.tileIndex);
@@ -194,7 +194,7 @@ public class WillysPizzaPartyTests
     {
         using (var run = new HostRun(""))
         {
-            WillysPizzaParty board = Load(run, 10, () =>
+            WillysPizzaParty board = Load<WillysPizzaParty>(run, 10, () =>
             {
                 Ordered();
                 GamesManager.instance.boardGameLastTileIndex = new List<int> { 1, 1, 12, 12 };
@@ -271,7 +271,7 @@ public class WillysPizzaPartyTests
         using (var run = new HostRun(""))
         {
             int exp = 0;
-            WillysPizzaParty board = Load(run, 10, () =>
+            WillysPizzaParty board = Load<WillysPizzaParty>(run, 10, () =>
             {
                 Ordered();
                 exp = SaveManager.instance.data.playerExp;
@@ -303,7 +303,7 @@ public class WillysPizzaPartyTests
     {
         using (var run = new HostRun(""))
         {
-            WillysPizzaParty board = Load(run, 1, () =>
+            WillysPizzaParty board = Load<WillysPizzaParty>(run, 1, () =>
             {
                 Ordered();
                 GamesManager games = GamesManager.instance;
