@@ -60,6 +60,7 @@ namespace Host
             SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
             SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
             SceneManager.RegisterScene("Arena", ArenaScene.Build);
+            SceneManager.RegisterScene("TempleOfGoobers", TempleOfGoobersScene.Build);
         }
     }
 }
