@@ -28,6 +28,9 @@ namespace Host
             ReInput.Reset();
             Directory.CreateDirectory(options.DataFolder);
             Application.dataPath = options.DataFolder;
+            PlayerPrefs.Reload();
+            SteamManager.Initialized = options.SteamLanguage != null;
+            Steamworks.SteamApps.gameLanguage = options.SteamLanguage ?? string.Empty;
             Now = 0f;
             Quit = false;
             input = new InputScript(options.InputScript);

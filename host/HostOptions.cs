@@ -20,6 +20,8 @@ namespace Host
         public bool Verbose = true;
         // A scene no menu loads, played in place of the menu once the boot has registered the seats (see SceneStart).
         public string Scene;
+        // The game language of a Steam client stood in for Steam (null: Steam is not running).
+        public string SteamLanguage;
 
         public static HostOptions Parse(string[] args)
         {
@@ -35,6 +37,7 @@ namespace Host
                     case "--max-seconds": o.MaxSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--quiet": o.Verbose = false; break;
                     case "--scene": o.Scene = value; i++; break;
+                    case "--steam-language": o.SteamLanguage = value; i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -48,6 +48,28 @@ namespace Host
                 string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore)), GamesManager.instance.scoreNeeded);
         }
 
+        // The options screen has opened or closed: the options in force and what the game makes of them (the engine's
+        // settings, the volumes, the seat colours, the labels and the button prompts on screen).
+        public static void Options(OptionsMenu menu, string when)
+        {
+            OptionsManager o = OptionsManager.instance;
+            Out.WriteLine("   options {0} at {1:F1} s: resolution {2} x {3} ({4}), quality {5}, fps {6} (target {7}, vsync {8}), camera effects {9}, " +
+                "music {10} (volume {11}), sfx {12} (volume {13}), language {14} {15}, icons {16} (keyboard labels {17}), screenshake {18}, colour-blind {19}",
+                when, GameHost.Now, UnityEngine.Screen.width, UnityEngine.Screen.height, UnityEngine.Screen.fullScreen ? "fullscreen" : "windowed",
+                o.currentGraphics, o.currentFPS, UnityEngine.Application.targetFrameRate, UnityEngine.QualitySettings.vSyncCount, OnOff(o.currentCamEffects),
+                o.currentMusicVol, AudioManager.instance.gameMusicVolume, o.currentSFXVol, AudioManager.instance.sfxVolume, o.currentLanguage,
+                o.languages[o.currentLanguage].id, o.currentControllerIconsType, OnOff(o.showKeyboardLabels), OnOff(o.useScreenshake), OnOff(o.colorblindModeOn));
+            Out.WriteLine("   colours: {0}", string.Join(", ", PlayerManager.instance.colors.Select(c => c.name + " " + c.color.ToRGBHex())));
+            var hint = menu.GetComponentInChildren<SetLocalizedTextMultiple>(true).GetComponent<TMPro.TextMeshProUGUI>();
+            Out.WriteLine("   labels ({0}): {1} | {2}", MainMenuUI.instance.items[0].font.name, string.Join(" | ", MainMenuUI.instance.items.Select(t => t.text)), hint.text);
+            var prompts = new[] { RulesButtons.A, RulesButtons.B, RulesButtons.X, RulesButtons.Y, RulesButtons.LStick };
+            Out.WriteLine("   prompts (shown as {0}): {1}; setup hint \"{2}\"", o.currentLabelDisplay == 0 ? "sprites" : "keys",
+                string.Join(", ", prompts.Select(b => b + " <sprite=" + o.GetSpriteIDFromButton(b) + "> (" + o.GetKeyboardFromButton(b) + ")")),
+                GameSetupPopupMainMenu.instance.button.GetComponent<TMPro.TextMeshProUGUI>().text);
+        }
+
+        private static string OnOff(bool on) { return on ? "on" : "off"; }
+
         // The score scene has declared the match's winner.
         public static void Winner(int seat)
         {

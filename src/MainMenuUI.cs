@@ -3,9 +3,10 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The title menu of the local lobby (CharacterSetupGame). currentMenu: 0 title, 2 local setup,
-/// 3 online (the lobby's own currentMenu is 1 for the local game). On the title, Left Stick Y on any pad picks Local game,
-/// Online game or Quit and A confirms. Local game brings in the players' setup panels; when a
+/// The title menu of the local lobby (CharacterSetupGame). currentMenu: 0 title, 1 options, 2 local setup,
+/// 3 online (the lobby's own currentMenu is 1 for the local game, 2 for its options). On the title, Left Stick Y on any pad
+/// picks Local game, Online game, Options or Quit and A confirms. The options screen (the lobby's OptionsMenu) returns
+/// to the title by setting the lobby's menu back to 0. Local game brings in the players' setup panels; when a
 /// player backs out of setup the lobby sets its own menu back to 0 and the title returns. While
 /// in setup, everyone is ready once every joined player is ready.
 /// </summary>
@@ -67,6 +68,16 @@ public class MainMenuUI : MonoBehaviour
             return;
         }
 
+        if (currentMenu == 1)
+        {
+            if (game.currentMenu == 0)
+            {
+                currentMenu = 0;
+                game.TransitionIn();
+            }
+            return;
+        }
+
         if (currentMenu == 2)
         {
             if (game.currentMenu == 0)
@@ -122,6 +133,12 @@ public class MainMenuUI : MonoBehaviour
                 game.currentMenu = 3;
                 game.TransitionOut();
                 TransitionManager.instance.LoadLevel(onlineScene);
+                break;
+            case 2:
+                currentMenu = 1;
+                game.currentMenu = 2;
+                game.TransitionOut();
+                game.optionsMenu.gameObject.SetActive(true);
                 break;
             default:
                 Application.Quit();

@@ -648,6 +648,21 @@ public class OptionsManager : MonoBehaviour {
 
 	public void ApplyControllerButtonConfig(Image image,TextMeshProUGUI label,Image overlay,ControllerLogicBase.Button button)
 	{
+		// The button's look for the current icon type, from the config GetConfig picks; without one, or before the
+		// prompt is built, the prompt keeps its look.
+		int config = GetConfig(button);
+		if(image == null || config < 0 || config >= buttonConfigs.Count)
+		{
+			return;
+		}
+
+		ButtonConfig c = buttonConfigs[config];
+		image.sprite = c.sprite;
+		image.color = c.spriteColor;
+		overlay.sprite = c.overlay;
+		overlay.color = c.overlayColor;
+		label.text = c.buttonLabel;
+		label.color = c.buttonLabelColor;
 	}
 
 	public int GetConfig(ControllerLogicBase.Button button)

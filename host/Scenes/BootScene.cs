@@ -13,6 +13,12 @@ namespace Host
     public static class BootScene
     {
         public static readonly string[] ColorNames = { "Red", "Orange", "Yellow", "Green", "Blue", "Purple", "Pink", "White" };
+        // The colour-blind set that replaces each colour in colour-blind mode: hues told apart with any colour vision.
+        public static readonly Color[] ColorblindColors =
+        {
+            new Color(0.84f, 0.37f, 0f), new Color(0.9f, 0.62f, 0f), new Color(0.94f, 0.89f, 0.26f), new Color(0f, 0.62f, 0.45f),
+            new Color(0f, 0.45f, 0.7f), new Color(0.8f, 0.47f, 0.65f), new Color(0.34f, 0.71f, 0.91f), Color.white
+        };
         public static readonly string[] CostumeNames = { "None", "Cap", "Top Hat", "Crown", "Beanie", "Cowboy Hat", "Party Hat", "Helmet" };
 
         public static void Build()
@@ -28,7 +34,7 @@ namespace Host
             {
                 Color c = Color.HSVToRGB(i / (float)ColorNames.Length, i == ColorNames.Length - 1 ? 0f : 1f, 1f);
                 players.colors.Add(new NamedColor { name = ColorNames[i], color = c });
-                players.colorSets.Add(new ColorPair { normal = c, colorblind = c });
+                players.colorSets.Add(new ColorPair { normal = c, colorblind = ColorblindColors[i] });
             }
             foreach (string hat in CostumeNames) players.costumes.Add(new Costume { name = hat });
             players.names.AddRange(new[] { "Blobby", "Wobbles", "Gloop", "Squish", "Jelly", "Puddle", "Bouncer", "Noodle" });
@@ -39,8 +45,9 @@ namespace Host
 
             OptionsManager options = Add<OptionsManager>(managers, "OptionsManager");
             options.textFile = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Data", "Localization.txt")));
-            options.languages = new[] { "EN", "FR", "DE", "ES", "JA" }.Select(id => new LanguageID { id = id }).ToArray();
+            options.languages = new[] { "EN", "FR", "DE", "ES", "JA" }.Select(id => new LanguageID { id = id, font = Font(id) }).ToArray();
             options.buttonPrefab = ButtonPrompt(managers);
+            options.buttonConfigs = ButtonConfigs();
 
             Add<SaveManager>(managers, "SaveManager").saveFileName = "SaveData";
             Add<ControllerInput>(managers, "ControllerInput");
@@ -94,6 +101,40 @@ namespace Host
             SceneParts.Child(prompt, "Overlay", Vector3.zero).AddComponent<UnityEngine.UI.Image>();
             SceneParts.Text(prompt, "Label", Vector3.zero);
             return prompt;
+        }
+
+        // A language's font: a blank placeholder named after it.
+        private static TMPro.TMP_FontAsset Font(string language)
+        {
+            TMPro.TMP_FontAsset font = ScriptableObject.CreateInstance<TMPro.TMP_FontAsset>();
+            font.name = language + " Font";
+            return font;
+        }
+
+        // The prompts' look, four buttons (A, B, X, Y) for each icon type as OptionsManager.GetConfig counts them: Xbox
+        // (grey buttons, coloured letters), Xbox colour (coloured buttons, white letters) and PlayStation (grey
+        // buttons, coloured shapes). The sprites are blank placeholders named after the button.
+        private static List<ButtonConfig> ButtonConfigs()
+        {
+            string[] types = { "Xbox", "Xbox Colour", "PS" };
+            string[][] labels = { new[] { "A", "B", "X", "Y" }, new[] { "A", "B", "X", "Y" }, new[] { "Cross", "Circle", "Square", "Triangle" } };
+            Color[][] colors =
+            {
+                new[] { Color.green, Color.red, Color.blue, new Color(1f, 0.92f, 0.02f) }, new[] { Color.green, Color.red, Color.blue, new Color(1f, 0.92f, 0.02f) },
+                new[] { new Color(0.4f, 0.6f, 1f), new Color(1f, 0.3f, 0.3f), new Color(1f, 0.5f, 0.8f), new Color(0.2f, 0.8f, 0.6f) }
+            };
+            ControllerLogicBase.Button[] buttons = { ControllerLogicBase.Button.A, ControllerLogicBase.Button.B, ControllerLogicBase.Button.X, ControllerLogicBase.Button.Y };
+            var configs = new List<ButtonConfig>();
+            Color grey = new Color(0.2f, 0.2f, 0.2f);
+            for (int t = 0; t < types.Length; t++)
+                for (int b = 0; b < buttons.Length; b++)
+                    configs.Add(new ButtonConfig
+                    {
+                        id = Rewired.ControllerType.Joystick, button = buttons[b], sprite = new Sprite { name = types[t] + " " + labels[t][b] },
+                        spriteColor = t == 1 ? colors[t][b] : grey, overlayColor = new Color(1f, 1f, 1f, 0f), buttonLabel = labels[t][b],
+                        buttonLabelColor = t == 1 ? Color.white : colors[t][b]
+                    });
+            return configs;
         }
 
         private static T Add<T>(GameObject parent, string name) where T : Component

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine): settings by key, kept in memory and written by Save() to
 // "PlayerPrefs.json" under Application.dataPath ({"ints":{...},"floats":{...}}), read back on first use
-// (read again if the host points Application.dataPath somewhere else).
+// (read again if the host points Application.dataPath somewhere else, or reloads them at its start).
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -64,6 +64,12 @@ namespace UnityEngine
         public static float GetFloat(string key) { return Values.floats.TryGetValue(key, out float v) ? v : 0f; }
 
         public static bool HasKey(string key) { return Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key); }
+
+        // For the host, at the program's start: forgets the values in memory, so the next use reads the file again.
+        public static void Reload()
+        {
+            store = null;
+        }
 
         public static void Save()
         {

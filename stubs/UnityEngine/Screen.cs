@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen and Resolution (Unity engine): the window size and mode, changed by SetResolution; no window exists.
+// Stand-in for UnityEngine.Screen and Resolution (Unity engine): the window size and mode, changed by SetResolution and kept for the next start; no window exists.
 namespace UnityEngine
 {
     public struct Resolution
@@ -8,9 +8,14 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        // As Unity does, the player keeps the window's size and mode in PlayerPrefs for its next start.
+        public static int width { get { return PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920); } }
+        public static int height { get { return PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080); } }
+        public static bool fullScreen
+        {
+            get { return PlayerPrefs.GetInt("Screenmanager Fullscreen mode", 1) != 0; }
+            set { PlayerPrefs.SetInt("Screenmanager Fullscreen mode", value ? 1 : 0); }
+        }
 
         // The display modes offered (a common 16:9 set), smallest first as in Unity.
         public static Resolution[] resolutions
@@ -27,8 +32,8 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
-            Screen.height = height;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
             fullScreen = fullscreen;
         }
     }
