@@ -57,6 +57,8 @@ namespace Host
             SceneManager.RegisterScene("Skeeball", SkeeballScene.Build);
             SceneManager.RegisterScene("ShowerSimulator", ShowerSimulatorScene.Build);
             SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
+            SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
+            SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
         }
     }
 }
