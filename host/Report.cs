@@ -85,6 +85,13 @@ namespace Host
                 GameSetupPopupMainMenu.instance.button.GetComponent<TMPro.TextMeshProUGUI>().text);
         }
 
+        // The options screen's controls page has opened or closed (Back saves the bindings): its rows and their values.
+        public static void Controls(ControlsMenu controls, string when)
+        {
+            Out.WriteLine("   controls {0} at {1:F1} s: {2}", when, GameHost.Now,
+                string.Join(", ", controls.items.Select((t, i) => (t.text + " " + controls.itemsVal[i].text).Trim())));
+        }
+
         private static string OnOff(bool on) { return on ? "on" : "off"; }
 
         // The score scene has declared the match's winner.

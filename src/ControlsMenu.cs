@@ -66,6 +66,9 @@ public class ControlsMenu : MonoBehaviour
         	DLog.Log(string.Format("Player {0} has {1} maps", i, mapCount));
 
         	DLog.Log(p.name);
+
+        	// A device past the connected joysticks is the keyboard.
+        	if (playerInputs[i] > ReInput.controllers.joystickCount) playerInputs[i] = 0;
         }
 
 		waitingForInput.SetActive(false);

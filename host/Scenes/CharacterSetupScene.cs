@@ -9,8 +9,8 @@ namespace Host
     /// "CharacterSetupScene": the title menu and the local lobby. A floor with the four spawns, the seats' marks and the
     /// spots the bots wander to; the camera in its container; the lights and the party lights; CharacterSetupGame with
     /// its controller templates, the PlayerSetupUI panel template (PlayerSetupPanel) and the panels' anchors; the title
-    /// texts and logo with their MovementSequencers (MainMenuUI: Local game, Online game, Options, Quit); the options screen
-    /// (OptionsMenu, closed until the title's Options opens it), watched for the report; the game setup popup
+    /// texts and logo with their MovementSequencers (MainMenuUI: Local game, Online game, Options, Quit); the options
+    /// screen (OptionsScreen); the game setup popup
     /// (GameSetupPopupMainMenu, hidden until X is held), the game list (GameSelectPopup, closed) and the rules panel
     /// (GameRulesController) with the game-info text.
     /// </summary>
@@ -83,34 +83,12 @@ namespace Host
 
             MainMenuUI menu = canvas.AddComponent<MainMenuUI>();
             menu.items = new List<TextMeshProUGUI> { game.localGameText, game.onlineGameText, game.optionsText, game.quitText };
-            game.optionsMenu = OptionsScreen(canvas);
-            go.AddComponent<OptionsReport>().menu = game.optionsMenu;
+            game.optionsMenu = OptionsScreen.Build(canvas);
 
             game.gameSetup = SetupPopup(canvas);
             menu.gameSelectPopup = GameList(canvas);
             game.gameRulesCanvas = RulesPanel(canvas);
             game.gameInfo = Text(game.gameRulesCanvas.gameObject, "Game Info", null, new Vector3(0f, -300f, 0f));
-        }
-
-        // OptionsMenu, closed: its title, a row for each of OptionsMenu's rows (the label left and, for a setting, its
-        // value right) and the hint, localized as one list of strings. Its page 1, the controls submenu, is not built.
-        private static OptionsMenu OptionsScreen(GameObject canvas)
-        {
-            var go = new GameObject("Options Screen");
-            go.transform.SetParent(canvas.transform, false);
-            go.SetActive(false);
-            OptionsMenu options = go.AddComponent<OptionsMenu>();
-            Text(go, "Title", "LOBBY_OPTIONS", new Vector3(0f, 420f, 0f));
-            string[] rows = { "OPT_RESOLUTION", "OPT_FULLSCREEN", "OPT_QUALITY", "OPT_FPS", "OPT_CAMERA", "OPT_MUSIC", "OPT_SFX", "OPT_LANGUAGE",
-                "OPT_ICONS", "OPT_SCREENSHAKE", "OPT_COLORBLIND", "OPT_CONTROLS", "LOBBY_APPLY", "OPT_BACK" };
-            for (int i = 0; i < rows.Length; i++)
-            {
-                options.items.Add(Text(go, "Label " + (i + 1), rows[i], new Vector3(-200f, 340f - 55f * i, 0f)));
-                if (i <= OptionsMenu.COLORBLIND) options.values.Add(Text(go, "Value " + (i + 1), null, new Vector3(200f, 340f - 55f * i, 0f)));
-            }
-            TextMeshProUGUI hint = Text(go, "Hint", null, new Vector3(0f, -450f, 0f));
-            hint.gameObject.AddComponent<SetLocalizedTextMultiple>().id = new[] { "OPT_HINT_CHOOSE", "OPT_HINT_CHANGE" };
-            return options;
         }
 
         // GameSetupPopupMainMenu: five rows (mode, target, bots, drinking game, accept), left the label and right the
@@ -216,23 +194,6 @@ namespace Host
             TextMeshProUGUI text = SceneParts.Text(parent, name, position);
             if (id != null) text.gameObject.AddComponent<SetLocalizedText>().id = id;
             return text;
-        }
-    }
-
-    /// <summary>
-    /// Watches the options screen for the report: what the options are as it opens, and what the game made of them as it
-    /// closes.
-    /// </summary>
-    public sealed class OptionsReport : MonoBehaviour
-    {
-        public OptionsMenu menu;
-        private bool open;
-
-        private void LateUpdate()
-        {
-            if (open == menu.gameObject.activeSelf) return;
-            open = !open;
-            Report.Options(menu, open ? "opened" : "closed");
         }
     }
 }

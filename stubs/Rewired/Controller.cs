@@ -127,7 +127,8 @@ namespace Rewired
             {
                 string keyName = k.ToString();
                 if (keyName == "None" || keyName.StartsWith("Mouse") || keyName.StartsWith("Joystick") || !seen.Add((int)k)) continue;
-                list.Add(new ElementInfo { id = (int)k, name = keyName, type = ControllerElementType.Button, index = list.Count });
+                // Named as Rewired names keys, in words: "Left Shift", "Up Arrow".
+                list.Add(new ElementInfo { id = (int)k, name = System.Text.RegularExpressions.Regex.Replace(keyName, "(?<=[a-z])(?=[A-Z])", " "), type = ControllerElementType.Button, index = list.Count });
             }
             return list.ToArray();
         }

@@ -16,12 +16,12 @@ internal sealed class HostRun : IDisposable
     public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "", string scene = null)
+    public HostRun(string inputScript = "", string scene = null, string steamLanguage = null)
     {
         // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
         UnityEngine.Random.InitState(1);
         PlayerManager.scoreConfirmations.Clear();
-        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene });
+        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene, SteamLanguage = steamLanguage });
         Application.logMessageReceived += OnLog;
     }
 
