@@ -97,7 +97,8 @@ public class OptionsTests
             Assert.False(controls.waiting);
             Assert.Equal("LeftShift", controls.itemsVal[6].text);
             Assert.Equal("LShift", OptionsManager.instance.GetKeyboardFromButton(RulesButtons.A));
-            // Down past Pause, Invert, Clear and Defaults to Back, by the arrow keys, and Space: the bindings are saved.
+            // Down past the other bindings, Invert, Clear and Defaults to Back, by the arrow keys, and Space: the bindings
+            // are saved.
             for (int i = 0; i < 8; i++) Key(run, KeyCode.DownArrow);
             Key(run, KeyCode.Space);
             Assert.Equal(0, menu.currentMenu);
