@@ -9,7 +9,8 @@ namespace Host
     /// "CharacterSetupScene": the title menu and the local lobby. A floor with the four spawns, the seats' marks and the
     /// spots the bots wander to; the camera in its container; the lights and the party lights; CharacterSetupGame with
     /// its controller templates, the PlayerSetupUI panel template (PlayerSetupPanel) and the panels' anchors; the title
-    /// texts and logo with their MovementSequencers (MainMenuUI: Local game, Online game, Quit); the game setup popup
+    /// texts and logo with their MovementSequencers (MainMenuUI: Local game, Online game, Options, Quit); the options
+    /// screen (OptionsScreen); the game setup popup
     /// (GameSetupPopupMainMenu, hidden until X is held), the game list (GameSelectPopup, closed) and the rules panel
     /// (GameRulesController) with the game-info text.
     /// </summary>
@@ -74,14 +75,15 @@ namespace Host
             game.onlineGameText = MenuText(canvas, "Online Game", "LOBBY_ONLINE", 1);
             game.quitText = MenuText(canvas, "Quit", "LOBBY_QUIT", 2);
             game.startGameText = MenuText(canvas, "Start Game", null, 3);
-            game.optionsText = MenuText(canvas, "Options", null, 4);
+            game.optionsText = MenuText(canvas, "Options", "LOBBY_OPTIONS", 4);
             game.onlineText = MenuText(canvas, "Online", null, 5);
             game.deathmatchWarning = new GameObject("Deathmatch Warning");
             game.deathmatchWarning.transform.SetParent(canvas.transform, false);
             game.deathmatchWarning.SetActive(false);
 
             MainMenuUI menu = canvas.AddComponent<MainMenuUI>();
-            menu.items = new List<TextMeshProUGUI> { game.localGameText, game.onlineGameText, game.quitText };
+            menu.items = new List<TextMeshProUGUI> { game.localGameText, game.onlineGameText, game.optionsText, game.quitText };
+            game.optionsMenu = OptionsScreen.Build(canvas);
 
             game.gameSetup = SetupPopup(canvas);
             menu.gameSelectPopup = GameList(canvas);
