@@ -48,6 +48,15 @@ namespace Host
                 string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore)), GamesManager.instance.scoreNeeded);
         }
 
+        // The profile's progression: its level, its experience toward the next, its unopened loot boxes and the hats it
+        // has unlocked ('1' each).
+        public static void Profile(string when)
+        {
+            SaveData save = SaveManager.instance.data;
+            Out.WriteLine("   {0} at {1:F1} s: level {2}, experience {3}, loot boxes {4}, hats unlocked {5}", when, GameHost.Now,
+                save.playerLevel, save.playerExp, save.unopenedBoxes, save.unlockedHats);
+        }
+
         // A board has paid the last minigame out (or, on its first load, handed out the starting money).
         public static void Board(int turn, int turns)
         {

@@ -11,7 +11,7 @@ namespace Host
     /// its controller templates, the PlayerSetupUI panel template (PlayerSetupPanel) and the panels' anchors; the title
     /// texts and logo with their MovementSequencers (MainMenuUI: Local game, Online game, Quit); the game setup popup
     /// (GameSetupPopupMainMenu, hidden until X is held), the game list (GameSelectPopup, closed) and the rules panel
-    /// (GameRulesController) with the game-info text.
+    /// (GameRulesController) with the game-info text; the loot box, its spawn, camera and hat positions.
     /// </summary>
     public static class CharacterSetupScene
     {
@@ -87,6 +87,26 @@ namespace Host
             menu.gameSelectPopup = GameList(canvas);
             game.gameRulesCanvas = RulesPanel(canvas);
             game.gameInfo = Text(game.gameRulesCanvas.gameObject, "Game Info", null, new Vector3(0f, -300f, 0f));
+            LootBoxParts(go, game);
+        }
+
+        // The loot box a seat's panel opens: it drops in front of the goobers' row, the camera comes down to watch it,
+        // and its lid's halves fly to the hat positions either side; the box (with the won hat's name) and its burst
+        // are blank prefabs.
+        private static void LootBoxParts(GameObject go, CharacterSetupGame game)
+        {
+            game.lootBoxSpawnPos = SceneParts.Point(go, "Loot Box Spawn", new Vector3(0f, 0f, -3f), Quaternion.Euler(0f, 180f, 0f));
+            game.lootBoxCameraPos = SceneParts.Point(go, "Loot Box Camera", new Vector3(0f, 1.5f, -7f), Quaternion.Euler(10f, 0f, 0f));
+            game.hatPosL = SceneParts.Point(go, "Hat Left", new Vector3(-1.5f, 1.5f, -3f), Quaternion.identity);
+            game.hatPosR = SceneParts.Point(go, "Hat Right", new Vector3(1.5f, 1.5f, -3f), Quaternion.identity);
+            GameObject box = SceneParts.Template("Loot Box");
+            LootBox lootBox = box.AddComponent<LootBox>();
+            lootBox.lidLeft = SceneParts.Child(box, "Lid Left", new Vector3(-0.25f, 0.5f, 0f)).transform;
+            lootBox.lidRight = SceneParts.Child(box, "Lid Right", new Vector3(0.25f, 0.5f, 0f)).transform;
+            lootBox.hatName = SceneParts.Text(box, "Hat Name", new Vector3(0f, 1f, 0f));
+            game.lootBoxPrefab = box;
+            game.spawnVFX = SceneParts.Template("Loot Box Burst");
+            new GameObject("Loot Box Report").AddComponent<LootBoxReport>().game = game;
         }
 
         // GameSetupPopupMainMenu: five rows (mode, target, bots, drinking game, accept), left the label and right the
@@ -192,6 +212,28 @@ namespace Host
             TextMeshProUGUI text = SceneParts.Text(parent, name, position);
             if (id != null) text.gameObject.AddComponent<SetLocalizedText>().id = id;
             return text;
+        }
+    }
+
+    /// <summary>
+    /// Prints, for the report, the hat each loot box the lobby opens holds, and the profile once the box is closed.
+    /// </summary>
+    public sealed class LootBoxReport : MonoBehaviour
+    {
+        public CharacterSetupGame game;
+        private bool open;
+
+        private void LateUpdate()
+        {
+            if (open == ProgressionManager.instance.openingLootBox) return;
+            open = !open;
+            if (!open)
+            {
+                Report.Profile("loot box closed");
+                return;
+            }
+            LootBox box = game.lootBoxSpawned.GetComponent<LootBox>();
+            Report.Out.WriteLine("   loot box opened at {0:F1} s: hat {1} {2}", GameHost.Now, box.hat, box.hatName.text);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 
@@ -106,20 +107,39 @@ namespace Host
     }
 
     /// <summary>
-    /// Watches the score scene for the report: the tally once every total has counted up, and the match's winner once
-    /// the scene announces one.
+    /// Watches the score scene for the report: the tally once every total has counted up (with the profile's experience
+    /// it gave), the match's winner once the scene announces one, and in the drinking game the seats it picks to drink
+    /// and each one's acknowledgement.
     /// </summary>
     public sealed class ScoreSceneReport : MonoBehaviour
     {
         public OnlineScoreScene scene;
-        private bool tallied, announced;
+        private bool tallied, announced, listed;
+        private readonly bool[] drinking = new bool[4];
 
         private void LateUpdate()
         {
+            if (OptionsManager.instance.hydrationMode && !listed && !scene.waitingForDrinkList)
+            {
+                listed = true;
+                StatsManager stats = StatsManager.instance;
+                Report.Out.WriteLine("   drinking game at {0:F1} s: drinkers {1}{2}; drank every round so far {3}, {4}, {5}, {6}", GameHost.Now,
+                    string.Join(", ", Enumerable.Range(0, 4).Where(i => drinking[i] = scene.doDrink[i])), scene.allDrink ? " (all at once)" : "",
+                    stats.PlayerOneDrankAll, stats.PlayerTwoDrankAll, stats.PlayerThreeDrankAll, stats.PlayerFourDrankAll);
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                if (drinking[i] && !scene.waitingForDrinker[i])
+                {
+                    drinking[i] = false;
+                    Report.Out.WriteLine("   seat {0} drank at {1:F1} s", i, GameHost.Now);
+                }
+            }
             if (!tallied && scene.doneScores)
             {
                 tallied = true;
                 Report.Tally(scene.gameScores);
+                Report.Profile("profile");
             }
             if (!announced && scene.startedWinnerText)
             {
