@@ -48,25 +48,7 @@ public class DrinkingGameTests
     {
         using (var run = new HostRun(""))
         {
-            Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
-            INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
-            state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
-            state.numRounds = 0;
-            state.bots = 2;
-            state.drinkingGame = drinkingGame;
-            state.totalPlayers = 2;
-            for (int i = 0; i < 4; i++)
-            {
-                PlayerManager.instance.players[i].isAI = i % 2 == 1;
-                PlayerManager.instance.players[i].isEnabled = true;
-                state.gameScores[i] = round[i];
-            }
-            PlayerManager.scoreConfirmations[0] = new System.Collections.Generic.List<int> { 0, 0, 0, 0 };
-            PlayerManager.scoreConfirmations[1] = round.ToList();
-            GamesManager.instance.numGamesPlayed = 1;
-            EventLog log = EventLog.Start();
-            GamesManager.instance.LoadScoreScreen();
-
+            EventLog log = ScoreScene(run, drinkingGame, new[] { 0, 0, 0, 0 }, round);
             Assert.True(run.Until(() => GameManagerBase.instance is OnlineScoreScene scene && scene.doneScores, 30f));
             var scores = (OnlineScoreScene)GameManagerBase.instance;
             bool[] drink = Enumerable.Range(0, 4).Select(i => drinkers.Contains(i)).ToArray();
@@ -93,5 +75,47 @@ public class DrinkingGameTests
             Assert.Empty(log.Of<PlayerDrinkEvent>().Where(e => !drink[e.onlineIndex]));
             run.AssertNoExceptions();
         }
+    }
+
+    // The match's end in the drinking game: seat 0 wins, and each human who drank every round of the match (here seat 2,
+    // the last round's lowest) earns its drank-all stat, stored with the others.
+    [Fact]
+    public void AtTheMatchsEndAHumanWhoDrankEveryRoundEarnsItsStat()
+    {
+        using (var run = new HostRun(""))
+        {
+            ScoreScene(run, 1, new[] { 2900, 0, 0, 0 }, new[] { 350, 0, 100, 0 });
+            Assert.True(run.Until(() => GameManagerBase.instance is OnlineScoreScene scene && scene.startedWinnerText, 30f));
+            Assert.Equal(0, ((OnlineScoreScene)GameManagerBase.instance).winner);
+            Assert.Equal(new[] { false, true }, new[] { StatsManager.instance.UnlockDrankAllOne, StatsManager.instance.UnlockDrankAllThree });
+            Assert.Equal(new[] { 0, 1 }, new[] { UnityEngine.PlayerPrefs.GetInt("Stat_UnlockDrankAllOne"), UnityEngine.PlayerPrefs.GetInt("Stat_UnlockDrankAllThree") });
+            run.AssertNoExceptions();
+        }
+    }
+
+    // From the lobby, the score scene after a round with seats 0 and 2 human and 1 and 3 bots, the drinking game set as
+    // the game setup sets it, the totals before the round and the round's scores as its end confirms them.
+    private static EventLog ScoreScene(HostRun run, int drinkingGame, int[] before, int[] round)
+    {
+        Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
+        INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
+        state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
+        state.numRounds = 0;
+        state.bots = 2;
+        state.drinkingGame = drinkingGame;
+        state.totalPlayers = 2;
+        for (int i = 0; i < 4; i++)
+        {
+            PlayerManager.instance.players[i].isAI = i % 2 == 1;
+            PlayerManager.instance.players[i].isEnabled = true;
+            state.scores[i] = before[i];
+            state.gameScores[i] = round[i];
+        }
+        PlayerManager.scoreConfirmations[0] = before.ToList();
+        PlayerManager.scoreConfirmations[1] = round.ToList();
+        GamesManager.instance.numGamesPlayed = 1;
+        EventLog log = EventLog.Start();
+        GamesManager.instance.LoadScoreScreen();
+        return log;
     }
 }
