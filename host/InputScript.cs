@@ -9,7 +9,8 @@ namespace Host
     /// Timed presses fed to the players through Rewired. One line each: "time player action value", where time is in
     /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
-    /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment. A line
+    /// is tapped for a tenth of a second. The player "key" stands for the keyboard, its action a Unity KeyCode ("LeftShift").
+    /// A time "start-end/every" repeats the line. "#" starts a comment. A line
     /// "include file" stands for that file's lines (its path taken from the including file's folder).
     /// </summary>
     public sealed class InputScript
@@ -25,7 +26,7 @@ namespace Host
                 string line = raw.Split('#')[0].Trim();
                 if (line.Length == 0) continue;
                 string[] parts = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
-                int player = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                int player = parts[1] == "key" ? -1 : int.Parse(parts[1], CultureInfo.InvariantCulture);
                 string action = parts[2].Replace('_', ' ');
                 string[] range = parts[0].TrimStart('+').Split('-', '/');
                 float time = float.Parse(range[0], CultureInfo.InvariantCulture) + (parts[0].StartsWith("+") ? last : 0f);
@@ -69,6 +70,11 @@ namespace Host
             while (next < steps.Count && steps[next].time <= now)
             {
                 var s = steps[next++];
+                if (s.player < 0)
+                {
+                    UnityEngine.Input.SetKey((UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.action), s.value > 0.5f);
+                    continue;
+                }
                 Player player = ReInput.players.GetPlayer(s.player);
                 if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
                 else player.SetButton(s.action, s.value > 0.5f);

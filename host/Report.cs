@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -39,6 +40,9 @@ namespace Host
                 Out.WriteLine("   mode {0}, games played {1}, score needed {2}", GamesManager.instance.gameMode, GamesManager.instance.numGamesPlayed, GamesManager.instance.scoreNeeded);
             foreach (var c in PlayerManager.scoreConfirmations.OrderBy(c => c.Key))
                 Out.WriteLine("   confirmed game {0}: {1}", c.Key, string.Join(", ", c.Value));
+            if (UnityEngine.GUI.labels.Count > 0) Out.WriteLine("   on screen: {0}", string.Join(" | ", UnityEngine.GUI.labels));
+            if (ToggleNetworkCanvas.instance != null && ToggleNetworkCanvas.instance.on)
+                Out.WriteLine("   network overlay: {0}", ToggleNetworkCanvas.instance.text.text.Replace("\n", " / "));
         }
 
         // The score scene has counted the round's confirmed scores into the seats' totals.
@@ -70,6 +74,33 @@ namespace Host
         {
             PlayerData p = PlayerManager.instance.players[seat];
             Out.WriteLine("   winner at {0:F1} s: seat {1} {2} with {3}", GameHost.Now, seat, p.playerName, p.displayedScore);
+        }
+    }
+
+    /// <summary>
+    /// Watches a round's looks for the report: in how many frames the screen shook and how far at most, and, once the
+    /// round is over, the clock's colour and each head's colour beside its seat's.
+    /// </summary>
+    public sealed class LooksReport : MonoBehaviour
+    {
+        private int shaken;
+        private float most;
+        private bool reported;
+
+        private void LateUpdate()
+        {
+            GameManagerBase game = GameManagerBase.instance;
+            if (reported || game == null || ScreenShake.instance == null) return;
+            float off = ScreenShake.instance.camera.transform.localPosition.magnitude;
+            if (off > 0f) shaken++;
+            most = Mathf.Max(most, off);
+            if (!game.gameOver) return;
+            reported = true;
+            Report.Out.WriteLine("   looks at {0:F1} s: the screen shook in {1} frames, at most {2:F3} off its rest; the clock {3:0}% left, in {4}", GameHost.Now,
+                shaken, most, game.gameTimerClock.fillAmount * 100f, game.gameTimerClock.color.ToRGBHex());
+            foreach (SetHeadColor head in FindObjectsOfType<SetHeadColor>())
+                Report.Out.WriteLine("   head of seat {0} in {1}, its seat's colour {2}", head.player,
+                    head.GetComponent<Head>().head.GetComponent<Renderer>().material.color.ToRGBHex(), PlayerManager.instance.players[head.player].playerColor.ToRGBHex());
         }
     }
 }

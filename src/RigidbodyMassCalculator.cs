@@ -53,9 +53,8 @@ public class RigidbodyMassCalculator : MonoBehaviour
 		}
 		else
 		{
-			// Radii are multiplied by the product of all three axes, so a uniform scale of 2
-			// doubles the radius eightfold.
-			float scaleFactor = scale.x * scale.y * scale.z;
+			// Radii take the largest axis of the scale, so a uniform scale of 2 doubles the radius.
+			float scaleFactor = Mathf.Max(scale.x, Mathf.Max(scale.y, scale.z));
 			if (c is SphereCollider)
 			{
 				return SphereVolume((c as SphereCollider).radius * scaleFactor);

@@ -56,8 +56,8 @@ public class SetHeadColor : MonoBehaviour
         player = playerNum;
         Head head = GetComponent<Head>();
 
-        // playerNum indexes the colour palette, not a player, so it must fall within colors.
-        Color c = PlayerManager.instance.colors[ playerNum ].color;
+        // playerNum indexes a player, whose colour the head takes, as in Start.
+        Color c = PlayerManager.instance.players[ playerNum ].playerColor;
         head.head.GetComponent<Renderer>().material.SetColor("_Color", c );
         head.leftEyelid.GetComponent<Renderer>().material.SetColor("_Color", c );
         head.rightEyelid.GetComponent<Renderer>().material.SetColor("_Color", c );

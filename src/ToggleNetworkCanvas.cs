@@ -22,7 +22,6 @@ public class ToggleNetworkCanvas : MonoBehaviour {
         if(n && control)
             on = !on;
 
-        on = false;
         gameObject.GetComponent<Canvas>().enabled = on;
         if(!on) return;
 

@@ -24,6 +24,10 @@ namespace Host
             head.rightEyelid = Part(root, "Right Eyelid");
             head.headAnimator = root.AddComponent<Animator>();
             root.AddComponent<SetHeadColor>();
+            SetSingleChildVisible faces = root.AddComponent<SetSingleChildVisible>();
+            for (int i = 0; i < HeadAnimation.Faces; i++) faces.children.Add(SceneParts.Child(root, "Face " + i, Vector3.zero));
+            faces.SetVisible(0);
+            root.AddComponent<HeadAnimation>();
             return root;
         }
 
@@ -32,6 +36,23 @@ namespace Host
             GameObject part = SceneParts.Child(root, name, Vector3.zero);
             part.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = name };
             return part;
+        }
+    }
+
+    /// <summary>
+    /// The head's animator controller, which Unity would run from the asset: "ChangeAnim" plays the face animation "Anim"
+    /// (0..8), whose clip's animation event shows that face alone (SetSingleChildVisible.SetVisible).
+    /// </summary>
+    public sealed class HeadAnimation : MonoBehaviour
+    {
+        public const int Faces = 9;
+
+        private void LateUpdate()
+        {
+            Animator animator = GetComponent<Head>().headAnimator;
+            if (!animator.GetBool("ChangeAnim")) return;
+            animator.ResetTrigger("ChangeAnim");
+            animator.GetComponent<SetSingleChildVisible>().SetVisible(animator.GetInteger("Anim"));
         }
     }
 }

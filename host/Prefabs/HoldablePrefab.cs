@@ -12,6 +12,9 @@ namespace Host
     /// </summary>
     public static class HoldablePrefab
     {
+        // The bomb's template, which the lobby's PrefabSpawner spawns.
+        public static GameObject Bomb;
+
         public static GameObject BuildHead()
         {
             GameObject root = Holdable("Goober Head", 0.35f);
@@ -29,7 +32,7 @@ namespace Host
         {
             GameObject root = Holdable("Quality Control Bomb", 0.35f);
             root.AddComponent<HoldableObject>();
-            return root;
+            return Bomb = root;
         }
 
         public static GameObject BuildBrain()

@@ -31,6 +31,13 @@ namespace Host
                 players.colorSets.Add(new ColorPair { normal = c, colorblind = c });
             }
             foreach (string hat in CostumeNames) players.costumes.Add(new Costume { name = hat });
+            // The helmet is rigged: worn, it stays apart from the goober, its "Head" copying the head bone's pose, on a
+            // layer nothing hits.
+            GameObject helmet = SceneParts.Template("Helmet");
+            helmet.transform.parent.SetParent(managers.transform, false);
+            helmet.AddComponent<PoseMatcher>().root = SceneParts.Child(helmet, "Head", Vector3.zero).transform;
+            helmet.AddComponent<SetLayer>().layer = "IgnoreEverything";
+            players.costumes[players.costumes.Count - 1].prefab = helmet;
             players.names.AddRange(new[] { "Blobby", "Wobbles", "Gloop", "Squish", "Jelly", "Puddle", "Bouncer", "Noodle" });
 
             var audio = new GameObject("AudioManagerContainer");
@@ -58,6 +65,12 @@ namespace Host
             camera.AddComponent<AudioListener>();
 
             Add<NetworkManager>(managers, "NetworkManager");
+
+            // The developer tools: the frame time drawn top left, and the network stats overlay Left Shift+N shows.
+            Add<FPSDisplay>(managers, "FPS Display");
+            ToggleNetworkCanvas stats = Add<ToggleNetworkCanvas>(managers, "Network Stats");
+            stats.gameObject.AddComponent<Canvas>();
+            stats.text = SceneParts.Text(stats.gameObject, "Stats", Vector3.zero);
 
             RulesPanels(games);
         }

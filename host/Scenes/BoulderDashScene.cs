@@ -28,7 +28,8 @@ namespace Host
             ramp.transform.rotation = tilt;
             ramp.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, RampLength);
 
-            SceneParts.CameraRig(new Vector3(0f, 14f, -22f), Quaternion.Euler(30f, 0f, 0f));
+            GameObject rig = SceneParts.CameraRig(new Vector3(0f, 14f, -22f), Quaternion.Euler(30f, 0f, 0f));
+            rig.GetComponentInChildren<Camera>().gameObject.AddComponent<ScreenColorFlash>().effect = new Material { name = "Color Flash" };
             GameManager_BoulderDash game = SceneParts.Round<GameManager_BoulderDash>(SceneParts.Canvas(), PlayerType.GooberController, new Vector3(-4.5f, 0.05f, -3f), new Vector3(3f, 0f, 0f), Quaternion.identity);
             GameObject go = game.gameObject;
             game.spawnPoint = SceneParts.Point(go, "Rock Spawn", top + new Vector3(0f, 2f, -2f), Quaternion.identity);
@@ -39,6 +40,28 @@ namespace Host
             game.positions = new List<Transform>();
             for (int i = 0; i < 10; i++)
                 game.positions.Add(SceneParts.Point(go, "Position " + (i + 1), new Vector3(-8f + 4f * (i % 5), 0f, i < 5 ? -6f : -2f), Quaternion.identity));
+
+            // The round's looks: the clock and its time go from green to red as the time runs out; the score popups drift
+            // up with their text a unit above them; the countdown shrinks from twice its size; the banner's "the winner is"
+            // cycles through the hues and the winner's name pulses; the winner's sparkle bobs, facing the camera.
+            var timeLeft = new Gradient { colorKeys = new[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(Color.green, 1f) } };
+            game.gameTimerClock.gameObject.AddComponent<SetRadialFillColor>().color = timeLeft;
+            SetTextColorFromRadialFill timerText = game.gameTimer.gameObject.AddComponent<SetTextColorFromRadialFill>();
+            timerText.getFillFromImage = game.gameTimerClock;
+            timerText.color = timeLeft;
+            game.scoresText.popupPrefab.AddComponent<ConstantMotion>().speed = new Vector3(0f, 1f, 0f);
+            game.scoresText.popupPrefab.transform.GetChild(0).gameObject.AddComponent<SetLocalPosition>().localPosition = new Vector3(0f, 1f, 0f);
+            game.countdownPrefab.AddComponent<ScaleAnimator>().scale = SceneParts.Line(0f, 2f, 0.5f, 1f);
+            WinnerCanvas banner = game.winnerTextPrefab.GetComponent<WinnerCanvas>();
+            banner.theWinnerIs.gameObject.AddComponent<ColorCycler>();
+            FontSizeWave pulse = banner.winnerName.gameObject.AddComponent<FontSizeWave>();
+            pulse.range = new Vector2(60f, 72f);
+            pulse.speed = 360f;
+            game.winnerVFXPrefab.AddComponent<Billboard>();
+            ConstantWave bob = game.winnerVFXPrefab.AddComponent<ConstantWave>();
+            bob.speed = 180f;
+            bob.scale = 0.2f;
+            go.AddComponent<LooksReport>();
         }
     }
 }

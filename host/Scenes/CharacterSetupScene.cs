@@ -87,6 +87,11 @@ namespace Host
             menu.gameSelectPopup = GameList(canvas);
             game.gameRulesCanvas = RulesPanel(canvas);
             game.gameInfo = Text(game.gameRulesCanvas.gameObject, "Game Info", null, new Vector3(0f, -300f, 0f));
+
+            // A bomb to toss about, off to the side of the marks, which the server keeps spawned.
+            PrefabSpawner spawner = SceneParts.Point(go, "Bomb Spawner", new Vector3(9f, 0.5f, 3f), Quaternion.identity).gameObject.AddComponent<PrefabSpawner>();
+            spawner.prefab = HoldablePrefab.Bomb;
+            spawner.isHoldable = true;
         }
 
         // GameSetupPopupMainMenu: five rows (mode, target, bots, drinking game, accept), left the label and right the

@@ -1,4 +1,7 @@
-// Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUIStyle, TextAnchor): nothing is drawn and no button is ever clicked.
+// Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUIStyle, TextAnchor): nothing is drawn and no button is ever
+// clicked; GUI.labels keeps the labels' text drawn this frame.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -21,7 +24,9 @@ namespace UnityEngine
 
     public class GUI
     {
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static readonly List<string> labels = new List<string>();
+
+        public static void Label(Rect position, string text, GUIStyle style) { labels.Add(text); }
     }
 
     public class GUILayout

@@ -5,7 +5,8 @@
 //     2. Start for scripts not yet started, then as many fixed steps as the scaled time needs, each: FixedUpdate, the physics
 //        step (when Physics.autoSimulation: motion, trigger and collision messages), coroutines waiting on WaitForFixedUpdate.
 //     3. Start, Update; Invoke calls that are due; coroutines (yield null, WaitForSeconds, a Coroutine, an AsyncOperation).
-//     4. Animators advance; Start, LateUpdate.
+//     4. Animators advance; Start, LateUpdate; rendering: the scripts on each enabled camera's object get OnRenderImage (their
+//        post effects blit through their materials), then every script's OnGUI (the IMGUI stand-in keeps what it draws).
 //     5. End of frame: WaitForEndOfFrame coroutines, then every Destroy that is due.
 //   PlayerLoop.Reset()  destroys every object and clears the queues, the clock, physics settings and the scene state,
 //     so that a test can start over (the scene builders registered with SceneManager.RegisterScene stay).
@@ -70,6 +71,7 @@ namespace UnityEngine
                 if (animators[i] && animators[i].isActiveAndEnabled) animators[i].Advance(delta);
             RunStarts();
             Call("LateUpdate");
+            Render();
 
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             EndOfFrame();
@@ -132,6 +134,20 @@ namespace UnityEngine
                 MonoBehaviour b = behaviours[i];
                 if (b.started && Runs(b) && Lifecycle.Find(b.GetType(), message, 0) != null) Lifecycle.Send(b, message);
             }
+        }
+
+        private static void Render()
+        {
+            Graphics.blits.Clear();
+            GUI.labels.Clear();
+            for (int i = 0; i < GameObject.all.Count; i++)
+            {
+                Camera camera = GameObject.all[i].GetComponent<Camera>();
+                if (camera != null && camera.isActiveAndEnabled)
+                    foreach (MonoBehaviour b in camera.GetComponents<MonoBehaviour>())
+                        if (b.started && Runs(b)) Lifecycle.Send(b, "OnRenderImage", null, null);
+            }
+            Call("OnGUI");
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
