@@ -29,6 +29,7 @@ namespace UnityEngine
 
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Animator> animators = new List<Animator>();
+        private static readonly List<Camera> cameras = new List<Camera>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invocations = new List<Invocation>();
         private static readonly List<(Object target, double time)> pendingDestroys = new List<(Object, double)>();
@@ -84,6 +85,7 @@ namespace UnityEngine
             foreach (GameObject go in GameObject.all.ToArray()) go.DestroyNow();
             behaviours.Clear();
             animators.Clear();
+            cameras.Clear();
             coroutines.Clear();
             invocations.Clear();
             pendingDestroys.Clear();
@@ -110,6 +112,7 @@ namespace UnityEngine
                 a.OwnBehaviours();
                 animators.Add(a);
             }
+            else if (c is Camera camera) cameras.Add(camera);
             else if (c is Rigidbody || c is Collider) Physics.Register(c);
         }
 
@@ -140,13 +143,10 @@ namespace UnityEngine
         {
             Graphics.blits.Clear();
             GUI.labels.Clear();
-            for (int i = 0; i < GameObject.all.Count; i++)
-            {
-                Camera camera = GameObject.all[i].GetComponent<Camera>();
-                if (camera != null && camera.isActiveAndEnabled)
-                    foreach (MonoBehaviour b in camera.GetComponents<MonoBehaviour>())
+            for (int i = 0; i < cameras.Count; i++)
+                if (cameras[i] && cameras[i].isActiveAndEnabled)
+                    foreach (MonoBehaviour b in cameras[i].GetComponents<MonoBehaviour>())
                         if (b.started && Runs(b)) Lifecycle.Send(b, "OnRenderImage", null, null);
-            }
             Call("OnGUI");
         }
 
@@ -245,6 +245,7 @@ namespace UnityEngine
             foreach (var p in due) if (p.target) p.target.DestroyNow();
             behaviours.RemoveAll(b => b.destroyed);
             animators.RemoveAll(a => a.destroyed);
+            cameras.RemoveAll(c => c.destroyed);
         }
     }
 }
