@@ -25,9 +25,10 @@ namespace Host
         {
             Options = options;
             PlayerLoop.Reset();
-            ReInput.Reset();
             Directory.CreateDirectory(options.DataFolder);
             Application.dataPath = options.DataFolder;
+            ReInput.Reset();
+            for (int i = 0; i < options.Joysticks; i++) ReInput.controllers.AddJoystick("Gamepad " + (i + 1));
             Now = 0f;
             Quit = false;
             input = new InputScript(options.InputScript);

@@ -20,6 +20,8 @@ namespace Host
         public bool Verbose = true;
         // A scene no menu loads, played in place of the menu once the boot has registered the seats (see SceneStart).
         public string Scene;
+        // Gamepads connected at boot (ids 0..n-1), which Rewired assigns to players 0..n-1.
+        public int Joysticks;
 
         public static HostOptions Parse(string[] args)
         {
@@ -35,6 +37,7 @@ namespace Host
                     case "--max-seconds": o.MaxSeconds = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--quiet": o.Verbose = false; break;
                     case "--scene": o.Scene = value; i++; break;
+                    case "--joysticks": o.Joysticks = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -10,11 +10,14 @@ namespace Host
     /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
     /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment. A line
-    /// "include file" stands for that file's lines (its path taken from the including file's folder).
+    /// "include file" stands for that file's lines (its path taken from the including file's folder). In place of the
+    /// player, "key" presses a key (its KeyCode name, e.g. "J"), "mouse" a mouse element ("Left_Mouse_Button",
+    /// "Mouse_Horizontal") and "joystickN" an element of the joystick with id N ("Right_Shoulder", "Left_Stick_X"), as a
+    /// user presses the devices a player's controller maps read.
     /// </summary>
     public sealed class InputScript
     {
-        private List<(float time, int player, string action, float value)> steps = new List<(float, int, string, float)>();
+        private List<(float time, string player, string action, float value)> steps = new List<(float, string, string, float)>();
         private int next;
 
         public InputScript(string text)
@@ -25,7 +28,7 @@ namespace Host
                 string line = raw.Split('#')[0].Trim();
                 if (line.Length == 0) continue;
                 string[] parts = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
-                int player = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                string player = parts[1];
                 string action = parts[2].Replace('_', ' ');
                 string[] range = parts[0].TrimStart('+').Split('-', '/');
                 float time = float.Parse(range[0], CultureInfo.InvariantCulture) + (parts[0].StartsWith("+") ? last : 0f);
@@ -69,9 +72,15 @@ namespace Host
             while (next < steps.Count && steps[next].time <= now)
             {
                 var s = steps[next++];
-                Player player = ReInput.players.GetPlayer(s.player);
-                if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
-                else player.SetButton(s.action, s.value > 0.5f);
+                if (s.player == "key") UnityEngine.Input.SetKey((UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.action), s.value > 0.5f);
+                else if (s.player == "mouse") ReInput.controllers.Mouse.SetElement(s.action, s.value);
+                else if (s.player.StartsWith("joystick")) ReInput.controllers.GetJoystick(int.Parse(s.player.Substring(8), CultureInfo.InvariantCulture)).SetElement(s.action, s.value);
+                else
+                {
+                    Player player = ReInput.players.GetPlayer(int.Parse(s.player, CultureInfo.InvariantCulture));
+                    if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
+                    else player.SetButton(s.action, s.value > 0.5f);
+                }
             }
         }
     }

@@ -1421,11 +1421,11 @@ public class ControlRemapping : MonoBehaviour
 			{
 				for (int i = 0; i < actions.Length; i++)
 				{
-					if (actions[i].axisContribution == Pole.Negative)
+					if (actions[i].axisContribution == Pole.Positive)
 					{
 						controlsKeyboard[2].text = $"{actions[i].elementIdentifierName}";
 					}
-					if (actions[i].axisContribution == Pole.Positive)
+					if (actions[i].axisContribution == Pole.Negative)
 					{
 						controlsKeyboard[3].text = $"{actions[i].elementIdentifierName}";
 					}

@@ -56,6 +56,14 @@ namespace Rewired
             throw new ArgumentException("No element named " + elementName + " on " + name);
         }
 
+        // An element's value now (or in the frame before): -1..1 for an axis, 1 or 0 for a button.
+        internal virtual float Value(int elementIdentifierId, bool before)
+        {
+            for (int i = 0; i < layout.Length; i++)
+                if (layout[i].id == elementIdentifierId) return before ? values[i].previous : values[i].value;
+            return 0f;
+        }
+
         // The first element held (or, with downOnly, pressed this frame), axes before buttons; success is false when none is.
         internal virtual ControllerPollingInfo Poll(bool downOnly, bool buttonsOnly)
         {
@@ -135,6 +143,12 @@ namespace Rewired
         public override void SetElement(string elementName, float value)
         {
             throw new InvalidOperationException("Keys are pressed through UnityEngine.Input, which this keyboard reads");
+        }
+
+        internal override float Value(int elementIdentifierId, bool before)
+        {
+            KeyCode key = (KeyCode)elementIdentifierId;
+            return Input.GetKey(key) && !(before && Input.GetKeyDown(key)) ? 1f : 0f;
         }
 
         internal override ControllerPollingInfo Poll(bool downOnly, bool buttonsOnly)

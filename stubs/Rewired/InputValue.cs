@@ -20,6 +20,9 @@ namespace Rewired
 
         public float value { get { return Time.frameCount >= changeFrame ? after : before; } }
 
+        // The value in the frame before this one.
+        public float previous { get { return Time.frameCount > changeFrame ? after : before; } }
+
         public bool pressed { get { return value != 0f; } }
 
         public bool pressedThisFrame { get { return Time.frameCount == changeFrame && after != 0f && before == 0f; } }

@@ -1,5 +1,6 @@
 // Stand-in for Rewired.Player (Rewired input library): one player's actions (the values the host sets, read by
-// GetAxis/GetButton/GetButtonDown) and the devices and controller maps assigned to that player.
+// GetAxis/GetButton/GetButtonDown, else what the player's devices give through its controller maps) and the devices
+// and controller maps assigned to that player.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,25 +25,51 @@ namespace Rewired
         public string descriptiveName { get; }
         public ControllerHelper controllers { get; }
 
-        // -1..1; 0 for an action never set (or an unknown name).
+        // -1..1: the value the host set, else the mapped devices' (0 for an action never set, or an unknown name).
         public float GetAxis(string actionName)
         {
             InputValue v = Find(actionName, false);
-            return v != null ? v.value : 0f;
+            return v != null && v.pressed ? v.value : Mapped(actionName, false);
         }
 
         // True while the action's value is not 0.
         public bool GetButton(string actionName)
         {
-            InputValue v = Find(actionName, false);
-            return v != null && v.pressed;
+            return GetAxis(actionName) != 0f;
         }
 
         // True only in the frame the press took effect.
         public bool GetButtonDown(string actionName)
         {
             InputValue v = Find(actionName, false);
-            return v != null && v.pressedThisFrame;
+            if (v != null && v.pressed) return v.pressedThisFrame;
+            return Mapped(actionName, false) != 0f && Mapped(actionName, true) == 0f;
+        }
+
+        // What the elements bound to the action in the player's maps give now (or in the frame before): the largest push
+        // wins. A full axis gives its value, a button or half an axis drives the action towards its pole; invert flips it.
+        private float Mapped(string actionName, bool before)
+        {
+            InputAction action = ReInput.mapping.GetAction(actionName);
+            float best = 0f;
+            if (action == null) return best;
+            foreach (ControllerMap map in controllers.maps.GetAllMaps())
+            {
+                Controller device = controllers.Find(map.controllerType, map.controllerId);
+                if (device == null) continue;
+                foreach (ActionElementMap m in map.elementMaps)
+                {
+                    if (m.actionId != action.id) continue;
+                    float v = device.Value(m.elementIdentifierId, before), c = v;
+                    if (m.axisRange != AxisRange.Full || m.elementType != ControllerElementType.Axis)
+                    {
+                        c = Mathf.Max(m.axisRange == AxisRange.Negative ? -v : v, 0f) * (m.axisContribution == Pole.Negative ? -1f : 1f);
+                    }
+                    if (m.invert) c = -c;
+                    if (Mathf.Abs(c) > Mathf.Abs(best)) best = c;
+                }
+            }
+            return best;
         }
 
         // For the host: presses (true) or releases (false) an action, e.g. "A" or "Start", from the next frame on.

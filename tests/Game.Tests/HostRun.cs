@@ -13,15 +13,17 @@ using Xunit;
 /// </summary>
 internal sealed class HostRun : IDisposable
 {
-    public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+    public readonly string DataFolder;
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "", string scene = null)
+    // joysticks: gamepads connected at boot; dataFolder: where an earlier run left its saves (else a new folder).
+    public HostRun(string inputScript = "", string scene = null, int joysticks = 0, string dataFolder = null)
     {
+        DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
         // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
         UnityEngine.Random.InitState(1);
         PlayerManager.scoreConfirmations.Clear();
-        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene });
+        GameHost.Boot(new HostOptions { DataFolder = DataFolder, InputScript = inputScript, Verbose = false, FrameTime = 0.05f, Scene = scene, Joysticks = joysticks });
         Application.logMessageReceived += OnLog;
     }
 
