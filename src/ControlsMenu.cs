@@ -280,6 +280,7 @@ public class ControlsMenu : MonoBehaviour
 		else
 		{
 				List<ControllerMap> maps = ReInput.players.GetPlayer(player).controllers.maps.GetAllMaps(ControllerType.Joystick).ToList();
+				if (maps.Count == 0) { EmptyMappingDisplay(); return; }
 
 				ControllerMap joystickMap = maps[0];
 
@@ -690,7 +691,7 @@ public class ControlsMenu : MonoBehaviour
         else
         {
             Joystick j = ReInput.controllers.GetJoystick(playerInputs[player] - 1);
-            items[1].text = string.Empty + j.name + " (" + j.id + ")";
+            items[1].text = j == null ? "Keyboard" : string.Empty + j.name + " (" + j.id + ")";
         }
 		}
 

@@ -64,6 +64,100 @@ public class ControlRemappingTests
         }
     }
 
+    // The menu's rows 3 to 6 for player 2 (on joystick 1, less its Punch, and with a key of its own): defaults bring back
+    // the joystick's 9 bindings and the (empty) keyboard, row 4 clears the joystick, row 5 the keyboard and mouse (never
+    // player 1's), row 6 every player's bindings but player 1's keyboard and mouse.
+    [Theory]
+    [InlineData(3, 9, 0)]
+    [InlineData(4, 0, 1)]
+    [InlineData(5, 8, 0)]
+    [InlineData(6, 0, 0)]
+    public void TheMenuRowsRestoreOrClearBindings(int row, int padBindings, int keyBindings)
+    {
+        using (var run = new HostRun("", "ControlRemapping", 2))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("ControlRemapping"), 10f));
+            ControlRemapping menu = Object.FindObjectsOfType<ControlRemapping>().Single();
+            run.Until(() => false, 0.5f);
+            menu.currentPlayer = 1;
+            Rewired.Player two = ReInput.players.GetPlayer(1);
+            two.controllers.maps.GetAllMaps(ControllerType.Keyboard).First().CreateElementMap(ReInput.mapping.GetAction("A").id, Pole.Positive, KeyCode.G, ModifierKeyFlags.None);
+            two.controllers.maps.GetAllMaps(ControllerType.Joystick).Single().DeleteElementMapsWithAction("X");
+            menu.currentIndex = row;
+            ReInput.players.GetPlayer(0).SetButton("A", true);
+            run.Until(() => false, 0.2f);
+            Assert.Equal(padBindings, two.controllers.maps.GetAllMaps(ControllerType.Joystick).Sum(m => m.GetElementMaps().Length));
+            Assert.Equal(keyBindings, two.controllers.maps.GetAllMaps(ControllerType.Keyboard).Sum(m => m.GetElementMaps().Length));
+            Assert.Equal(13, ReInput.players.GetPlayer(0).controllers.maps.GetAllMaps(ControllerType.Keyboard).Single().GetElementMaps().Length);
+            Assert.Equal(padBindings == 0 ? "-" : "A", menu.controlsController[4].text);
+            if (row == 6) Assert.Empty(ReInput.players.GetPlayer(0).controllers.maps.GetAllMaps(ControllerType.Joystick).Single().GetElementMaps());
+            run.AssertNoExceptions();
+        }
+    }
+
+    // A joystick on a stick row: a button takes its row's pole and keeps the other pole's button; an axis replaces both
+    // with the one full axis, which fills both rows.
+    [Fact]
+    public void AStickRowTakesAButtonPerPoleOrOneWholeAxis()
+    {
+        using (var run = new HostRun("", "ControlRemapping", 1))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("ControlRemapping"), 10f));
+            ControlRemapping menu = Object.FindObjectsOfType<ControlRemapping>().Single();
+            run.Until(() => false, 0.5f);
+            Joystick pad = ReInput.controllers.Joysticks[0];
+            ControllerMap map = ReInput.players.GetPlayer(0).controllers.maps.GetAllMaps(ControllerType.Joystick).Single();
+            foreach (var (row, element) in new[] { (3, "Y"), (4, "X") })
+            {
+                menu.currentMenu = 1;
+                menu.currentIndex = row;
+                menu.SetPopup(row - 1);
+                pad.SetElement(element, 1f);
+                run.Until(() => false, 0.1f);
+                pad.SetElement(element, 0f);
+                run.Until(() => false, 0.5f);
+            }
+            Assert.Equal(new[] { "X-Negative", "Y-Positive" }, Bindings(map, "Left Stick Y"));
+            Assert.Equal(new[] { "Y", "X" }, new[] { menu.controlsController[2].text, menu.controlsController[3].text });
+            menu.SetPopup(3);
+            pad.SetElement("Right Stick Y", -1f);
+            run.Until(() => false, 0.5f);
+            Assert.Equal(new[] { "Right Stick Y-Positive" }, Bindings(map, "Left Stick Y"));
+            Assert.Equal(AxisRange.Full, map.GetElementMapsWithAction("Left Stick Y")[0].axisRange);
+            Assert.Equal(new[] { "Right Stick Y", "Right Stick Y" }, new[] { menu.controlsController[2].text, menu.controlsController[3].text });
+            run.AssertNoExceptions();
+        }
+    }
+
+    // The options' controls submenu with no joystick connected: its player starts on joystick 1 (the default), which
+    // isn't there, so the rows show NONE and the device Keyboard, where the menu threw at its start and every frame.
+    [Fact]
+    public void TheControlsSubmenuWithNoJoystickShowsNoBindings()
+    {
+        using (var run = new HostRun(""))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene"), 10f));
+            var go = new GameObject("Controls");
+            ControlsMenu menu = go.AddComponent<ControlsMenu>();
+            for (int i = 0; i < 15; i++)
+            {
+                menu.items.Add(new GameObject("Item " + i).AddComponent<TMPro.TextMeshProUGUI>());
+                menu.itemsVal.Add(new GameObject("Value " + i).AddComponent<TMPro.TextMeshProUGUI>());
+                menu.buttons.Add(new GameObject("Button " + i));
+            }
+            menu.itemsVal[11].gameObject.AddComponent<IndexProperty>();
+            menu.itemsVal[11].gameObject.AddComponent<DynamicText>();
+            menu.waitingForInput = new GameObject("Waiting");
+            menu.detected = new GameObject("Detected").AddComponent<TMPro.TextMeshProUGUI>();
+            menu.active = true;
+            menu.menuItem = 2;
+            run.Until(() => false, 0.5f);
+            Assert.Equal("NONE", menu.itemsVal[2].text);
+            Assert.Equal("Keyboard", menu.items[1].text);
+            run.AssertNoExceptions();
+        }
+    }
+
     private static string[] Bindings(ControllerMap map, string action)
     {
         return map.GetElementMapsWithAction(action).Select(m => m.elementIdentifierName + "-" + m.axisContribution).OrderBy(s => s).ToArray();
