@@ -1,12 +1,15 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host
 {
     /// <summary>
     /// Prints, at each scene load, the scene's name and what the game has computed: the seats, the scores and the
-    /// confirmed minigame scores.
+    /// confirmed minigame scores; and the sounds the game started since the last load (no sound is heard: the AudioSource
+    /// stand-in holds what the game set), by clip, and the music.
     /// </summary>
     public static class Report
     {
@@ -17,6 +20,31 @@ namespace Host
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
             SceneManager.sceneLoaded += OnSceneLoaded;
+            AudioSource.Played -= OnPlayed;
+            AudioSource.Played += OnPlayed;
+            sounds.Clear();
+        }
+
+        // By clip name: how many started, and the last one's source, the volume it started at and how it plays (music, 3D,
+        // fake 3D or flat). The music is the sound that follows the AudioManagerContainer.
+        private static readonly Dictionary<string, (int count, AudioSource source, float volume, string kind)> sounds = new Dictionary<string, (int, AudioSource, float, string)>();
+
+        private static void OnPlayed(AudioSource source, AudioClip clip, float volume)
+        {
+            sounds.TryGetValue(clip.name, out var s);
+            AudioManagerClip sound = source.GetComponent<AudioManagerClip>();
+            string kind = source.spatialBlend > 0f ? "3D" : sound != null && sound.GetComponent<Fake3DVolumeControl>().enabled ? "fake 3D" : "flat";
+            if (sound != null && AudioManagerContainer.instance != null && sound.trans == AudioManagerContainer.instance.transform) kind = "music";
+            sounds[clip.name] = (s.count + 1, source, volume, kind);
+        }
+
+        // The music's volume and pitch are shown as they are now, at the scene's end.
+        private static void Sounds()
+        {
+            foreach (var s in sounds.OrderBy(s => s.Key))
+                Out.WriteLine("   sound {0} x{1}: volume {2:F2}{3}, pitch {4:F2}, {5}", s.Key, s.Value.count, s.Value.volume,
+                    s.Value.kind == "music" ? " now " + s.Value.source.volume.ToString("F2") : "", s.Value.source.pitch, s.Value.kind);
+            sounds.Clear();
         }
 
         private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -27,6 +55,7 @@ namespace Host
 
         public static void Summary()
         {
+            Sounds();
             PlayerManager players = PlayerManager.instance;
             if (players == null) return;
             for (int i = 0; i < players.players.Count; i++)

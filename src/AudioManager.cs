@@ -585,8 +585,14 @@ public class AudioManager : ScriptableObject
     {
 		CreateSoundAtPosition2D(intro, position, introVolume * sfxVolume);
     }
+	/// <summary>
+	/// Plays the running game's music at scale times its speed (the pitch): the games raise it from 1
+	/// at the round's start to 1.5 at its time limit, and GameManagerBase keeps it at 1.
+	/// </summary>
 	public void SetMusicSpeed(float scale)
 	{
+		if (GameManagerBase.instance != null && GameManagerBase.instance.musicClip != null)
+			GameManagerBase.instance.musicClip.source.pitch = scale;
 	}
 	public void PlayMusic()
 	{

@@ -40,17 +40,22 @@ namespace UnityEngine
             }
         }
 
+        // For the host: each sound started, with its clip and the volume it plays at (a one-shot's own clip and scale).
+        public static event System.Action<AudioSource, AudioClip, float> Played;
+
         public void Play()
         {
             if (clip == null || !isActiveAndEnabled) return;
             playing = true;
             playStart = Time.time;
+            Played?.Invoke(this, clip, volume);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             if (clip == null || !isActiveAndEnabled) return;
             oneShotEnd = Mathf.Max(oneShotEnd, Time.time + clip.length / Rate);
+            Played?.Invoke(this, clip, volume * volumeScale);
         }
 
         public void Stop()
