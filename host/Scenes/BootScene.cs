@@ -49,7 +49,7 @@ namespace Host
             new GameObject("StatsManager").AddComponent<StatsManager>();
             new GameObject("ProgressionManager").AddComponent<ProgressionManager>();
             new GameObject("GameTimeManager").AddComponent<GameTimeManager>();
-            new GameObject("QuitGameMenu").AddComponent<QuitGameMenu>();
+            QuitMenu.Build(new GameObject("QuitGameMenu").AddComponent<QuitGameMenu>());
             new GameObject("ChatFilter").AddComponent<ChatFilter>().dirtyWordList = new List<string>(File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "Data", "DirtyWords.txt")));
             new GameObject("ChatManager").AddComponent<ChatManager>();
 
