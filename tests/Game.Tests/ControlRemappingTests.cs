@@ -129,6 +129,31 @@ public class ControlRemappingTests
         }
     }
 
+    // The table's joystick row, right: a player on a joystick moves to the next one (wrapping), and one with none is given
+    // joystick 0 first; either way the player's joystick starts with no bindings, and the label names it.
+    [Theory]
+    [InlineData(0, 1)]
+    [InlineData(2, 0)]
+    public void TheJoystickRowPicksTheNextJoystickWithNoBindings(int player, int joystick)
+    {
+        using (var run = new HostRun("", "ControlRemapping", 2))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("ControlRemapping"), 10f));
+            ControlRemapping menu = Object.FindObjectsOfType<ControlRemapping>().Single();
+            run.Until(() => false, 0.5f);
+            menu.currentPlayer = player;
+            menu.currentMenu = 1;
+            menu.currentIndex = 0;
+            ReInput.players.GetPlayer(0).SetAxis("Left Stick X", 1f);
+            run.Until(() => false, 0.1f);
+            Rewired.Player p = ReInput.players.GetPlayer(player);
+            Assert.Equal(new[] { joystick }, p.controllers.Joysticks.Select(j => j.id).ToArray());
+            Assert.Empty(p.controllers.maps.GetAllMaps(ControllerType.Joystick).Single().GetElementMaps());
+            Assert.Equal("< Assigned: Gamepad " + (joystick + 1) + " - id: " + joystick + " >", menu.controller.text);
+            run.AssertNoExceptions();
+        }
+    }
+
     // The options' controls submenu with no joystick connected: its player starts on joystick 1 (the default), which
     // isn't there, so the rows show NONE and the device Keyboard, where the menu threw at its start and every frame.
     [Fact]
