@@ -25,12 +25,13 @@ namespace Host
         {
             Options = options;
             PlayerLoop.Reset();
-            ReInput.Reset();
             Directory.CreateDirectory(options.DataFolder);
             Application.dataPath = options.DataFolder;
             PlayerPrefs.Reload();
             SteamManager.Initialized = options.SteamLanguage != null;
             Steamworks.SteamApps.gameLanguage = options.SteamLanguage ?? string.Empty;
+            ReInput.Reset();
+            for (int i = 0; i < options.Joysticks; i++) ReInput.controllers.AddJoystick("Gamepad " + (i + 1));
             Now = 0f;
             Quit = false;
             input = new InputScript(options.InputScript);

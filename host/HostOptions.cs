@@ -22,6 +22,8 @@ namespace Host
         public string Scene;
         // The game language of a Steam client stood in for Steam (null: Steam is not running).
         public string SteamLanguage;
+        // Gamepads connected at boot (ids 0..n-1), which Rewired assigns to players 0..n-1.
+        public int Joysticks;
 
         public static HostOptions Parse(string[] args)
         {
@@ -38,6 +40,7 @@ namespace Host
                     case "--quiet": o.Verbose = false; break;
                     case "--scene": o.Scene = value; i++; break;
                     case "--steam-language": o.SteamLanguage = value; i++; break;
+                    case "--joysticks": o.Joysticks = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -61,6 +61,7 @@ namespace Host
             SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
             SceneManager.RegisterScene("Arena", ArenaScene.Build);
             SceneManager.RegisterScene("TempleOfGoobers", TempleOfGoobersScene.Build);
+            SceneManager.RegisterScene("ControlRemapping", ControlRemappingScene.Build);
         }
     }
 }
