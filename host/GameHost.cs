@@ -25,12 +25,16 @@ namespace Host
         {
             Options = options;
             PlayerLoop.Reset();
-            ReInput.Reset();
             Directory.CreateDirectory(options.DataFolder);
             Application.dataPath = options.DataFolder;
+            PlayerPrefs.Reload();
+            SteamManager.Initialized = options.SteamLanguage != null || options.SteamName != null;
             SteamManager.personaName = options.SteamName;
+            Steamworks.SteamApps.gameLanguage = options.SteamLanguage ?? string.Empty;
             if (options.Seed != 0) UnityEngine.Random.InitState(options.Seed);
             UdpKit.PhotonPoller.roomFolder = options.Lobby ?? Path.Combine(Path.GetTempPath(), "goober-lobby");
+            ReInput.Reset();
+            for (int i = 0; i < options.Joysticks; i++) ReInput.controllers.AddJoystick("Gamepad " + (i + 1));
             Now = 0f;
             Quit = false;
             input = new InputScript(options.InputScript);

@@ -28,6 +28,10 @@ namespace Host
         public string SteamName;
         // Seeds Unity's random numbers, so that a run plays the same way each time (0: unseeded).
         public int Seed;
+        // The game language of a Steam client stood in for Steam (null: Steam is not running).
+        public string SteamLanguage;
+        // Gamepads connected at boot (ids 0..n-1), which Rewired assigns to players 0..n-1.
+        public int Joysticks;
 
         public static HostOptions Parse(string[] args)
         {
@@ -47,6 +51,8 @@ namespace Host
                     case "--lobby": o.Lobby = value; i++; break;
                     case "--steam-name": o.SteamName = value; i++; break;
                     case "--seed": o.Seed = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
+                    case "--steam-language": o.SteamLanguage = value; i++; break;
+                    case "--joysticks": o.Joysticks = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }
             }

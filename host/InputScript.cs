@@ -10,13 +10,16 @@ namespace Host
     /// seconds from boot (or "+seconds" after the previous line), player 0-3, the Rewired action with '_' for spaces
     /// ("A", "Left_Stick_X"), and the value: 1/0 for a button down/up, -1..1 for a stick axis. Without a value a button
     /// is tapped for a tenth of a second. A time "start-end/every" repeats the line. "#" starts a comment. A line
-    /// "include file" stands for that file's lines (its path taken from the including file's folder). A line
-    /// "time player Type field text" clicks the input field of that name and types the text into it; "time player Keys
-    /// text" types on the keyboard ('_' for a space), and "time player Key name" taps a key (Return also types a line end).
+    /// "include file" stands for that file's lines (its path taken from the including file's folder). In place of the
+    /// player, "key" presses a key (its KeyCode name, e.g. "J"), "mouse" a mouse element ("Left_Mouse_Button",
+    /// "Mouse_Horizontal") and "joystickN" an element of the joystick with id N ("Right_Shoulder", "Left_Stick_X"), as a
+    /// user presses the devices a player's controller maps read (Return also types a line end). "type" in place of the
+    /// player types the text that follows ('_' for a space) on the keyboard, or, with a field's name after it, clicks the
+    /// input field of that name and types the text into it.
     /// </summary>
     public sealed class InputScript
     {
-        private List<(float time, int player, string action, float value, string text)> steps = new List<(float, int, string, float, string)>();
+        private List<(float time, string player, string action, float value, string field)> steps = new List<(float, string, string, float, string)>();
         private int next;
 
         public InputScript(string text)
@@ -27,7 +30,7 @@ namespace Host
                 string line = raw.Split('#')[0].Trim();
                 if (line.Length == 0) continue;
                 string[] parts = line.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
-                int player = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                string player = parts[1];
                 string action = parts[2].Replace('_', ' ');
                 string[] range = parts[0].TrimStart('+').Split('-', '/');
                 float time = float.Parse(range[0], CultureInfo.InvariantCulture) + (parts[0].StartsWith("+") ? last : 0f);
@@ -35,13 +38,9 @@ namespace Host
                 float every = range.Length == 3 ? float.Parse(range[2], CultureInfo.InvariantCulture) : 1f;
                 for (float t = time; t <= end; t += every)
                 {
-                    if (action == "Type")
+                    if (player == "type")
                     {
-                        steps.Add((t, player, parts[3], 0f, parts.Length > 4 ? parts[4] : ""));
-                    }
-                    else if (action == "Keys" || action == "Key")
-                    {
-                        steps.Add((t, player, action, 0f, parts[3]));
+                        steps.Add((t, player, action, 0f, parts.Length > 3 ? parts[3] : null));
                     }
                     else if (parts.Length > 3)
                     {
@@ -79,32 +78,22 @@ namespace Host
             while (next < steps.Count && steps[next].time <= now)
             {
                 var s = steps[next++];
-                if (s.action == "Keys")
+                if (s.player == "key")
                 {
-                    UnityEngine.Input.TypeText(s.text.Replace('_', ' '));
-                    continue;
+                    var key = (UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.action);
+                    UnityEngine.Input.SetKey(key, s.value > 0.5f);
+                    if (key == UnityEngine.KeyCode.Return && s.value > 0.5f) UnityEngine.Input.TypeText("\r");
                 }
-                if (s.action == "Key")
+                else if (s.player == "type" && s.field != null) UnityEngine.Object.FindObjectsOfType<TMPro.TMP_InputField>().First(f => f.name == s.field).text = s.action;
+                else if (s.player == "type") UnityEngine.Input.TypeText(s.action);
+                else if (s.player == "mouse") ReInput.controllers.Mouse.SetElement(s.action, s.value);
+                else if (s.player.StartsWith("joystick")) ReInput.controllers.GetJoystick(int.Parse(s.player.Substring(8), CultureInfo.InvariantCulture)).SetElement(s.action, s.value);
+                else
                 {
-                    var key = (UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.text);
-                    UnityEngine.Input.SetKey(key, true);
-                    if (key == UnityEngine.KeyCode.Return) UnityEngine.Input.TypeText("\r");
-                    steps.Insert(next, (now + 0.05f, s.player, "Keyup", 0f, s.text));
-                    continue;
+                    Player player = ReInput.players.GetPlayer(int.Parse(s.player, CultureInfo.InvariantCulture));
+                    if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
+                    else player.SetButton(s.action, s.value > 0.5f);
                 }
-                if (s.action == "Keyup")
-                {
-                    UnityEngine.Input.SetKey((UnityEngine.KeyCode)System.Enum.Parse(typeof(UnityEngine.KeyCode), s.text), false);
-                    continue;
-                }
-                if (s.text != null)
-                {
-                    UnityEngine.Object.FindObjectsOfType<TMPro.TMP_InputField>().First(f => f.name == s.action).text = s.text;
-                    continue;
-                }
-                Player player = ReInput.players.GetPlayer(s.player);
-                if (s.action.Contains("Stick")) player.SetAxis(s.action, s.value);
-                else player.SetButton(s.action, s.value > 0.5f);
             }
         }
     }

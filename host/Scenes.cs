@@ -59,6 +59,9 @@ namespace Host
             SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
             SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
             SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
+            SceneManager.RegisterScene("Arena", ArenaScene.Build);
+            SceneManager.RegisterScene("TempleOfGoobers", TempleOfGoobersScene.Build);
+            SceneManager.RegisterScene("ControlRemapping", ControlRemappingScene.Build);
             SceneManager.RegisterScene("OnlineSetup", OnlineSetupScene.Build);
             SceneManager.RegisterScene("OnlineCharacterSetup", OnlineCharacterSetupScene.Build);
             SceneManager.RegisterScene("ShutdownNetwork", ShutdownNetworkScene.Build);

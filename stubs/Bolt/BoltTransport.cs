@@ -39,7 +39,7 @@ namespace Bolt
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static readonly Dictionary<UdpEndPoint, Peer> peers = new Dictionary<UdpEndPoint, Peer>();
         private static (UdpEndPoint endpoint, IProtocolToken token, double started, double sent)? connecting;
-        private static readonly List<byte[]> heldBack = new List<byte[]>();
+        private static readonly List<(UdpEndPoint from, byte[] data)> heldBack = new List<(UdpEndPoint, byte[])>();
         private static double lastKeepAlive;
         // While a published server waits for its first player: the real and game times it began waiting at.
         private static (double real, float game)? alone;
@@ -302,7 +302,7 @@ namespace Bolt
                     if (BoltRuntime.loadingScene != null && kind != Kind.Scene && kind != Kind.Event)
                     {
                         // Entities of the scene the server loaded come once this peer has loaded it too.
-                        heldBack.Add(data);
+                        heldBack.Add((endpoint, data));
                         break;
                     }
                     HandleSession(peer, kind, packet);
@@ -387,15 +387,14 @@ namespace Bolt
         // After this peer's scene load: what the server sent for the new scene meanwhile.
         internal static void SceneLoaded()
         {
-            byte[][] held = heldBack.ToArray();
+            var held = heldBack.ToArray();
             heldBack.Clear();
-            foreach (byte[] data in held)
+            foreach (var (from, data) in held)
             {
                 var packet = new UdpPacket(data);
                 var kind = (Kind)packet.ReadInt();
                 packet.ReadFloat();
-                Peer peer = peers.Values.FirstOrDefault();
-                if (peer != null) HandleSession(peer, kind, packet);
+                if (peers.TryGetValue(from, out Peer peer)) HandleSession(peer, kind, packet);
             }
         }
 

@@ -1,15 +1,13 @@
 // Stand-in for SteamManager (the Steamworks.NET sample script): tells whether the Steam API started. Steam is a sign-in
-// service not rebuilt here: the user counts as signed in when the host names a persona (personaName), else Steam is not running.
+// service not rebuilt here; the host stands in a running client, the user signed in, only when told the user's Steam game
+// language (--steam-language) or persona name (--steam-name).
 using UnityEngine;
 
 public class SteamManager : MonoBehaviour
 {
-    // The signed-in user's persona name, set by the host; null when Steam is not running.
+    // The signed-in user's persona name, set by the host; null without one.
     public static string personaName;
 
-    // True when a persona is signed in; false sends every caller down its non-Steam path.
-    public static bool Initialized
-    {
-        get { return personaName != null; }
-    }
+    // False unless the host stands in a Steam client: then callers take their Steam path.
+    public static bool Initialized { get; set; }
 }

@@ -5,7 +5,8 @@
 //     2. Start for scripts not yet started, then as many fixed steps as the scaled time needs, each: FixedUpdate, the physics
 //        step (when Physics.autoSimulation: motion, trigger and collision messages), coroutines waiting on WaitForFixedUpdate.
 //     3. Start, Update; Invoke calls that are due; coroutines (yield null, WaitForSeconds, a Coroutine, an AsyncOperation).
-//     4. Animators advance; Start, LateUpdate.
+//     4. Animators advance; Start, LateUpdate; rendering: the scripts on each enabled camera's object get OnRenderImage (their
+//        post effects blit through their materials), then every script's OnGUI (the IMGUI stand-in keeps what it draws).
 //     5. End of frame: WaitForEndOfFrame coroutines, then every Destroy that is due.
 //   PlayerLoop.Reset()  destroys every object and clears the queues, the clock, physics settings and the scene state,
 //     so that a test can start over (the scene builders registered with SceneManager.RegisterScene stay).
@@ -28,6 +29,7 @@ namespace UnityEngine
 
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Animator> animators = new List<Animator>();
+        private static readonly List<Camera> cameras = new List<Camera>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invocations = new List<Invocation>();
         private static readonly List<(Object target, double time)> pendingDestroys = new List<(Object, double)>();
@@ -70,6 +72,7 @@ namespace UnityEngine
                 if (animators[i] && animators[i].isActiveAndEnabled) animators[i].Advance(delta);
             RunStarts();
             Call("LateUpdate");
+            Render();
 
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             EndOfFrame();
@@ -82,6 +85,7 @@ namespace UnityEngine
             foreach (GameObject go in GameObject.all.ToArray()) go.DestroyNow();
             behaviours.Clear();
             animators.Clear();
+            cameras.Clear();
             coroutines.Clear();
             invocations.Clear();
             pendingDestroys.Clear();
@@ -108,6 +112,7 @@ namespace UnityEngine
                 a.OwnBehaviours();
                 animators.Add(a);
             }
+            else if (c is Camera camera) cameras.Add(camera);
             else if (c is Rigidbody || c is Collider) Physics.Register(c);
         }
 
@@ -132,6 +137,17 @@ namespace UnityEngine
                 MonoBehaviour b = behaviours[i];
                 if (b.started && Runs(b) && Lifecycle.Find(b.GetType(), message, 0) != null) Lifecycle.Send(b, message);
             }
+        }
+
+        private static void Render()
+        {
+            Graphics.blits.Clear();
+            GUI.labels.Clear();
+            for (int i = 0; i < cameras.Count; i++)
+                if (cameras[i] && cameras[i].isActiveAndEnabled)
+                    foreach (MonoBehaviour b in cameras[i].GetComponents<MonoBehaviour>())
+                        if (b.started && Runs(b)) Lifecycle.Send(b, "OnRenderImage", null, null);
+            Call("OnGUI");
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -229,6 +245,7 @@ namespace UnityEngine
             foreach (var p in due) if (p.target) p.target.DestroyNow();
             behaviours.RemoveAll(b => b.destroyed);
             animators.RemoveAll(a => a.destroyed);
+            cameras.RemoveAll(c => c.destroyed);
         }
     }
 }

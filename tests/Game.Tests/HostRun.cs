@@ -13,16 +13,19 @@ using Xunit;
 /// </summary>
 internal sealed class HostRun : IDisposable
 {
-    public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+    public readonly string DataFolder;
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "", string scene = null) : this(new HostOptions { InputScript = inputScript, Scene = scene })
+    // joysticks: gamepads connected at boot; dataFolder: where an earlier run left its saves (else a new folder).
+    public HostRun(string inputScript = "", string scene = null, string steamLanguage = null, int joysticks = 0, string dataFolder = null)
+        : this(new HostOptions { InputScript = inputScript, Scene = scene, SteamLanguage = steamLanguage, Joysticks = joysticks }, dataFolder)
     {
     }
 
-    // Boots with the given options (an online instance's port, room list and Steam name), in its own data folder.
-    public HostRun(HostOptions options)
+    // Boots with the given options (an online instance's port, room list and Steam name).
+    public HostRun(HostOptions options, string dataFolder = null)
     {
+        DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
         // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
         UnityEngine.Random.InitState(1);
         PlayerManager.scoreConfirmations.Clear();
