@@ -33,6 +33,7 @@ namespace Host
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Fingerguns, FingergunsPrefab.Build());
             BoltNetwork.RegisterPrefab(BoltPrefabs.FingergunsCrosshair, FingergunsPrefab.BuildCrosshair());
             BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Eating, EatingGooberPrefab.Build());
+            BoltNetwork.RegisterPrefab(BoltPrefabs.Goober_Adventure, AdventureGooberPrefab.Build());
         }
     }
 }

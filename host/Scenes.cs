@@ -59,6 +59,7 @@ namespace Host
             SceneManager.RegisterScene("Dungeons", DungeonsScene.Build);
             SceneManager.RegisterScene("WillysPizzaParty", WillysPizzaPartyScene.Build);
             SceneManager.RegisterScene("Gauntlet", GauntletScene.Build);
+            SceneManager.RegisterScene("Adventure", AdventureScene.Build);
         }
     }
 }

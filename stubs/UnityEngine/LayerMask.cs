@@ -6,7 +6,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         // Unity's built-in layers; the project's own layers follow from 8.
-        internal static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "CharacterPhysics", "IgnoreEverything" };
+        internal static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "CharacterPhysics", "IgnoreEverything", "CharacterRagdoll" };
 
         public int value { get; set; }
 

@@ -13,11 +13,13 @@ using Xunit;
 /// </summary>
 internal sealed class HostRun : IDisposable
 {
-    public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
+    public readonly string DataFolder;
     private readonly List<string> exceptions = new List<string>();
 
-    public HostRun(string inputScript = "", string scene = null)
+    // dataFolder: a profile to start from (the run deletes it at its end); a new one by default.
+    public HostRun(string inputScript = "", string scene = null, string dataFolder = null)
     {
+        DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
         // Unity's random numbers from one seed, so a run's bots and hazards play the same way each time.
         UnityEngine.Random.InitState(1);
         PlayerManager.scoreConfirmations.Clear();
