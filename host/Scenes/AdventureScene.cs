@@ -37,6 +37,7 @@ namespace Host
             game.gameCamera = rig;
             game.playerController.enablePickupObject = true;
             game.playerController.pickupObject = ControllerLogicBase.Button.B;
+            game.playerController.enableKick = true;
             game.playerController.kick = ControllerLogicBase.Button.Y;
 
             // The intro text plays once everyone is in; the overview camera goes 3 s into it.
@@ -160,12 +161,7 @@ namespace Host
             game.mountainRocks = Overlap(zones, "Mountain Rocks", new Vector3(30f, 1f, 20f), new Vector3(6f, 2f, 6f));
             game.rockSpawnPos = SceneParts.Point(zones, "Rock Spawn", new Vector3(27f, 12f, 24f), Quaternion.identity);
             game.rockSpawnPos2 = SceneParts.Point(zones, "Rock Spawn 2", new Vector3(33f, 12f, 24f), Quaternion.identity);
-            GameObject rock = SceneParts.Template("Rock");
-            rock.AddComponent<BoltEntity>();
-            rock.AddComponent<Rigidbody>().mass = 20f;
-            rock.AddComponent<SphereCollider>().radius = 0.5f;
-            rock.AddComponent<ProcessCollision>().id = "Rock";
-            game.rockPrefab = rock;
+            game.rockPrefab = RockPrefab.Build();
 
             game.ghostTrigger = Overlap(zones, "Ghost House", new Vector3(30f, 1f, 40f), new Vector3(10f, 2f, 10f));
             GameObject ghost = SceneParts.Template("Ghost");
@@ -188,6 +184,46 @@ namespace Host
                 goal.AddComponent<IntID>().id = i;
                 game.raceTriggers.Add(goal);
             }
+            for (int i = 0; i < 9; i++)
+            {
+                // The goal's own object is its root, whose material the game turns green.
+                GameObject goal = new GameObject("CarGoal_" + i);
+                goal.transform.position = new Vector3(-35f, 1f, -40f + 8f * i);
+                goal.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Car Goal" };
+                BoxCollider box = goal.AddComponent<BoxCollider>();
+                box.size = new Vector3(4f, 2f, 2f);
+                box.isTrigger = true;
+                goal.AddComponent<ProcessTrigger>().id = "CarGoal_" + i;
+                goal.AddComponent<Switch_VFXSpawner>().vfxPrefab = SceneParts.Prop("Car Goal VFX");
+            }
+            Car(zones, new Vector3(-25f, 0.6f, -50f));
+            Pizza(zones, new Vector3(24f, 0.3f, 0f));
+            Sword(zones, "Sword", WeaponType.MASTER_SWORD, new Vector3(23f, 0.3f, 40f));
+            Sword(zones, "Hammer", WeaponType.HAMMER, new Vector3(23f, 0.3f, 44f));
+            Bomb(zones, new Vector3(-10f, 0.3f, 10f));
+            GameObject destructable = SceneParts.Child(zones, "Destructable Rock", new Vector3(-10f, 1f, 13f));
+            destructable.transform.SetParent(null, true);
+            destructable.AddComponent<BoltEntity>();
+            destructable.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 1f);
+            destructable.AddComponent<StringID>().id = "DestructableRock";
+
+            // The switch that opens a gate, the checkpoint, and the disappearing blocks round their centre.
+            GameObject gate = SceneParts.Child(zones, "Gate", new Vector3(-10f, 1.5f, -26f));
+            gate.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+            GameObject lever = SceneParts.Child(zones, "Switch", new Vector3(-10f, 0.5f, -30f));
+            lever.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+            lever.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Switch" };
+            lever.AddComponent<TargetVFX>();
+            lever.AddComponent<Switch>().toggleObjects.Add(gate);
+            lever.AddComponent<ProcessCollision>().id = "Switch";
+            SceneParts.Trigger(zones, "Checkpoint", new Vector3(-10f, 1f, -20f), new Vector3(4f, 2f, 2f));
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject block = SceneParts.Child(zones, "Disappearing Block " + (i + 1), new Vector3(-27f + 2f * i, -0.5f, 50f));
+                block.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
+                block.AddComponent<ProcessCollision>().id = "DisappearingBlock";
+                game.disappearingBlocks.Add(block.AddComponent<DisappearingBlock>());
+            }
             game.houseVoicePos = SceneParts.Point(zones, "House Voice", new Vector3(-10f, 2f, -50f), Quaternion.identity);
             SceneParts.Trigger(zones, "HouseVoice", new Vector3(-10f, 1f, -50f), new Vector3(4f, 2f, 4f));
             SceneParts.Trigger(zones, "IceVolume", new Vector3(-25f, 1f, 30f), new Vector3(10f, 2f, 10f));
@@ -206,15 +242,79 @@ namespace Host
             return go.AddComponent<OverlappingTrigger>();
         }
 
+        // A holdable: tagged "Holdable", a body and one collider, a Bolt entity of the scene, at a world position.
+        private static GameObject Holdable(GameObject parent, string name, Vector3 position, float radius)
+        {
+            GameObject go = SceneParts.Child(parent, name, Vector3.zero);
+            go.transform.position = position;
+            go.transform.SetParent(null, true);
+            go.tag = "Holdable";
+            go.AddComponent<BoltEntity>();
+            go.AddComponent<Rigidbody>().mass = 0.3f;
+            go.AddComponent<SphereCollider>().radius = radius;
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = name };
+            return go;
+        }
+
+        // The pizza the whale eats: its root's ProcessTrigger ("Pizza") names it.
+        private static void Pizza(GameObject parent, Vector3 position)
+        {
+            GameObject pizza = Holdable(parent, "Pizza", position, 0.3f);
+            pizza.AddComponent<HoldableObjectGravity>();
+            pizza.AddComponent<ProcessTrigger>().id = "Pizza";
+        }
+
+        // A sword or hammer: its blade a trigger ("Sword" or "Hammer") with the speed its hit reads.
+        private static void Sword(GameObject parent, string id, WeaponType type, Vector3 position)
+        {
+            GameObject sword = Holdable(parent, id, position, 0.3f);
+            sword.AddComponent<HoldableSword>().type = type;
+            GameObject blade = SceneParts.Child(sword, "Blade", new Vector3(0f, 0f, 0.8f));
+            BoxCollider box = blade.AddComponent<BoxCollider>();
+            box.size = new Vector3(0.3f, 0.3f, 1.2f);
+            box.isTrigger = true;
+            blade.AddComponent<ProcessTrigger>().id = id;
+            blade.AddComponent<VelocityCalculator>();
+        }
+
+        // A bomb: its fuse's particles, its burst, and the reach of its blast (an OverlappingTrigger) round it.
+        private static void Bomb(GameObject parent, Vector3 position)
+        {
+            GameObject bomb = Holdable(parent, "Bomb", position, 0.3f);
+            HoldableBomb fuse = bomb.AddComponent<HoldableBomb>();
+            GameObject sparks = SceneParts.Child(bomb, "Fuse", new Vector3(0f, 0.35f, 0f));
+            sparks.AddComponent<ParticleSystem>();
+            sparks.AddComponent<DestroyAfterTime>().paused = true;
+            fuse.fuseParticles = sparks;
+            fuse.explodePrefab = SceneParts.Prop("Bomb Burst");
+            fuse.explosionRadius = 3f;
+            fuse.explosionForce = 10f;
+            fuse.upForce = 10f;
+            SphereCollider reach = bomb.AddComponent<SphereCollider>();
+            reach.radius = 3f;
+            reach.isTrigger = true;
+            bomb.AddComponent<OverlappingTrigger>();
+        }
+
+        // The car: a box body that a goober beside it gets into (kick), the server's entity.
+        private static void Car(GameObject parent, Vector3 position)
+        {
+            GameObject car = SceneParts.Child(parent, "Car", Vector3.zero);
+            car.transform.position = position;
+            car.transform.SetParent(null, true);
+            car.AddComponent<BoltEntity>();
+            car.AddComponent<Rigidbody>().mass = 5f;
+            car.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 3.5f);
+            car.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Car" };
+            car.AddComponent<GooberCarController>();
+            car.AddComponent<VelocityCalculator>();
+            car.AddComponent<ProcessCollision>().id = "Car";
+        }
+
         // A chicken: a light body tagged "Holdable" that goobers carry (HoldableObjectGravity), which the coop counts.
         private static void Chicken(GameObject parent, Vector3 position)
         {
-            GameObject chicken = SceneParts.Child(parent, "Chicken", Vector3.zero);
-            chicken.transform.position = position;
-            chicken.tag = "Holdable";
-            chicken.AddComponent<Rigidbody>().mass = 0.3f;
-            chicken.AddComponent<SphereCollider>().radius = 0.35f;
-            chicken.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Chicken" };
+            GameObject chicken = Holdable(parent, "Chicken", position, 0.35f);
             chicken.AddComponent<HoldableObjectGravity>();
             chicken.AddComponent<Chicken>();
         }
