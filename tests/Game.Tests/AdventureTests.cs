@@ -178,4 +178,214 @@ public class AdventureTests
             run.AssertNoExceptions();
         }
     }
+
+    // The ghost house: while someone is in it the server sends waves of 1, 3, 5, 8, 10 and 13 ghosts, each when the last
+    // is gone, then all its spawns but one as ghosts and the boss; once those are gone the bomb trophy spawns. Leaving
+    // starts the waves over, and the ghosts left go 4 s later.
+    [Fact]
+    public void TheGhostWavesEndInTheBombTrophy()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            Vector3 house = game.ghostTrigger.transform.position - new Vector3(0f, 1f, 0f);
+            goober.transform.position = house;
+            Assert.True(run.Until(() => game.ghosts.Count == 1, 1f));
+            BoltNetwork.Destroy(game.ghosts[0].gameObject);
+            Assert.True(run.Until(() => game.ghosts.Count == 3, 1f));
+            goober.transform.position = game.spawns[0].position;
+            run.Until(() => false, 3.5f);
+            Assert.Equal(3, game.ghosts.Count(g => g != null));
+            Assert.True(run.Until(() => game.ghosts.Count == 0, 1f));
+
+            goober.transform.position = house;
+            foreach (int wave in new[] { 1, 3, 5, 8, 10, 13, 14 })
+            {
+                Assert.True(run.Until(() => game.ghosts.Count == wave, 1f), "wave of " + wave);
+                Assert.Null(game.bombTrophy);
+                Assert.Equal(wave == 14 ? 1 : 0, game.ghosts.Count(g => g.name.StartsWith("Boss")));
+                foreach (GhostBehaviour ghost in game.ghosts.ToList()) BoltNetwork.Destroy(ghost.gameObject);
+            }
+            Assert.True(run.Until(() => game.bombTrophy != null, 1f));
+            Assert.Equal("Bomb", game.bombTrophy.GetComponent<Trophy>().trophyName);
+            run.AssertNoExceptions();
+        }
+    }
+
+    // Seat 0 picks up the sword (B) and swings it (X) in the ghost house: a calm ghost that meets the blade mid-swing is
+    // gone; an angry one stays, and its touch kills the goober.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ASwungSwordDestroysACalmGhost(bool angry)
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            HoldableSword sword = Object.FindObjectsOfType<HoldableSword>().Single(s => s.type == WeaponType.MASTER_SWORD);
+            goober.transform.position = sword.transform.position + new Vector3(0f, -0.3f, -1f);
+            run.Until(() => false, 0.2f);
+            Press(run, "B");
+            Assert.True(run.Until(() => sword.holder == goober.gameObject, 1f), "seat 0 did not take the sword");
+            goober.transform.position = game.ghostTrigger.transform.position + new Vector3(0f, -1f, -4f);
+            Assert.True(run.Until(() => game.ghosts.Count == 1, 1f));
+            GhostBehaviour ghost = game.ghosts[0];
+            ghost.transform.position = goober.transform.position + new Vector3(0f, 0f, 12f);
+            Press(run, "X");
+            Assert.True(run.Until(() => goober.swingStateMonitor.isInState, 0.5f), "no swing");
+            ghost.localIsAngry = angry;
+            ghost.transform.position = sword.GetComponentInChildren<ProcessTrigger>().transform.position;
+            run.Until(() => false, 0.2f);
+            Assert.Equal(!angry, ghost == null);
+            if (angry)
+            {
+                Assert.True(run.Until(() => goober.dead, 1f));
+            }
+            run.AssertNoExceptions();
+        }
+    }
+
+    // While someone is on the mountain, the server drops a rock every 2 to 3 s somewhere on the line between its two
+    // spawns, 1 to 3 times its size; a rock that hits a goober knocks it down.
+    [Fact]
+    public void RocksFallOnTheMountainAndKnockGoobersDown()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            run.Until(() => false, 3f);
+            Assert.Empty(Object.FindObjectsOfType<Collectable>());
+            goober.transform.position = game.mountainRocks.transform.position - new Vector3(0f, 1f, 0f);
+            Assert.True(run.Until(() => Object.FindObjectsOfType<Collectable>().Length == 1, 3.1f));
+            Transform rock = Object.FindObjectsOfType<Collectable>()[0].transform;
+            Vector3 a = game.rockSpawnPos.position, b = game.rockSpawnPos2.position;
+            Assert.True(Vector3.Distance(rock.position, a) + Vector3.Distance(rock.position, b) < Vector3.Distance(a, b) + 0.5f, rock.position.ToString());
+            Assert.InRange(rock.localScale.x, 1f, 3f);
+            Assert.True(run.Until(() => Object.FindObjectsOfType<Collectable>().Length == 2, 3.1f));
+
+            rock.position = goober.transform.position + new Vector3(0f, 3f, 0f);
+            rock.GetComponent<Rigidbody>().velocity = new Vector3(0f, -5f, 0f);
+            Assert.True(run.Until(() => goober.ragdolling, 1f), "the rock knocked nobody down");
+            run.AssertNoExceptions();
+        }
+    }
+
+    // A trophy in another trophy's slot stays as it is; in its own it is pinned there and unlocked, with 1000 experience
+    // the first time only.
+    [Fact]
+    public void OnlyItsOwnSlotUnlocksATrophyAndOnlyOnceGivesExperience()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            Trophy maze = Object.FindObjectsOfType<Trophy>().Single(t => t.trophyName == "Maze");
+            maze.transform.position = game.arenaTrophyHallPos.transform.position + new Vector3(0f, 0.3f, 0f);
+            run.Until(() => false, 0.5f);
+            Assert.False(StatsManager.instance.TrophyUnlock_Maze || StatsManager.instance.TrophyUnlock_Arena);
+            Assert.Equal(0, SaveManager.instance.data.playerExp);
+
+            maze.transform.position = game.mazeTrophyHallPos.transform.position + new Vector3(0.5f, 0.3f, 0.5f);
+            Assert.True(run.Until(() => StatsManager.instance.TrophyUnlock_Maze, 0.5f));
+            run.Until(() => false, 0.1f);
+            Assert.Equal(game.mazeTrophyHallPos.transform.position, maze.transform.position);
+            Assert.Equal(1000, SaveManager.instance.data.playerExp);
+            maze.transform.position = game.mazeTrophyHallPos.transform.position + new Vector3(0f, 0f, 5f);
+            run.Until(() => false, 0.3f);
+            maze.transform.position = game.mazeTrophyHallPos.transform.position;
+            run.Until(() => false, 0.3f);
+            Assert.Equal(1000, SaveManager.instance.data.playerExp);
+            Assert.False(StatsManager.instance.UnlockedAllTrophies());
+            run.AssertNoExceptions();
+        }
+    }
+
+    // The "RespawnTrophy" volume puts a fallen trophy back: an unlocked one in its hall slot, a locked one at its zone
+    // spawn; a chicken that falls there is gone.
+    [Fact]
+    public void AFallenTrophyReturnsToItsSlotOrSpawnAndAFallenChickenIsGone()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            Trophy maze = Object.FindObjectsOfType<Trophy>().Single(t => t.trophyName == "Maze");
+            Trophy arena = Object.FindObjectsOfType<Trophy>().Single(t => t.trophyName == "Arena");
+            maze.transform.position = game.mazeTrophyHallPos.transform.position;
+            Assert.True(run.Until(() => StatsManager.instance.TrophyUnlock_Maze, 0.5f));
+            Chicken chicken = Object.FindObjectsOfType<Chicken>()[0];
+            Vector3 below = Scene<ProcessTrigger>("RespawnTrophy").transform.position;
+            maze.transform.position = below;
+            arena.transform.position = below + new Vector3(3f, 0f, 0f);
+            chicken.transform.position = below + new Vector3(6f, 0f, 0f);
+            run.Until(() => false, 0.2f);
+            Assert.True(Vector3.Distance(game.mazeTrophyHallPos.transform.position, maze.transform.position) < 0.5f, maze.transform.position.ToString());
+            Assert.True(Vector3.Distance(game.arenaTrophySpawn.position, arena.transform.position) < 0.5f, arena.transform.position.ToString());
+            Assert.True(chicken == null);
+            run.AssertNoExceptions();
+        }
+    }
+
+    // Touching a checkpoint moves seat 0's spawn there; falling into the "Respawn" volume kills it, and once it has
+    // dissolved 4 s it comes back 1 above that spawn.
+    [Fact]
+    public void AFallKillsAndRespawnsAtTheLastCheckpoint()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            Transform checkpoint = Scene<ProcessTrigger>("Checkpoint").transform;
+            goober.transform.position = checkpoint.position - new Vector3(0f, 1f, 0f);
+            Assert.True(run.Until(() => game.spawns[0].position == checkpoint.position, 0.5f));
+            goober.transform.position = Scene<ProcessTrigger>("Respawn").transform.position;
+            Assert.True(run.Until(() => goober.dead, 0.5f));
+            run.Until(() => false, 3.5f);
+            Assert.True(goober.dead);
+            Assert.True(run.Until(() => !goober.dead, 3f));
+            Assert.True(Vector3.Distance(checkpoint.position + Vector3.up, goober.transform.position) < 1.5f, goober.transform.position.ToString());
+            run.AssertNoExceptions();
+        }
+    }
+
+    // On the ice a goober is slower to start and stop and faster at the top (decel 2, accel 35, top speed 12); off it,
+    // back to 10, 80 and 10.
+    [Fact]
+    public void TheIceChangesHowAGooberMovesWhileItIsOnIt()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            Assert.Equal((10f, 80f, 10f), (goober.decel, goober.accel, goober.maxSpeed));
+            goober.transform.position = Scene<ProcessTrigger>("IceVolume").transform.position - new Vector3(0f, 1f, 0f);
+            Assert.True(run.Until(() => goober.maxSpeed == 12f, 0.5f));
+            Assert.Equal((2f, 35f), (goober.decel, goober.accel));
+            goober.transform.position = game.spawns[0].position;
+            Assert.True(run.Until(() => goober.maxSpeed == 10f, 0.5f));
+            Assert.Equal((10f, 80f), (goober.decel, goober.accel));
+            run.AssertNoExceptions();
+        }
+    }
+
+    // Walking into the switch turns it seat 0's colour and opens its gate, once.
+    [Fact]
+    public void TheSwitchTakesTheColourOfWhoeverHitsItAndOpensItsGate()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            Switch lever = Object.FindObjectsOfType<Switch>().Single();
+            goober.transform.position = lever.transform.position + new Vector3(0f, -0.5f, -3f);
+            Rewired.ReInput.players.GetPlayer(0).SetAxis("Left Stick Y", 0.7f);
+            Assert.True(run.Until(() => lever.activated, 2f), "seat 0 did not reach the switch");
+            Rewired.ReInput.players.GetPlayer(0).SetAxis("Left Stick Y", 0f);
+            Assert.Equal(0, lever.activatedBy);
+            Assert.Equal(PlayerManager.instance.players[0].playerColor, lever.GetComponent<Renderer>().material.color);
+            Assert.False(lever.toggleObjects[0].activeSelf);
+            run.AssertNoExceptions();
+        }
+    }
 }
