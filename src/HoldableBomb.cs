@@ -31,6 +31,7 @@ public class HoldableBomb : HoldableObjectGravity
 			// destroy again or send another event.
 			if(fuseTimeOnDrop <= 0.0f && !exploded) {
 				exploded = true;
+				Explode();
 				// Only the server may destroy a Bolt entity, so clients ask it through a destroy
 				// event.
 				if(BoltNetwork.isServer) {

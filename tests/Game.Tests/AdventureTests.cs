@@ -104,7 +104,7 @@ public class AdventureTests
         }
     }
 
-    // The pizza dropped in the whale's mouth is eaten: the pizza trophy spawns and the server sends the whale's start, 10
+    // A bomb dropped in the whale's mouth is only destroyed. The pizza dropped there is eaten: the pizza trophy spawns and the server sends the whale's start, 10
     // s on, to everyone; the whale's platform comes on and stays at its first waypoint until then, then moves between
     // its waypoints by the time since (halfway at 2.5 s of its 5 s leg).
     [Fact]
@@ -116,6 +116,12 @@ public class AdventureTests
             GameObject pizza = Scene<ProcessTrigger>("Pizza").gameObject;
             PlatformMovement platform = game.whalePlatform;
             Vector3 start = platform.waypoints[0].transform.position, end = platform.waypoints[1].transform.position;
+            Assert.False(platform.gameObject.activeSelf);
+            HoldableBomb bomb = Object.FindObjectsOfType<HoldableBomb>().Single();
+            bomb.transform.position = game.whalePizza.transform.position;
+            Assert.True(run.Until(() => bomb == null, 1f), "the whale left the bomb");
+            run.Until(() => false, 0.2f);
+            Assert.Null(game.pizzaTrophy);
             Assert.False(platform.gameObject.activeSelf);
             pizza.transform.position = game.whalePizza.transform.position;
             Assert.True(run.Until(() => game.pizzaTrophy != null, 1f));
@@ -385,6 +391,126 @@ public class AdventureTests
             Assert.Equal(0, lever.activatedBy);
             Assert.Equal(PlayerManager.instance.players[0].playerColor, lever.GetComponent<Renderer>().material.color);
             Assert.False(lever.toggleObjects[0].activeSelf);
+            run.AssertNoExceptions();
+        }
+    }
+
+    // Seat 0 picks up the bomb (B), which lights its fuse, carries it to the rock and drops it (B): 1 s after the pickup
+    // it explodes, knocking down the goober within its blast and breaking the rock.
+    [Fact]
+    public void TheBombExplodesAfterItsFuseKnockingDownAndBreakingRocks()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            HoldableBomb bomb = Object.FindObjectsOfType<HoldableBomb>().Single();
+            StringID rock = Object.FindObjectsOfType<StringID>().Single(r => r.id == "DestructableRock");
+            goober.transform.position = bomb.transform.position + new Vector3(0f, -0.3f, -1f);
+            run.Until(() => false, 0.2f);
+            Assert.False(bomb.hasBeenPickedUp);
+            Press(run, "B");
+            Assert.True(bomb.holder == goober.gameObject && bomb.hasBeenPickedUp, "seat 0 did not take the bomb");
+            goober.transform.position = rock.transform.position + new Vector3(0f, -1f, -2f);
+            run.Until(() => false, 0.2f);
+            Press(run, "B");
+            Assert.Null(bomb.holder);
+            run.Until(() => false, 0.3f);
+            Assert.False(bomb.exploded);
+            Assert.False(goober.ragdolling);
+            Assert.True(run.Until(() => bomb == null, 0.5f), "the fuse did not run out");
+            Assert.True(rock == null, "the rock stands");
+            Assert.True(run.Until(() => goober.ragdolling, 0.5f), "the blast knocked nobody down");
+            run.AssertNoExceptions();
+        }
+    }
+
+    // The sword measures its own speed as it is carried; dropped into the sea below y -23 it is gone after 5 s there.
+    [Fact]
+    public void ACarriedSwordHasTheSpeedItIsCarriedAtAndOneLostInTheSeaIsGone()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            HoldableSword sword = Object.FindObjectsOfType<HoldableSword>().Single(s => s.type == WeaponType.MASTER_SWORD);
+            goober.transform.position = sword.transform.position + new Vector3(0f, -0.3f, -1f);
+            run.Until(() => false, 0.2f);
+            Press(run, "B");
+            Assert.Same(goober.gameObject, sword.holder);
+            goober.transform.position = new Vector3(20f, 0f, 20f);
+            goober.transform.rotation = Quaternion.identity;
+            Rewired.ReInput.players.GetPlayer(0).SetAxis("Left Stick Y", 0.7f);
+            run.Until(() => false, 0.5f);
+            Assert.InRange(sword.velocity.z, goober.maxSpeed * 0.6f, goober.maxSpeed * 1.1f);
+            Rewired.ReInput.players.GetPlayer(0).SetAxis("Left Stick Y", 0f);
+            Press(run, "B");
+            Assert.Null(sword.holder);
+
+            sword.transform.position = new Vector3(20f, -24f, 20f);
+            run.Until(() => false, 4.5f);
+            Assert.False(sword == null);
+            Assert.True(run.Until(() => sword == null, 1f));
+            run.AssertNoExceptions();
+        }
+    }
+
+    // The house's voice: the server's first line comes once its 30 s have run from the start, to everyone
+    // (Adventure_HouseVoice), when a goober walks into the house; then at most one every 20 s.
+    [Fact]
+    public void TheHouseSpeaksAfter30sAndThenAtMostEvery20s()
+    {
+        using (var run = new HostRun(""))
+        {
+            EventLog log = EventLog.Start();
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            Vector3 house = Scene<ProcessTrigger>("HouseVoice").transform.position - new Vector3(0f, 1f, 0f);
+            System.Action visit = () =>
+            {
+                goober.transform.position = house;
+                run.Until(() => false, 0.2f);
+                goober.transform.position = game.spawns[0].position;
+                run.Until(() => false, 0.2f);
+            };
+            visit();
+            Assert.Empty(log.Of<Adventure_HouseVoice>());
+            Assert.True(run.Until(() => game.houseVoiceTimer <= 0f, 31f));
+            visit();
+            Adventure_HouseVoice line = log.Of<Adventure_HouseVoice>().Single();
+            Assert.InRange(line.sfx, 0, AudioManager.instance.houseVoice.Count - 1);
+            run.Until(() => false, 15f);
+            visit();
+            Assert.Single(log.Of<Adventure_HouseVoice>());
+            run.Until(() => false, 5f);
+            visit();
+            Assert.Equal(2, log.Of<Adventure_HouseVoice>().Count());
+            run.AssertNoExceptions();
+        }
+    }
+
+    // A goober near the disappearing blocks switches them on; the block it stands on crumbles a step every 0.5 s (the
+    // server's CrumblingTiles_TileEvent) and is gone after the third. Game_ResetDisappearingBlocks puts them back.
+    [Fact]
+    public void ABlockStoodOnCrumblesAwayUntilTheBlocksAreReset()
+    {
+        using (var run = new HostRun(""))
+        {
+            EventLog log = EventLog.Start();
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            DisappearingBlock block = game.disappearingBlocks[1];
+            Assert.All(game.disappearingBlocks, b => Assert.False(b.enabled));
+            goober.transform.position = block.transform.position + new Vector3(0f, 0.6f, 0f);
+            Assert.True(run.Until(() => block.activated, 0.5f));
+            Assert.All(game.disappearingBlocks, b => Assert.True(b.enabled));
+            Assert.True(run.Until(() => !block.gameObject.activeSelf, 2f));
+            Assert.Equal(new[] { 1, 2, 3 }, log.Of<CrumblingTiles_TileEvent>().Where(e => e.index == 1).Select(e => e.numSteps));
+            Assert.True(game.disappearingBlocks[0].gameObject.activeSelf);
+
+            Game_ResetDisappearingBlocks.Create().Send();
+            Assert.True(run.Until(() => block.gameObject.activeSelf, 0.5f));
+            Assert.Equal(0, block.count);
             run.AssertNoExceptions();
         }
     }

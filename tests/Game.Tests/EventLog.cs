@@ -51,4 +51,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(Game_UnderwaterStun evnt) { events.Add(evnt); }
     public override void OnEvent(BG_DiceRoll evnt) { events.Add(evnt); }
     public override void OnEvent(BG_ScoreChange evnt) { events.Add(evnt); }
+    public override void OnEvent(Adventure_HouseVoice evnt) { events.Add(evnt); }
 }
