@@ -9,13 +9,15 @@ namespace Host
     /// island facing +z, and GameManager_Adventure with its world laid out plainly. Along seat 0's lane (x = -1.5): the gems
     /// ("Collectable" triggers, Bolt entities spawned at gemSpawns), the gem trophy's spawn past them, and the trophy hall:
     /// a row of twelve slots across the island, each a podium (TrophyPodium), the slot's point and its "TrophyHall_X"
-    /// trigger. East of the lane, the zones: the spawns of the trophies already lying there (Maze, Arena, Goober, Jungle,
+    /// trigger. Around the lane, the zones: the spawns of the trophies already lying there (Maze, Arena, Goober, Jungle,
     /// Cave, Mountain), the chicken coop (an OverlappingTrigger) with five chickens, the whale (its Animator, the
     /// OverlappingTriggers of its mouth and its pizza, the platform it moves), the mountain's rock area and the rocks'
     /// line, the car goals, the race's checkpoints, the ghost house (its trigger and 14 ghost spawns), the house voice's
-    /// trigger, the ice, the disappearing blocks' centre, a "Respawn" volume under the island and a "RespawnTrophy" one.
-    /// Also the seven split-screen player cameras (CameraFollower_Adventure with its death effect, tint and canvas), the
-    /// overview camera of the intro, the race timer and the trophies, gem, rock and ghost prefabs, kept in the scene.
+    /// trigger, the ice, the disappearing blocks round their centre, the arena's killzone, the zones' music triggers, a
+    /// car, a pizza, a sword, a hammer, a bomb by a breakable rock, a switch and its gate, a checkpoint, and under the
+    /// island a "Respawn" volume and a "RespawnTrophy" one. Also the seven split-screen player cameras
+    /// (CameraFollower_Adventure with its death effect, tint and canvas), the overview camera of the intro, the race timer
+    /// and the trophies, gem, rock and ghost prefabs, kept in the scene.
     /// </summary>
     public static class AdventureScene
     {
@@ -224,6 +226,9 @@ namespace Host
                 block.AddComponent<ProcessCollision>().id = "DisappearingBlock";
                 game.disappearingBlocks.Add(block.AddComponent<DisappearingBlock>());
             }
+            // Each zone's music starts at its trigger (Music_0 the house's ... Music_9 the whale's), in a row along x = 10.
+            for (int i = 0; i < 10; i++) SceneParts.Trigger(zones, "Music_" + i, new Vector3(10f, 1f, -45f + 10f * i), new Vector3(4f, 2f, 4f));
+            game.arenaKillzones.Add(Overlap(zones, "Arena Killzone", new Vector3(-25f, 1f, 10f), new Vector3(8f, 2f, 8f)));
             game.houseVoicePos = SceneParts.Point(zones, "House Voice", new Vector3(-10f, 2f, -50f), Quaternion.identity);
             SceneParts.Trigger(zones, "HouseVoice", new Vector3(-10f, 1f, -50f), new Vector3(4f, 2f, 4f));
             SceneParts.Trigger(zones, "IceVolume", new Vector3(-25f, 1f, 30f), new Vector3(10f, 2f, 10f));

@@ -54,22 +54,22 @@ public class AdventureTests
     }
 
     // From the lobby, seat 0 alone on the island (the setup's Island cruise loads it the same way).
-    private static GameManager_Adventure Island(HostRun run)
+    private static GameManager_Adventure Island(HostRun run, int seats = 1)
     {
         Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
-        PlayerManager.instance.networkData.state.totalPlayers = 1;
+        PlayerManager.instance.networkData.state.totalPlayers = seats;
         for (int i = 0; i < 4; i++)
         {
             PlayerManager.instance.players[i].isAI = false;
-            PlayerManager.instance.players[i].isEnabled = i == 0;
+            PlayerManager.instance.players[i].isEnabled = i < seats;
         }
         GamesManager.instance.LoadAdventure();
         return run.Started<GameManager_Adventure>();
     }
 
-    private static void Press(HostRun run, string button)
+    private static void Press(HostRun run, string button, int seat = 0)
     {
-        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
+        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(seat);
         pad.SetButton(button, true);
         run.Until(() => false, 0.05f);
         pad.SetButton(button, false);
@@ -138,6 +138,17 @@ public class AdventureTests
         }
     }
 
+    // Seat 0 stands beside the car and kicks (Y): it gets in.
+    private static GooberCarController Drive(HostRun run, GameManager_Adventure game)
+    {
+        GooberCarController car = Object.FindObjectsOfType<GooberCarController>().Single();
+        game.controllers[0].transform.position = car.transform.position + new Vector3(0f, -0.55f, -2.2f);
+        run.Until(() => false, 0.2f);
+        Press(run, "Y");
+        Assert.True(run.Until(() => car.driver == 0, 1f), "seat 0 did not get in");
+        return car;
+    }
+
     // Seat 0 kicks (Y) beside the car and drives it. The car trophy spawns once the driven car has been through all nine
     // goals. The race: each checkpoint in turn adds 15 s and shows the next, the server sending the frame the time runs
     // out at; through the last one the race is won and its trophy spawns.
@@ -147,14 +158,8 @@ public class AdventureTests
         using (var run = new HostRun(""))
         {
             GameManager_Adventure game = Island(run);
-            GooberCarController car = Object.FindObjectsOfType<GooberCarController>().Single();
-            NetworkedGooberAdventureController goober = game.controllers[0];
-            goober.transform.position = car.transform.position + new Vector3(0f, -0.55f, -2.2f);
-            run.Until(() => false, 0.2f);
-            Press(run, "Y");
-            Assert.True(run.Until(() => car.driver == 0, 1f), "seat 0 did not get in");
-            Assert.Same(car.gameObject, goober.driving);
-
+            GooberCarController car = Drive(run, game);
+            Assert.Same(car.gameObject, game.controllers[0].driving);
             for (int i = 0; i < 9; i++)
             {
                 Assert.Null(game.carTrophy);
@@ -511,6 +516,80 @@ public class AdventureTests
             Game_ResetDisappearingBlocks.Create().Send();
             Assert.True(run.Until(() => block.gameObject.activeSelf, 0.5f));
             Assert.Equal(0, block.count);
+            run.AssertNoExceptions();
+        }
+    }
+
+    // Seat 0's steps pick the music: at the start only the house's track is heard; in a zone's music trigger its track
+    // fades in as the last one fades out.
+    [Fact]
+    public void TheMusicFollowsSeat0FromZoneToZone()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            float full = AudioManager.instance.gameMusicVolume * AudioManager.instance.gameMusicVolumeScale;
+            Assert.Equal(full, game.houseMusic.source.volume);
+            Assert.All(Enumerable.Range(1, 9), i => Assert.Equal(0f, game.GetMusicTrack(i).source.volume));
+            game.controllers[0].transform.position = Scene<ProcessTrigger>("Music_2").transform.position - new Vector3(0f, 1f, 0f);
+            Assert.True(run.Until(() => game.currentMusic == 2, 2f));
+            Assert.Equal(full, game.caveMusic.source.volume);
+            Assert.True(game.houseMusic.source.volume <= 0f);
+            run.AssertNoExceptions();
+        }
+    }
+
+    // Seat 1 swings the hammer (X) and its head meets seat 0: seat 0 is knocked down, or killed inside the arena's
+    // killzone.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AHammerSwungAtAGooberKnocksItDownOrKillsItInTheArena(bool arena)
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run, 2);
+            NetworkedGooberAdventureController target = game.controllers[0], swinger = game.controllers[1];
+            HoldableSword hammer = Object.FindObjectsOfType<HoldableSword>().Single(s => s.type == WeaponType.HAMMER);
+            swinger.transform.position = hammer.transform.position + new Vector3(0f, -0.3f, -1f);
+            run.Until(() => false, 0.2f);
+            Press(run, "B", 1);
+            Assert.True(run.Until(() => hammer.holder == swinger.gameObject, 1f), "seat 1 did not take the hammer");
+            Vector3 spot = arena ? game.arenaKillzones[0].transform.position - new Vector3(0f, 1f, 0f) : new Vector3(-10f, 0f, 30f);
+            swinger.transform.position = spot + new Vector3(-2f, 0f, -4f);
+            target.transform.position = spot;
+            run.Until(() => false, 0.3f);
+            Press(run, "X", 1);
+            Assert.True(run.Until(() => swinger.swingStateMonitor.isInState, 0.5f), "no swing");
+            target.transform.position = hammer.GetComponentInChildren<ProcessTrigger>().transform.position - new Vector3(0f, 0.9f, 0f);
+            Assert.True(run.Until(() => target.ragdolling || target.dead, 0.5f), "the hammer hit nobody");
+            Assert.Equal(arena, target.dead);
+            Assert.False(swinger.ragdolling || swinger.dead);
+            run.AssertNoExceptions();
+        }
+    }
+
+    // A car that runs into a goober faster than about 3.2 a second (speed squared over 10) knocks it down; a slower one
+    // only pushes.
+    [Theory]
+    [InlineData(8f, true)]
+    [InlineData(2f, false)]
+    public void AFastCarKnocksAGooberDown(float speed, bool knocked)
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            Rigidbody car = Object.FindObjectsOfType<GooberCarController>().Single().GetComponent<Rigidbody>();
+            goober.transform.position = car.position + new Vector3(0f, -0.55f, 4f);
+            float start = goober.transform.position.z;
+            bool hit = run.Until(() =>
+            {
+                car.velocity = new Vector3(0f, car.velocity.y, speed);
+                return goober.ragdolling;
+            }, 3f);
+            Assert.Equal(knocked, hit);
+            if (!knocked) Assert.True(goober.transform.position.z > start + 1f, "the car did not reach the goober");
             run.AssertNoExceptions();
         }
     }
