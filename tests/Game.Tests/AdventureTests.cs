@@ -593,4 +593,61 @@ public class AdventureTests
             run.AssertNoExceptions();
         }
     }
+
+    // Every challenge done and every trophy placed: with the twelfth unlock the Completed trophy spawns, the profile
+    // saves that all are unlocked, and the twelve unlocks' 12000 experience are two levels and 2000.
+    [Fact]
+    public void AllTwelveTrophiesInTheHallSpawnTheCompletedTrophy()
+    {
+        using (var run = new HostRun(""))
+        {
+            GameManager_Adventure game = Island(run);
+            NetworkedGooberAdventureController goober = game.controllers[0];
+            foreach (Transform gem in game.gemSpawns)
+            {
+                goober.transform.position = gem.position - new Vector3(0f, 0.8f, 0f);
+                run.Until(() => false, 0.15f);
+            }
+            Chicken[] chickens = Object.FindObjectsOfType<Chicken>();
+            for (int i = 0; i < 5; i++) chickens[i].transform.position = game.chickenCoop.transform.position + new Vector3(i - 2f, 0f, 0f);
+            Scene<ProcessTrigger>("Pizza").transform.position = game.whalePizza.transform.position;
+            goober.transform.position = game.ghostTrigger.transform.position - new Vector3(0f, 1f, 0f);
+            foreach (int wave in new[] { 1, 3, 5, 8, 10, 13, 14 })
+            {
+                Assert.True(run.Until(() => game.ghosts.Count == wave, 1f), "wave of " + wave);
+                foreach (GhostBehaviour ghost in game.ghosts.ToList()) BoltNetwork.Destroy(ghost.gameObject);
+            }
+            Assert.True(run.Until(() => game.bombTrophy != null, 1f));
+            Assert.True(run.Until(() => !goober.Immobilized(), 10f));
+            GooberCarController car = Drive(run, game);
+            for (int i = 0; i < 9; i++)
+            {
+                car.transform.position = Scene<ProcessTrigger>("CarGoal_" + i).transform.position;
+                run.Until(() => false, 0.1f);
+            }
+            foreach (GameObject checkpoint in game.raceTriggers)
+            {
+                car.transform.position = checkpoint.transform.position;
+                run.Until(() => false, 0.1f);
+            }
+            Assert.True(run.Until(() => game.raceTrophy != null && game.carTrophy != null, 1f));
+            Assert.True(game.gemTrophy != null && game.chickenTrophy != null && game.pizzaTrophy != null);
+
+            foreach (string name in AdventureScene.Trophies)
+            {
+                Assert.Null(game.gooberFaceTrophy);
+                Assert.False(StatsManager.instance.TrophyUnlock_All);
+                Trophy trophy = Object.FindObjectsOfType<Trophy>().Single(t => t.trophyName == name);
+                var slot = (GameObject)typeof(GameManager_Adventure).GetField(name.ToLower() + "TrophyHallPos").GetValue(game);
+                trophy.transform.position = slot.transform.position + new Vector3(0f, 0.3f, 0f);
+                Assert.True(run.Until(() => (bool)typeof(StatsManager).GetField("TrophyUnlock_" + name).GetValue(StatsManager.instance), 0.5f), name);
+            }
+            Assert.True(run.Until(() => game.gooberFaceTrophy != null, 0.5f));
+            Assert.Equal("Completed", game.gooberFaceTrophy.GetComponent<Trophy>().trophyName);
+            Assert.True(StatsManager.instance.TrophyUnlock_All);
+            Assert.Equal(1, PlayerPrefs.GetInt("Stat_TrophyUnlock_All", 0));
+            Assert.Equal((2, 2000), (SaveManager.instance.data.playerLevel, SaveManager.instance.data.playerExp));
+            run.AssertNoExceptions();
+        }
+    }
 }
