@@ -214,6 +214,34 @@ namespace Host
             return new AnimationCurve(new Keyframe(t0, v0, slope, slope), new Keyframe(t1, v1, slope, slope));
         }
 
+        // The intro text the manager finds under it (a MovementSequencer) and plays once everyone is in: shown at once, gone
+        // 3.5 s later; the Gauntlet and the adventure put their overview camera away 3 s into it.
+        internal static void Intro(GameObject manager)
+        {
+            GameObject intro = Child(manager, "Intro Text", Vector3.zero);
+            intro.AddComponent<MovementSequencer>();
+            Child(intro, "Shown", Vector3.zero).AddComponent<MovementSequenceElement>();
+            Child(intro, "Gone", Vector3.zero).AddComponent<MovementSequenceElement>().time = 3.5f;
+        }
+
+        // The seven split-screen player cameras of the Gauntlet and the adventure, as their managers number them (full
+        // screen, two halves, four quarters): each a follower T behind and above its goober, with its canvas, death
+        // effect and tint.
+        internal static void PlayerCameras<T>(System.Collections.Generic.List<T> cameras) where T : CameraFollower
+        {
+            for (int i = 0; i < 7; i++)
+            {
+                GameObject cam = new GameObject("Player Camera " + (i + 1));
+                cam.AddComponent<Camera>();
+                T follower = cam.AddComponent<T>();
+                follower.offset = new Vector3(0f, 4f, -7f);
+                follower.canvas = Child(cam, "Canvas", Vector3.zero).AddComponent<Canvas>();
+                cam.AddComponent<DeathScreenEffect>().effect = new Material { name = "Death Screen" };
+                cam.AddComponent<ScreenTint>().effect = new Material { name = "Tint" };
+                cameras.Add(follower);
+            }
+        }
+
         // A prefab asset with parts and scripts that the scene's scripts instantiate: held under an inactive object, so
         // it does not play in the scene, while its copies come out active.
         internal static GameObject Template(string name)

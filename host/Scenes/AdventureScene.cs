@@ -42,27 +42,13 @@ namespace Host
             game.playerController.enableKick = true;
             game.playerController.kick = ControllerLogicBase.Button.Y;
 
-            // The intro text plays once everyone is in; the overview camera goes 3 s into it.
-            GameObject intro = SceneParts.Child(go, "Intro Text", Vector3.zero);
-            intro.AddComponent<MovementSequencer>();
-            SceneParts.Child(intro, "Shown", Vector3.zero).AddComponent<MovementSequenceElement>();
-            SceneParts.Child(intro, "Gone", Vector3.zero).AddComponent<MovementSequenceElement>().time = 3.5f;
+            SceneParts.Intro(go);
 
             game.listener = new GameObject("Audio Listener").AddComponent<AudioListener>();
             game.scoresTop = SceneParts.Scores(canvas);
             game.clockMidPos = SceneParts.Child(canvas.gameObject, "Clock Mid Position", new Vector3(0f, 450f, 0f)).AddComponent<RectTransform>();
             game.raceTimerUI = SceneParts.Text(canvas.gameObject, "Race Timer", new Vector3(0f, 400f, 0f));
-            for (int i = 0; i < 7; i++)
-            {
-                GameObject cam = new GameObject("Player Camera " + (i + 1));
-                cam.AddComponent<Camera>();
-                CameraFollower_Adventure follower = cam.AddComponent<CameraFollower_Adventure>();
-                follower.offset = new Vector3(0f, 4f, -7f);
-                follower.canvas = SceneParts.Child(cam, "Canvas", Vector3.zero).AddComponent<Canvas>();
-                cam.AddComponent<DeathScreenEffect>().effect = new Material { name = "Death Screen" };
-                cam.AddComponent<ScreenTint>().effect = new Material { name = "Tint" };
-                game.cameras.Add(follower);
-            }
+            SceneParts.PlayerCameras(game.cameras);
             game.splashVFX = SceneParts.Prop("Splash VFX");
             game.poofVFX = SceneParts.Prop("Poof VFX");
             game.bombExplosion = SceneParts.Prop("Bomb Explosion");

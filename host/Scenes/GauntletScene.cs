@@ -31,11 +31,7 @@ namespace Host
             game.gameCamera = rig;
             game.spawnStartPosition = SceneParts.Point(go, "Spawn Start Position", Vector3.zero, Quaternion.identity);
 
-            // The intro text plays once everyone is in; the overview camera goes 3 s into it.
-            GameObject intro = SceneParts.Child(go, "Intro Text", Vector3.zero);
-            intro.AddComponent<MovementSequencer>();
-            SceneParts.Child(intro, "Shown", Vector3.zero).AddComponent<MovementSequenceElement>();
-            SceneParts.Child(intro, "Gone", Vector3.zero).AddComponent<MovementSequenceElement>().time = 3.5f;
+            SceneParts.Intro(go);
 
             GameObject start = Room("Start Room", 10f);
             Floor(start, 0f, 10f);
@@ -61,17 +57,7 @@ namespace Host
                 GameObject head = SceneParts.Child(bar.gameObject, "Head", Vector3.zero);
                 game.playerHeads.Add(GooberPrefab.Look(head, GooberPrefab.Model(head)));
             }
-            for (int i = 0; i < 7; i++)
-            {
-                GameObject cam = new GameObject("Player Camera " + (i + 1));
-                cam.AddComponent<Camera>();
-                CameraFollower follower = cam.AddComponent<CameraFollower>();
-                follower.offset = new Vector3(0f, 4f, -7f);
-                follower.canvas = SceneParts.Child(cam, "Canvas", Vector3.zero).AddComponent<Canvas>();
-                cam.AddComponent<DeathScreenEffect>().effect = new Material { name = "Death Screen" };
-                cam.AddComponent<ScreenTint>().effect = new Material { name = "Tint" };
-                game.cameras.Add(follower);
-            }
+            SceneParts.PlayerCameras(game.cameras);
 
             game.winnerCanvas = SceneParts.Child(canvas.gameObject, "Winner Canvas", Vector3.zero);
             game.winnerText = SceneParts.Text(game.winnerCanvas, "Winner Text", Vector3.zero);
