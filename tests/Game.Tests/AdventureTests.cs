@@ -104,7 +104,8 @@ public class AdventureTests
         }
     }
 
-    // A bomb dropped in the whale's mouth is only destroyed. The pizza dropped there is eaten: the pizza trophy spawns and the server sends the whale's start, 10
+    // The whale opens its mouth while someone is in front of it. A bomb dropped in its mouth is only destroyed. The
+    // pizza dropped there is eaten: the pizza trophy spawns and the server sends the whale's start, 10
     // s on, to everyone; the whale's platform comes on and stays at its first waypoint until then, then moves between
     // its waypoints by the time since (halfway at 2.5 s of its 5 s leg).
     [Fact]
@@ -117,6 +118,10 @@ public class AdventureTests
             PlatformMovement platform = game.whalePlatform;
             Vector3 start = platform.waypoints[0].transform.position, end = platform.waypoints[1].transform.position;
             Assert.False(platform.gameObject.activeSelf);
+            game.controllers[0].transform.position = game.whaleTrigger.transform.position - new Vector3(0f, 1f, 0f);
+            Assert.True(run.Until(() => game.whale.GetBool("Open"), 0.5f), "the whale stays shut");
+            game.controllers[0].transform.position = game.spawns[0].position;
+            Assert.True(run.Until(() => !game.whale.GetBool("Open"), 0.5f), "the whale stays open");
             HoldableBomb bomb = Object.FindObjectsOfType<HoldableBomb>().Single();
             bomb.transform.position = game.whalePizza.transform.position;
             Assert.True(run.Until(() => bomb == null, 1f), "the whale left the bomb");
@@ -151,7 +156,8 @@ public class AdventureTests
 
     // Seat 0 kicks (Y) beside the car and drives it. The car trophy spawns once the driven car has been through all nine
     // goals. The race: each checkpoint in turn adds 15 s and shows the next, the server sending the frame the time runs
-    // out at; through the last one the race is won and its trophy spawns.
+    // out at, which the race timer counts down to; when it runs out the race is back at its first checkpoint; through
+    // the last one in time the race is won and its trophy spawns.
     [Fact]
     public void TheDrivenCarHitsTheGoalsAndWinsTheRace()
     {
@@ -167,6 +173,16 @@ public class AdventureTests
                 Assert.True(run.Until(() => game.cargoals[i], 1f), "goal " + i);
             }
             Assert.True(run.Until(() => game.carTrophy != null, 1f));
+
+            // The first checkpoint alone, then the time runs out: the race is back at its first checkpoint.
+            car.transform.position = game.raceTriggers[0].transform.position;
+            Assert.True(run.Until(() => game.raceTriggers[1].activeSelf, 1f));
+            run.Until(() => false, 0.1f);
+            Assert.True(game.raceTimerUI.gameObject.activeSelf);
+            Assert.InRange(float.Parse(game.raceTimerUI.text, System.Globalization.CultureInfo.InvariantCulture), 14f, 15f);
+            car.transform.position = car.transform.position + new Vector3(0f, 0f, 6f);
+            Assert.True(run.Until(() => game.raceTriggers[0].activeSelf && !game.raceTriggers[1].activeSelf, 16f));
+            Assert.True(run.Until(() => !game.raceTimerUI.gameObject.activeSelf, 0.2f), game.raceTimerUI.text);
 
             for (int i = 0; i < 3; i++)
             {
