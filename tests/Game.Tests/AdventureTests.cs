@@ -208,7 +208,7 @@ public class AdventureTests
 
     // The ghost house: while someone is in it the server sends waves of 1, 3, 5, 8, 10 and 13 ghosts, each when the last
     // is gone, then all its spawns but one as ghosts and the boss; once those are gone the bomb trophy spawns. Leaving
-    // starts the waves over, and the ghosts left go 4 s later.
+    // starts the waves over, and the ghosts left go 4 s after the house is empty.
     [Fact]
     public void TheGhostWavesEndInTheBombTrophy()
     {
@@ -216,7 +216,7 @@ public class AdventureTests
         {
             GameManager_Adventure game = Island(run);
             NetworkedGooberAdventureController goober = game.controllers[0];
-            Vector3 house = game.ghostTrigger.transform.position - new Vector3(0f, 1f, 0f);
+            Vector3 house = game.ghostTrigger.transform.position + new Vector3(3f, -1f, 4f);
             goober.transform.position = house;
             Assert.True(run.Until(() => game.ghosts.Count == 1, 1f));
             BoltNetwork.Destroy(game.ghosts[0].gameObject);
@@ -224,7 +224,7 @@ public class AdventureTests
             goober.transform.position = game.spawns[0].position;
             run.Until(() => false, 3.5f);
             Assert.Equal(3, game.ghosts.Count(g => g != null));
-            Assert.True(run.Until(() => game.ghosts.Count == 0, 1f));
+            Assert.True(run.Until(() => game.ghosts.Count == 0, 5f));
 
             goober.transform.position = house;
             foreach (int wave in new[] { 1, 3, 5, 8, 10, 13, 14 })
@@ -627,7 +627,7 @@ public class AdventureTests
             Chicken[] chickens = Object.FindObjectsOfType<Chicken>();
             for (int i = 0; i < 5; i++) chickens[i].transform.position = game.chickenCoop.transform.position + new Vector3(i - 2f, 0f, 0f);
             Scene<ProcessTrigger>("Pizza").transform.position = game.whalePizza.transform.position;
-            goober.transform.position = game.ghostTrigger.transform.position - new Vector3(0f, 1f, 0f);
+            goober.transform.position = game.ghostTrigger.transform.position + new Vector3(3f, -1f, 4f);
             foreach (int wave in new[] { 1, 3, 5, 8, 10, 13, 14 })
             {
                 Assert.True(run.Until(() => game.ghosts.Count == wave, 1f), "wave of " + wave);
