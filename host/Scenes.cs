@@ -62,6 +62,7 @@ namespace Host
             SceneManager.RegisterScene("Arena", ArenaScene.Build);
             SceneManager.RegisterScene("TempleOfGoobers", TempleOfGoobersScene.Build);
             SceneManager.RegisterScene("ControlRemapping", ControlRemappingScene.Build);
+            SceneManager.RegisterScene("Adventure", AdventureScene.Build);
             SceneManager.RegisterScene("OnlineSetup", OnlineSetupScene.Build);
             SceneManager.RegisterScene("OnlineCharacterSetup", OnlineCharacterSetupScene.Build);
             SceneManager.RegisterScene("ShutdownNetwork", ShutdownNetworkScene.Build);

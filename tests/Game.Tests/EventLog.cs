@@ -53,4 +53,5 @@ internal sealed class EventLog : Bolt.GlobalEventListener
     public override void OnEvent(BG_ScoreChange evnt) { events.Add(evnt); }
     public override void OnEvent(InitializePlayerDrink evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerDrinkEvent evnt) { events.Add(evnt); }
+    public override void OnEvent(Adventure_HouseVoice evnt) { events.Add(evnt); }
 }
