@@ -33,6 +33,7 @@ namespace Host
             Steamworks.SteamApps.gameLanguage = options.SteamLanguage ?? string.Empty;
             if (options.Seed != 0) UnityEngine.Random.InitState(options.Seed);
             UdpKit.PhotonPoller.roomFolder = options.Lobby ?? Path.Combine(Path.GetTempPath(), "goober-lobby");
+            BoltLauncher.SetUdpPlatform(null);
             ReInput.Reset();
             for (int i = 0; i < options.Joysticks; i++) ReInput.controllers.AddJoystick("Gamepad " + (i + 1));
             Now = 0f;

@@ -32,6 +32,9 @@ namespace Host
         public string SteamLanguage;
         // Gamepads connected at boot (ids 0..n-1), which Rewired assigns to players 0..n-1.
         public int Joysticks;
+        // The developers' harness: NetworkManager.useBoltMenu and isTesting, and BoltMenu in the Boot scene in place of the
+        // single-player start.
+        public bool BoltMenu;
 
         public static HostOptions Parse(string[] args)
         {
@@ -52,6 +55,7 @@ namespace Host
                     case "--steam-name": o.SteamName = value; i++; break;
                     case "--seed": o.Seed = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     case "--steam-language": o.SteamLanguage = value; i++; break;
+                    case "--bolt-menu": o.BoltMenu = true; break;
                     case "--joysticks": o.Joysticks = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
                     default: throw new System.ArgumentException("unknown option " + args[i]);
                 }

@@ -15,7 +15,8 @@ namespace Host
     /// "Mouse_Horizontal") and "joystickN" an element of the joystick with id N ("Right_Shoulder", "Left_Stick_X"), as a
     /// user presses the devices a player's controller maps read (Return also types a line end). "type" in place of the
     /// player types the text that follows ('_' for a space) on the keyboard, or, with a field's name after it, clicks the
-    /// input field of that name and types the text into it.
+    /// input field of that name and types the text into it. "gui" in place of the player clicks the IMGUI button with that
+    /// label ("gui Start_Server") in the frame's OnGUI.
     /// </summary>
     public sealed class InputScript
     {
@@ -38,7 +39,7 @@ namespace Host
                 float every = range.Length == 3 ? float.Parse(range[2], CultureInfo.InvariantCulture) : 1f;
                 for (float t = time; t <= end; t += every)
                 {
-                    if (player == "type")
+                    if (player == "type" || player == "gui")
                     {
                         steps.Add((t, player, action, 0f, parts.Length > 3 ? parts[3] : null));
                     }
@@ -86,6 +87,7 @@ namespace Host
                 }
                 else if (s.player == "type" && s.field != null) UnityEngine.Object.FindObjectsOfType<TMPro.TMP_InputField>().First(f => f.name == s.field).text = s.action;
                 else if (s.player == "type") UnityEngine.Input.TypeText(s.action);
+                else if (s.player == "gui") UnityEngine.GUILayout.clicked = s.action;
                 else if (s.player == "mouse") ReInput.controllers.Mouse.SetElement(s.action, s.value);
                 else if (s.player.StartsWith("joystick")) ReInput.controllers.GetJoystick(int.Parse(s.player.Substring(8), CultureInfo.InvariantCulture)).SetElement(s.action, s.value);
                 else

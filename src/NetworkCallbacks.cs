@@ -106,7 +106,7 @@ public class NetworkCallbacks : GlobalEventListener
 
 		ServerConnectToken serverToken = connection.ConnectToken as ServerConnectToken;
 
-		if(serverToken.direct)
+		if(serverToken != null && serverToken.direct)
 		{
 			NetworkManager.instance.LogGoogleEvent ("NetworkCallbacks", "ConnectSuccessDirect", string.Empty);
 		}
@@ -345,6 +345,8 @@ public class NetworkCallbacks : GlobalEventListener
 			BoltNetwork.Refuse(endpoint, refuseToken);
 			return;
 		}
+
+		if(token == null) token = new ServerConnectToken(-1, -1, -1, -1, 1, string.Empty);
 
 		ServerConnectToken serverToken = (ServerConnectToken)token;
 		DLog.Log (serverToken.player1 + ":" + serverToken.player2 + ":" + serverToken.player3 + ":" + serverToken.player4 + ":" + serverToken.numPlayers + ":" + serverToken.direct);

@@ -81,6 +81,14 @@ namespace Host
 
             NetworkManager network = Add<NetworkManager>(managers, "NetworkManager");
             if (GameHost.Options.Port != 0) network.serverPort = GameHost.Options.Port;
+            // The developers' harness (--bolt-menu): Bolt's Start Server / Start Client buttons, and no single-player start;
+            // its test mode seats one local player on each instance (BoltSetup: testTotalPlayers in all).
+            network.useBoltMenu = network.isTesting = GameHost.Options.BoltMenu;
+            if (network.useBoltMenu)
+            {
+                new GameObject("BoltMenu").AddComponent<BoltMenu>();
+                managers.AddComponent<BoltMenuReport>();
+            }
 
             // The developer tools: the frame time drawn top left, and the network stats overlay Left Shift+N shows.
             Add<FPSDisplay>(managers, "FPS Display");
@@ -170,6 +178,17 @@ namespace Host
                 if (chat.chatLog.text == shown) return;
                 shown = chat.chatLog.text;
                 Report.Out.WriteLine("   chat at {0:F1} s: {1}", GameHost.Now, shown.Split('\n').Last());
+            }
+        }
+
+        // The harness's connections as Bolt reports them: the side, the peer and the seats the server gave the client.
+        public sealed class BoltMenuReport : Bolt.GlobalEventListener
+        {
+            public override void Connected(BoltConnection connection)
+            {
+                Vector4 seats = ((Vector4Token)connection.AcceptToken).v;
+                Report.Out.WriteLine("   bolt connected at {0:F1} s: {1} with {2}, client seats {3}, {4}, {5}, {6}", GameHost.Now,
+                    BoltNetwork.isServer ? "server" : "client", connection, seats.x, seats.y, seats.z, seats.w);
             }
         }
 

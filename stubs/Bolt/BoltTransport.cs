@@ -4,8 +4,9 @@
 // with their attach token, their state properties, bound transforms and triggers). A peer that says goodbye or goes quiet
 // raises Disconnected on the other side. The instances run faster than real time, so connected peers keep their clocks
 // together (one that gets ahead of another waits for it), a connect attempt waits for its answer in real time, and a
-// server whose room waits for its first player runs in real time. Bolt opens a socket only when started on the Photon platform or
-// with a config (the online and BoltMenu starts); the plain single-player server stays a lone peer.
+// server that waits for its first player (its room published, or started on its address) runs in real time. Bolt opens a
+// socket only when started on the Photon platform or with a config (the online and BoltMenu starts); the plain
+// single-player server stays a lone peer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -213,7 +214,7 @@ namespace Bolt
             }
             foreach (var pair in peers.ToArray())
                 if (time - pair.Value.heard > TimeoutSeconds) Drop(pair.Key);
-            if (BoltRuntime.isServer && !joined && Bolt.Matchmaking.BoltMatchmaking.hosted != null)
+            if (BoltRuntime.isServer && !joined && (Bolt.Matchmaking.BoltMatchmaking.hosted != null || !(BoltRuntime.platform is PhotonPlatform)))
             {
                 if (alone == null) alone = (time, Time.time);
                 double ahead = (Time.time - alone.Value.game) - (clock.Elapsed.TotalSeconds - alone.Value.real);

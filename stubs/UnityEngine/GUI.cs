@@ -1,5 +1,5 @@
-// Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUIStyle, TextAnchor): nothing is drawn and no button is ever
-// clicked; GUI.labels keeps the labels' text drawn this frame.
+// Stand-in for Unity's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUIStyle, TextAnchor): nothing is drawn; GUI.labels keeps the
+// labels' text drawn this frame, and a button is clicked by its label (GUILayout.clicked, which the host sets) for one frame's OnGUI.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,11 +31,14 @@ namespace UnityEngine
 
     public class GUILayout
     {
+        // The label of the button the user clicks this frame (cleared after the frame's OnGUI calls).
+        public static string clicked;
+
         public static void BeginArea(Rect screenRect) { }
 
         public static void EndArea() { }
 
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return text == clicked; }
 
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
 

@@ -148,6 +148,9 @@ namespace UnityEngine
                     foreach (MonoBehaviour b in cameras[i].GetComponents<MonoBehaviour>())
                         if (b.started && Runs(b)) Lifecycle.Send(b, "OnRenderImage", null, null);
             Call("OnGUI");
+            GUILayout.clicked = null;
+            // What a click made (Bolt's start, its global listeners) starts before the next frame's scene load.
+            RunStarts();
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

@@ -20,11 +20,11 @@ public class OnlineTests
         private readonly string data = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Lines = new List<string>();
 
-        public Instance(string script, int port, string lobby, string steamName, int maxSeconds = 200)
+        public Instance(string script, int port, string lobby, string steamName, int maxSeconds = 200, params string[] options)
         {
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
             foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--input", HostRun.RepoFile("host", "online", script),
-                "--frame", "0.05", "--max-seconds", maxSeconds.ToString(), "--quiet", "--port", port.ToString(), "--lobby", lobby, "--steam-name", steamName, "--data", data })
+                "--frame", "0.05", "--max-seconds", maxSeconds.ToString(), "--quiet", "--port", port.ToString(), "--lobby", lobby, "--steam-name", steamName, "--data", data }.Concat(options))
                 start.ArgumentList.Add(arg);
             process = Process.Start(start);
             process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (Lines) Lines.Add(e.Data); };
@@ -235,5 +235,26 @@ public class OnlineTests
             run.AssertNoExceptions();
         }
         Directory.Delete(lobby, true);
+    }
+
+    // The developers' harness (--bolt-menu): this instance clicks BoltMenu's Start Server, which loads BoltSetup and the
+    // online lobby; the other clicks Start Client, which connects to 127.0.0.1:27000 with no token. The server gives it
+    // seat 1, it follows the server into the lobby, and its goober reaches the server.
+    [Fact]
+    public void BoltMenusStartServerAndStartClientConnectTwoInstances()
+    {
+        using (var run = new HostRun(new HostOptions { InputScript = InputScript.Read(HostRun.RepoFile("host", "online", "boltmenu-server.txt")), BoltMenu = true }))
+        {
+            Assert.True(run.Until(() => HostRun.InScene("OnlineCharacterSetup"), 30f));
+            using (var client = new Instance("boltmenu-client.txt", 27215, lobby, "Bob", 30, "--bolt-menu"))
+            {
+                Assert.True(Within(() => GameManagerBase.instance.characters[1] != null, 30), "the client's goober never came: " + string.Join("\n", client.Lines));
+                Assert.True(PlayerManager.instance.networkData.state.playerData[1].isAssigned);
+                Assert.Single(BoltNetwork.connections);
+                Assert.True(Within(() => client.Printed("== scene OnlineCharacterSetup"), 30), string.Join("\n", client.Lines));
+                Assert.True(client.Printed("bolt connected") && client.Printed("127.0.0.1:27000], client seats 1, -1, -1, -1"));
+            }
+            run.AssertNoExceptions();
+        }
     }
 }
