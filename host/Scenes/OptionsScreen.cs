@@ -18,15 +18,15 @@ namespace Host
             go.transform.SetParent(canvas.transform, false);
             go.SetActive(false);
             OptionsMenu options = go.AddComponent<OptionsMenu>();
-            Text(go, "Title", "LOBBY_OPTIONS", new Vector3(0f, 420f, 0f));
+            CharacterSetupScene.Text(go, "Title", "LOBBY_OPTIONS", new Vector3(0f, 420f, 0f));
             string[] rows = { "OPT_RESOLUTION", "OPT_FULLSCREEN", "OPT_QUALITY", "OPT_FPS", "OPT_CAMERA", "OPT_MUSIC", "OPT_SFX", "OPT_LANGUAGE",
                 "OPT_ICONS", "OPT_SCREENSHAKE", "OPT_COLORBLIND", "OPT_CONTROLS", "LOBBY_APPLY", "OPT_BACK" };
             for (int i = 0; i < rows.Length; i++)
             {
-                options.items.Add(Text(go, "Label " + (i + 1), rows[i], new Vector3(-200f, 340f - 55f * i, 0f)));
-                if (i <= OptionsMenu.COLORBLIND) options.values.Add(Text(go, "Value " + (i + 1), null, new Vector3(200f, 340f - 55f * i, 0f)));
+                options.items.Add(CharacterSetupScene.Text(go, "Label " + (i + 1), rows[i], new Vector3(-200f, 340f - 55f * i, 0f)));
+                if (i <= OptionsMenu.COLORBLIND) options.values.Add(CharacterSetupScene.Text(go, "Value " + (i + 1), null, new Vector3(200f, 340f - 55f * i, 0f)));
             }
-            TextMeshProUGUI hint = Text(go, "Hint", null, new Vector3(0f, -450f, 0f));
+            TextMeshProUGUI hint = CharacterSetupScene.Text(go, "Hint", null, new Vector3(0f, -450f, 0f));
             hint.gameObject.AddComponent<SetLocalizedTextMultiple>().id = new[] { "OPT_HINT_CHOOSE", "OPT_HINT_CHANGE" };
             options.controls = Controls(go, options);
             canvas.AddComponent<OptionsReport>().menu = options;
@@ -54,13 +54,6 @@ namespace Host
             controls.waitingForInput.GetComponent<TextMeshProUGUI>().text = "Press a key or a button...";
             controls.detected = SceneParts.Text(go, "Detected", new Vector3(0f, -450f, 0f));
             return controls;
-        }
-
-        private static TextMeshProUGUI Text(GameObject parent, string name, string id, Vector3 position)
-        {
-            TextMeshProUGUI text = SceneParts.Text(parent, name, position);
-            if (id != null) text.gameObject.AddComponent<SetLocalizedText>().id = id;
-            return text;
         }
     }
 
