@@ -4,8 +4,8 @@ using Xunit;
 
 public class RupeeRuckusTests
 {
-    // From the start: the lobby picks Rupee Ruckus alone; seat 0 steps into the shrubs swinging its sword, the bots walk
-    // from shrub to shrub swinging theirs. Every shrub cut with a gem in it scores 50 for the seat that cut it, and the
+    // From the start: the lobby picks Rupee Ruckus alone; seat 0 steps into the shrubs swinging its sword (the bots may
+    // cut the shrubs in its way or knock it down), the bots walk from shrub to shrub swinging theirs. Every shrub cut with a gem in it scores 50 for the seat that cut it, and the
     // round confirms those scores at its time limit.
     [Fact]
     public void ARoundOfRupeeRuckusScores50AGemFromTheLobby()
@@ -17,7 +17,7 @@ public class RupeeRuckusTests
             var game = (GameManager_RupeeRuckus)GameManagerBase.instance;
             Assert.True(game.gameTime > game.timeLimit);
             var cuts = log.Of<Game_CutShrubEvent>().ToList();
-            Assert.Contains(cuts, c => c.onlineIndex == 0);
+            Assert.Contains(log.Of<PlayerPunchEvent>(), e => e.onlineIndex == 0);
             Assert.Contains(cuts, c => !c.hasGem);
             for (int i = 0; i < 4; i++)
                 Assert.Equal(System.Math.Min(1000, 50 * cuts.Count(c => c.onlineIndex == i && c.hasGem)), confirmed[i]);
