@@ -5,12 +5,6 @@ using Xunit;
 
 public class AvalancheTests
 {
-    // The score the rule gives a seat standing at game time t: t/(timeLimit - 0.5) of 1000, at most 1000.
-    private static int TimeScore(GameManager_Avalanche game, float t)
-    {
-        return Mathf.Min(1000, (int)(t / (game.timeLimit - 0.5f) * 1000));
-    }
-
     // From the start: the lobby picks Avalanche alone; seat 0 runs down the mountainside, jumping, for 10 s and stops,
     // the bots run from ledge to ledge. The avalanche comes down behind them and downs whoever it reaches (its launch is
     // 40 up); each seat confirms the time score of when it went down, and 1000 if it never did.
@@ -24,17 +18,7 @@ public class AvalancheTests
             var game = (GameManager_Avalanche)GameManagerBase.instance;
             var standing = new float[4];
             var down = new float[4];
-            Assert.True(run.Until(() =>
-            {
-                for (int i = 0; i < 4; i++)
-                {
-                    NetworkedGooberController c = game.controllers[i];
-                    if (c != null && !c.dead && !c.ragdolling) standing[i] = game.gameTime;
-                    else if (c != null && down[i] <= standing[i]) down[i] = game.gameTime;
-                }
-                return PlayerManager.scoreConfirmations.ContainsKey(0);
-            }, 150f));
-            List<int> confirmed = PlayerManager.scoreConfirmations[0];
+            List<int> confirmed = run.UntilConfirmedNotingDowns(game.controllers, standing, down);
 
             Assert.Contains(log.Of<PlayerJumpEvent>(), e => e.onlineIndex == 0);
             Assert.True(standing[0] > 10f, "seat 0 was caught at " + standing[0]);
@@ -47,7 +31,7 @@ public class AvalancheTests
                     continue;
                 }
                 Assert.Contains(log.Of<PlayerDieEvent>(), e => e.onlineIndex == i && e.ragdollForce.y == 40f);
-                Assert.InRange(confirmed[i], TimeScore(game, standing[i]), TimeScore(game, down[i]));
+                Assert.InRange(confirmed[i], HostRun.TimeScore(game, standing[i]), HostRun.TimeScore(game, down[i]));
             }
             run.AssertNoExceptions();
         }
@@ -127,7 +111,7 @@ public class AvalancheTests
             GameManager_Avalanche game = StartAvalanche(run);
             game.cameraSpeed = 0f;
             Assert.True(run.Until(() => game.gameTime > 1f, 5f));
-            Assert.Equal(TimeScore(game, game.gameTime), game.scores[1]);
+            Assert.Equal(HostRun.TimeScore(game, game.gameTime), game.scores[1]);
 
             game.controllers[1].DoEnterRagdoll(Vector3.up);
             run.Until(() => false, 0.1f);
@@ -138,7 +122,7 @@ public class AvalancheTests
             Assert.False(run.Until(() => game.scores[1] != knocked || PlayerManager.scoreConfirmations.ContainsKey(0), 0.5f));
             Assert.True(run.Until(() => !game.controllers[1].ragdolling, 15f));
             run.Until(() => false, 0.1f);
-            Assert.Equal(TimeScore(game, game.gameTime), game.scores[1]);
+            Assert.Equal(HostRun.TimeScore(game, game.gameTime), game.scores[1]);
 
             game.gameTime = game.timeLimit - 0.1f;
             Assert.True(run.Until(() => PlayerManager.scoreConfirmations.ContainsKey(0), 2f));

@@ -5,12 +5,6 @@ using Xunit;
 
 public class BooksquirmTests
 {
-    // The score the rule gives a seat standing at game time t: t/(timeLimit - 0.5) of 1000, at most 1000.
-    private static int TimeScore(GameManager_Booksquirm game, float t)
-    {
-        return Mathf.Min(1000, (int)(t / (game.timeLimit - 0.5f) * 1000));
-    }
-
     // From the start: the lobby picks Booksquirm alone; seat 0 runs to and fro and jumps, the bots go for the gaps of
     // the wall coming round. The rotor turns and the server gives each wall new gaps as it leaves, in the walls' order;
     // a seat whose head a block meets dies. Each seat confirms the time score of when it went out, and 1000 if it never did.
@@ -24,17 +18,7 @@ public class BooksquirmTests
             var game = (GameManager_Booksquirm)GameManagerBase.instance;
             var standing = new float[4];
             var down = new float[4];
-            Assert.True(run.Until(() =>
-            {
-                for (int i = 0; i < 4; i++)
-                {
-                    NetworkedGooberController c = game.controllers[i];
-                    if (c != null && !c.dead && !c.ragdolling) standing[i] = game.gameTime;
-                    else if (c != null && down[i] <= standing[i]) down[i] = game.gameTime;
-                }
-                return PlayerManager.scoreConfirmations.ContainsKey(0);
-            }, 150f));
-            List<int> confirmed = PlayerManager.scoreConfirmations[0];
+            List<int> confirmed = run.UntilConfirmedNotingDowns(game.controllers, standing, down);
 
             Assert.Contains(log.Of<PlayerJumpEvent>(), e => e.onlineIndex == 0);
             List<int> walls = log.Of<Booksquirm_ChangeBlocks>().Select(e => e.wallId).ToList();
@@ -50,7 +34,7 @@ public class BooksquirmTests
                     continue;
                 }
                 Assert.Contains(log.Of<PlayerDieEvent>(), e => e.onlineIndex == i);
-                Assert.InRange(confirmed[i], TimeScore(game, standing[i]), TimeScore(game, down[i]));
+                Assert.InRange(confirmed[i], HostRun.TimeScore(game, standing[i]), HostRun.TimeScore(game, down[i]));
             }
             run.AssertNoExceptions();
         }
@@ -120,7 +104,7 @@ public class BooksquirmTests
             Assert.True(hit > 0);
             Assert.Equal(new[] { 1 }, log.Of<PlayerDieEvent>().Select(e => e.onlineIndex));
             Assert.False(run.Until(() => game.controllers[0].dead || game.scores[1] != hit, 0.5f));
-            Assert.Equal(TimeScore(game, game.gameTime), game.scores[0]);
+            Assert.Equal(HostRun.TimeScore(game, game.gameTime), game.scores[0]);
 
             if (atTimeLimit)
                 game.gameTime = game.timeLimit - 0.1f;

@@ -5,12 +5,6 @@ using Xunit;
 
 public class BoulderDashTests
 {
-    // The score the rule gives a seat alive at game time t: t/(timeLimit - 0.5) of 1000, at most 1000.
-    private static int TimeScore(GameManager_BoulderDash game, float t)
-    {
-        return Mathf.Min(1000, (int)(t / (game.timeLimit - 0.5f) * 1000));
-    }
-
     // From the start: the lobby picks Boulder Dash alone; seat 0 dodges and jumps, then runs off the floor's near end (if
     // a rock has not flattened it first) and, down, steers its head rock to and fro; the bots flee the rocks and, down,
     // steer theirs at the living. Each seat confirms the time score of when it went down (1000 if it never did), plus 200
@@ -59,7 +53,7 @@ public class BoulderDashTests
                     continue;
                 }
                 Assert.Contains(log.Of<PlayerDieEvent>(), e => e.onlineIndex == i);
-                Assert.InRange(confirmed[i], System.Math.Min(1000, TimeScore(game, alive[i]) + 200 * hitsBefore[i]), System.Math.Min(1000, TimeScore(game, down[i]) + 200 * hits));
+                Assert.InRange(confirmed[i], System.Math.Min(1000, HostRun.TimeScore(game, alive[i]) + 200 * hitsBefore[i]), System.Math.Min(1000, HostRun.TimeScore(game, down[i]) + 200 * hits));
             }
             run.AssertNoExceptions();
         }

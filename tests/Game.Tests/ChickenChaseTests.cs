@@ -41,20 +41,7 @@ public class ChickenChaseTests
     // player, and returns its manager once the round's clock runs.
     private static GameManager_ChickenChase StartChickenChase(HostRun run, bool bot)
     {
-        Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
-        INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
-        state.gameMode = GamesManager.GAMEMODE_ADVENTURE;
-        state.bots = 2;
-        state.totalPlayers = bot ? 1 : 2;
-        for (int i = 0; i < 4; i++)
-        {
-            PlayerManager.instance.players[i].isAI = bot && i == 1;
-            PlayerManager.instance.players[i].isEnabled = i < 2;
-        }
-        state.nextGame = 28;
-        GamesManager.instance.LoadNextGame();
-        Assert.True(run.Until(() => HostRun.InScene("ChickenChase"), 10f));
-        var game = (GameManager_ChickenChase)GameManagerBase.instance;
+        var game = run.Round<GameManager_ChickenChase>(28, bot ? "HB--" : "HH--");
         Assert.True(run.Until(() => game.gameTime > 0f, 10f));
         return game;
     }

@@ -84,6 +84,30 @@ internal sealed class HostRun : IDisposable
         return (T)GameManagerBase.instance;
     }
 
+    // Runs until the round's scores are confirmed and returns them, noting for each seat the last game time it stood
+    // (neither dead nor down) in standing, and in down the time it went down after that.
+    public List<int> UntilConfirmedNotingDowns(List<NetworkedGooberController> controllers, float[] standing, float[] down)
+    {
+        Assert.True(Until(() =>
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                NetworkedGooberController c = controllers[i];
+                if (c != null && !c.dead && !c.ragdolling) standing[i] = GameManagerBase.instance.gameTime;
+                else if (c != null && down[i] <= standing[i]) down[i] = GameManagerBase.instance.gameTime;
+            }
+            return PlayerManager.scoreConfirmations.ContainsKey(0);
+        }, 150f));
+        return PlayerManager.scoreConfirmations[0];
+    }
+
+    // The score the time games (Avalanche, Booksquirm, Spleef, Boulder Dash) give a seat standing at game time t:
+    // t/(timeLimit - 0.5) of 1000, at most 1000.
+    public static int TimeScore(GameManagerBase game, float t)
+    {
+        return Mathf.Min(1000, (int)(t / (game.timeLimit - 0.5f) * 1000));
+    }
+
     public bool Until(Func<bool> done, float seconds)
     {
         return GameHost.RunUntil(done, seconds);

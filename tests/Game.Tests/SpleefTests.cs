@@ -4,12 +4,6 @@ using Xunit;
 
 public class SpleefTests
 {
-    // The score the rule gives a seat standing at game time t: t/(timeLimit - 0.5) of 1000, at most 1000.
-    private static int TimeScore(GameManager_Spleef game, float t)
-    {
-        return Mathf.Min(1000, (int)(t / (game.timeLimit - 0.5f) * 1000));
-    }
-
     // From the start: the lobby picks Spleef alone; seat 0 jumps, runs off the floor's edge and, down, steers its
     // crosshair and drops heads, while the bots run over the crumbling blocks. Each seat confirms the time score of
     // when it went down (the limit's 1000 if it never did), plus 200 for each head of its own that hit a goober.
@@ -23,17 +17,7 @@ public class SpleefTests
             var game = (GameManager_Spleef)GameManagerBase.instance;
             var standing = new float[4];
             var down = new float[4];
-            Assert.True(run.Until(() =>
-            {
-                for (int i = 0; i < 4; i++)
-                {
-                    NetworkedGooberController c = game.controllers[i];
-                    if (c != null && !c.dead && !c.ragdolling) standing[i] = game.gameTime;
-                    else if (c != null && down[i] <= standing[i]) down[i] = game.gameTime;
-                }
-                return PlayerManager.scoreConfirmations.ContainsKey(0);
-            }, 150f));
-            var confirmed = PlayerManager.scoreConfirmations[0];
+            var confirmed = run.UntilConfirmedNotingDowns(game.controllers, standing, down);
 
             Assert.True(game.AllPlayersAreDead() || game.gameTime > game.timeLimit);
             Assert.Contains(game.blocks, b => !b.gameObject.activeSelf);
@@ -44,7 +28,7 @@ public class SpleefTests
             for (int i = 0; i < 4; i++)
             {
                 int hits = log.Of<BubbleBumper_Pickup>().Count(p => p.onlineIndex == i);
-                int low = TimeScore(game, standing[i]), high = down[i] > standing[i] ? TimeScore(game, down[i]) : low;
+                int low = HostRun.TimeScore(game, standing[i]), high = down[i] > standing[i] ? HostRun.TimeScore(game, down[i]) : low;
                 Assert.InRange(confirmed[i], System.Math.Min(1000, low + 200 * hits), System.Math.Min(1000, high + 200 * hits));
             }
             run.AssertNoExceptions();
@@ -119,11 +103,11 @@ public class SpleefTests
         {
             GameManager_Spleef game = StartSpleef(run, false);
             Assert.True(run.Until(() => game.gameTime > 1f, 5f));
-            Assert.Equal(TimeScore(game, game.gameTime), game.scores[1]);
+            Assert.Equal(HostRun.TimeScore(game, game.gameTime), game.scores[1]);
             int frozen = game.scores[1];
             game.controllers[1].Die(Vector3.up);
             Assert.False(run.Until(() => game.scores[1] != frozen, 1f));
-            Assert.Equal(TimeScore(game, game.gameTime), game.scores[0]);
+            Assert.Equal(HostRun.TimeScore(game, game.gameTime), game.scores[0]);
 
             if (atTimeLimit)
                 game.gameTime = game.timeLimit - 0.1f;
