@@ -558,12 +558,13 @@ public class GamesManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The room description the host publishes, brought up to date: name, mode, minutes open,
-    /// whether it has started, privacy and version. Callers add players and password.
+    /// The room description the host publishes, brought up to date: name, mode, seats taken,
+    /// minutes open, whether it has started, privacy and version. Callers add the password.
     /// </summary>
     public ServerInfoToken GetServerInfoToken()
     {
         serverInfo.gameName = NetworkManager.instance.steamUsername;
+        serverInfo.numPlayers = PlayerManager.instance.GetTotalAssigned();
         serverInfo.gameMode = StateAttached ? PlayerManager.instance.networkData.state.gameMode : (int)gameMode;
         serverInfo.gameTime = (int)(elapsedGameTime / 60f);
         serverInfo.gameStarted = gameStarted;

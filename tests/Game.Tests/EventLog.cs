@@ -7,6 +7,8 @@ using UnityEngine;
 internal sealed class EventLog : Bolt.GlobalEventListener
 {
     public readonly List<Bolt.Event> events = new List<Bolt.Event>();
+    // The connects this peer began (BoltNetwork.Connect).
+    public int connectAttempts;
 
     public static EventLog Start()
     {
@@ -21,6 +23,7 @@ internal sealed class EventLog : Bolt.GlobalEventListener
             if (e is T t) yield return t;
     }
 
+    public override void ConnectAttempt(UdpKit.UdpEndPoint endpoint, Bolt.IProtocolToken token) { connectAttempts++; }
     public override void OnEvent(BubbleBumper_Pickup evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerJumpEvent evnt) { events.Add(evnt); }
     public override void OnEvent(PlayerDieEvent evnt) { events.Add(evnt); }

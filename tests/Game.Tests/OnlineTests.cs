@@ -67,9 +67,21 @@ public class OnlineTests
     // boots this one with the script.
     private HostRun JoinerOf(Instance host, string script, int port, string waitFor = "== scene OnlineCharacterSetup")
     {
-        var clock = Stopwatch.StartNew();
-        while (!host.Printed(waitFor) && clock.Elapsed.TotalSeconds < 60) System.Threading.Thread.Sleep(50);
+        WaitFor(host, waitFor);
         return Browser(script, port);
+    }
+
+    // Another client, started with the script as JoinerOf boots this one.
+    private Instance ClientOf(Instance host, string script, string waitFor)
+    {
+        WaitFor(host, waitFor);
+        return new Instance(script, 27216, lobby, "Bob", 90);
+    }
+
+    private static void WaitFor(Instance host, string line)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!host.Printed(line) && clock.Elapsed.TotalSeconds < 60) System.Threading.Thread.Sleep(50);
     }
 
     // Host with a password and join: the private room refuses a join without it, as the code words it, and lets the right
@@ -184,21 +196,40 @@ public class OnlineTests
         Directory.Delete(lobby, true);
     }
 
-    // The admission rules as the joining instance meets them: Find game gets into the one open room; four local players
-    // don't fit beside the host's one; a room whose match has started (the host readied alone and started) is refused;
-    // a room of another version is refused. Each refusal shows as the code words it.
+    // The admission rules as the joining instance meets them: Find game gets into the one open room; a room whose
+    // seats a client with three local players took is listed 4/4 at the host's next update of its room, so one more
+    // player doesn't fit, and 1/4 again at the update after they leave; a room whose match has started (the host readied
+    // alone and started) is refused; a room of another version is refused. Each refusal is the browser's own, worded as
+    // the code words it, with no connect.
     [Theory]
-    [InlineData("host.txt", "== scene OnlineCharacterSetup", "find.txt", null, null)]
-    [InlineData("host.txt", "== scene OnlineCharacterSetup", "join-four.txt", null, "Failure: Room is full!")]
-    [InlineData("host-match.txt", "== scene GooberGrab", "join.txt", null, "Failure: Game already started!")]
-    [InlineData("host.txt", "== scene OnlineCharacterSetup", "join.txt", "0.9.7", "Failure: Version mismatch")]
-    public void TheJoiningInstanceMeetsTheRoomsAdmissionRules(string hostScript, string waitFor, string joinScript, string version, string refusal)
+    [InlineData("host.txt", "== scene OnlineCharacterSetup", "find.txt", null, null, null)]
+    [InlineData("host.txt", "== scene OnlineCharacterSetup", "browse.txt", null, "Failure: Room is full!", "join-three.txt")]
+    [InlineData("host-match.txt", "== scene GooberGrab", "join.txt", null, "Failure: Game already started!", null)]
+    [InlineData("host.txt", "== scene OnlineCharacterSetup", "join.txt", "0.9.7", "Failure: Version mismatch", null)]
+    public void TheJoiningInstanceMeetsTheRoomsAdmissionRules(string hostScript, string waitFor, string joinScript, string version, string refusal, string seated)
     {
         using (var host = new Instance(hostScript, 27214, lobby, "Alice"))
+        using (var client = seated == null ? null : ClientOf(host, seated, waitFor))
         using (var run = JoinerOf(host, joinScript, 27213, waitFor))
         {
             Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene"), 10f));
             if (version != null) OptionsManager.instance.version = version;
+            EventLog log = EventLog.Start();
+            ServerBrowserRoomUI row = null;
+            if (seated != null)
+            {
+                Assert.True(Within(() => OnlineSetup.instance != null && (row = OnlineSetup.instance.serversUI[0]).numPlayers.text == "4/4", 120), "the room was never listed full");
+                // Pad 0 joins the first row as join.txt does: down twice to the row, A, down to Join_Game, A (a button
+                // takes 1 and 0 as an axis does).
+                Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
+                foreach (string press in new[] { "Left Stick Y", "Left Stick Y", "A", "Left Stick Y", "A" })
+                {
+                    pad.SetAxis(press, press == "A" ? 1f : -1f);
+                    GameHost.RunUntil(() => false, 0.1f);
+                    pad.SetAxis(press, 0f);
+                    GameHost.RunUntil(() => false, 0.3f);
+                }
+            }
             var statuses = new List<string>();
             Assert.True(Within(() =>
             {
@@ -206,7 +237,12 @@ public class OnlineTests
                 return HostRun.InScene("OnlineCharacterSetup") || statuses.Any(s => s.StartsWith("Failure"));
             }, 60), "neither joined nor refused");
             if (refusal == null) Assert.Equal(1, PlayerManager.instance.localToOnline[0]);
-            else Assert.Equal(refusal, statuses.First(s => s.StartsWith("Failure")));
+            else
+            {
+                Assert.Equal(refusal, statuses.First(s => s.StartsWith("Failure")));
+                Assert.Equal(0, log.connectAttempts);
+            }
+            if (seated != null) Assert.True(Within(() => row.numPlayers.text == "1/4", 120), "the room stayed full after the client left");
             run.AssertNoExceptions();
         }
         Directory.Delete(lobby, true);
