@@ -20,7 +20,6 @@ public class QuitGameMenu : MonoBehaviour
     public Color unselectedColor = new Color(0.2f, 0.2f, 0.2f);
     public int closeDelayFrames = 10;
 
-    private bool online;
     private int selected;
     private float axisDelay;
 
@@ -38,11 +37,11 @@ public class QuitGameMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Called by each scene that offers quitting, with whether the session is online.
+    /// Called by each scene that offers quitting, with whether the session is online; whether the
+    /// menu holds time is read from the session as it opens, wherever that is.
     /// </summary>
     public void Setup(bool online)
     {
-        this.online = online;
         if (on)
         {
             Close();
@@ -108,7 +107,7 @@ public class QuitGameMenu : MonoBehaviour
         {
             panel.SetActive(true);
         }
-        if (!online)
+        if (NetworkManager.instance.isSinglePlayer)
         {
             GameTimeManager.instance.paused = true;
         }

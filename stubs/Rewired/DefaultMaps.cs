@@ -15,7 +15,7 @@ namespace Rewired
             ("Right Stick X", "LeftArrow", Pole.Negative), ("Right Stick X", "RightArrow", Pole.Positive),
             ("Right Stick Y", "DownArrow", Pole.Negative), ("Right Stick Y", "UpArrow", Pole.Positive),
             ("A", "Space", Pole.Positive), ("B", "E", Pole.Positive), ("X", "Q", Pole.Positive), ("Y", "F", Pole.Positive),
-            ("Start", "Return", Pole.Positive)
+            ("Start", "Tab", Pole.Positive)
         };
 
         public static void Fill(ControllerMap map, int playerId)

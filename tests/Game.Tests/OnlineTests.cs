@@ -111,7 +111,8 @@ public class OnlineTests
 
     // A minigame together: the host picks Goober Grab alone and readies, the client readies, the host holds A; after
     // the countdown Goober Grab loads on both with seats 0 (host) and 1 (client) human and the others bots, both seats
-    // jump and run about, and both instances confirm the same scores and count the same tally in the score scene.
+    // jump and run about, and both instances confirm the same scores and count the same tally in the score scene. In
+    // the round each opens the quit menu with the keyboard's Start (Tab), and the game's time goes on.
     [Fact]
     public void TwoInstancesPlayGooberGrabThroughTheScoreScene()
     {
@@ -122,6 +123,10 @@ public class OnlineTests
             Assert.True(Within(() => HostRun.InScene("GooberGrab"), 60), "Goober Grab never loaded");
             Assert.Equal(1, PlayerManager.instance.localToOnline[0]);
             Assert.All(PlayerManager.instance.players, p => Assert.True(p.isEnabled));
+            Assert.True(Within(() => QuitGameMenu.on, 30), "Tab never opened the quit menu");
+            float time = GameManagerBase.instance.gameTime;
+            GameHost.RunUntil(() => false, 0.2f);
+            Assert.True(QuitGameMenu.on && !GameTimeManager.instance.paused && GameManagerBase.instance.gameTime > time);
             Assert.True(Within(() => PlayerManager.scoreConfirmations.ContainsKey(0), 90), "the round confirmed no scores");
             List<int> confirmed = PlayerManager.scoreConfirmations[0];
             Assert.Contains(log.Of<PlayerJumpEvent>(), e => e.onlineIndex == 0);
@@ -130,14 +135,16 @@ public class OnlineTests
             string tally = "round " + string.Join(", ", confirmed) + " -> totals " + string.Join(", ", PlayerManager.instance.players.Select(p => p.displayedScore));
             Assert.True(Within(() => host.Printed(tally), 30), "the host's tally differs from " + tally);
             Assert.True(host.Printed("confirmed game 0: " + string.Join(", ", confirmed)));
+            Assert.True(host.Printed(": open on Resume") && !host.Printed("the game paused"));
             run.AssertNoExceptions();
         }
         Directory.Delete(lobby, true);
     }
 
-    // Chat and leaving the lobby: this instance hosts; the other joins, chats a line with a dirty word and quits. The
-    // line reaches the host filtered, in the joined seat's name; the dropped client frees its seat, and the host's chat
-    // says it left.
+    // Chat and leaving the lobby: this instance hosts; the other joins, chats a line with a dirty word (Return opens and
+    // sends it, and leaves the quit menu shut), opens the quit menu with Tab, with the game's time going on, and quits.
+    // The line reaches the host filtered, in the joined seat's name; the dropped client frees its seat, and the host's
+    // chat says it left.
     [Fact]
     public void ChatReachesTheHostFilteredAndAClientThatLeavesTheLobbyFreesItsSeat()
     {
@@ -154,6 +161,8 @@ public class OnlineTests
                 Assert.True(Within(() => !state.playerData[1].isAssigned, 30), "the seat stayed taken");
                 Assert.False(PlayerManager.instance.players[1].isAssigned);
                 Assert.True(Within(() => chat.chatLog.text.EndsWith("</color>: left the game"), 5), chat.chatLog.text);
+                lock (client.Lines)
+                    Assert.Equal(new[] { "hello ****", "open on Resume" }, client.Lines.Where(l => l.Contains("   chat at") || l.Contains("quit menu at")).Select(l => l.Split(": ").Last()));
             }
             run.AssertNoExceptions();
         }
