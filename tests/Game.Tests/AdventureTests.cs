@@ -67,15 +67,6 @@ public class AdventureTests
         return run.Started<GameManager_Adventure>();
     }
 
-    private static void Press(HostRun run, string button, int seat = 0)
-    {
-        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(seat);
-        pad.SetButton(button, true);
-        run.Until(() => false, 0.05f);
-        pad.SetButton(button, false);
-        run.Until(() => false, 0.05f);
-    }
-
     private static T Scene<T>(string name) where T : Component
     {
         return Object.FindObjectsOfType<T>().First(c => c.name == name);
@@ -149,7 +140,7 @@ public class AdventureTests
         GooberCarController car = Object.FindObjectsOfType<GooberCarController>().Single();
         game.controllers[0].transform.position = car.transform.position + new Vector3(0f, -0.55f, -2.2f);
         run.Until(() => false, 0.2f);
-        Press(run, "Y");
+        run.Press("Y");
         Assert.True(run.Until(() => car.driver == 0, 1f), "seat 0 did not get in");
         return car;
     }
@@ -254,13 +245,13 @@ public class AdventureTests
             HoldableSword sword = Object.FindObjectsOfType<HoldableSword>().Single(s => s.type == WeaponType.MASTER_SWORD);
             goober.transform.position = sword.transform.position + new Vector3(0f, -0.3f, -1f);
             run.Until(() => false, 0.2f);
-            Press(run, "B");
+            run.Press("B");
             Assert.True(run.Until(() => sword.holder == goober.gameObject, 1f), "seat 0 did not take the sword");
             goober.transform.position = game.ghostTrigger.transform.position + new Vector3(0f, -1f, -4f);
             Assert.True(run.Until(() => game.ghosts.Count == 1, 1f));
             GhostBehaviour ghost = game.ghosts[0];
             ghost.transform.position = goober.transform.position + new Vector3(0f, 0f, 12f);
-            Press(run, "X");
+            run.Press("X");
             Assert.True(run.Until(() => goober.swingStateMonitor.isInState, 0.5f), "no swing");
             ghost.localIsAngry = angry;
             ghost.transform.position = sword.GetComponentInChildren<ProcessTrigger>().transform.position;
@@ -430,11 +421,11 @@ public class AdventureTests
             goober.transform.position = bomb.transform.position + new Vector3(0f, -0.3f, -1f);
             run.Until(() => false, 0.2f);
             Assert.False(bomb.hasBeenPickedUp);
-            Press(run, "B");
+            run.Press("B");
             Assert.True(bomb.holder == goober.gameObject && bomb.hasBeenPickedUp, "seat 0 did not take the bomb");
             goober.transform.position = rock.transform.position + new Vector3(0f, -1f, -2f);
             run.Until(() => false, 0.2f);
-            Press(run, "B");
+            run.Press("B");
             Assert.Null(bomb.holder);
             run.Until(() => false, 0.3f);
             Assert.False(bomb.exploded);
@@ -457,7 +448,7 @@ public class AdventureTests
             HoldableSword sword = Object.FindObjectsOfType<HoldableSword>().Single(s => s.type == WeaponType.MASTER_SWORD);
             goober.transform.position = sword.transform.position + new Vector3(0f, -0.3f, -1f);
             run.Until(() => false, 0.2f);
-            Press(run, "B");
+            run.Press("B");
             Assert.Same(goober.gameObject, sword.holder);
             goober.transform.position = new Vector3(20f, 0f, 20f);
             goober.transform.rotation = Quaternion.identity;
@@ -465,7 +456,7 @@ public class AdventureTests
             run.Until(() => false, 0.5f);
             Assert.InRange(sword.velocity.z, goober.maxSpeed * 0.6f, goober.maxSpeed * 1.1f);
             Rewired.ReInput.players.GetPlayer(0).SetAxis("Left Stick Y", 0f);
-            Press(run, "B");
+            run.Press("B");
             Assert.Null(sword.holder);
 
             sword.transform.position = new Vector3(20f, -24f, 20f);
@@ -569,13 +560,13 @@ public class AdventureTests
             HoldableSword hammer = Object.FindObjectsOfType<HoldableSword>().Single(s => s.type == WeaponType.HAMMER);
             swinger.transform.position = hammer.transform.position + new Vector3(0f, -0.3f, -1f);
             run.Until(() => false, 0.2f);
-            Press(run, "B", 1);
+            run.Press("B", 1);
             Assert.True(run.Until(() => hammer.holder == swinger.gameObject, 1f), "seat 1 did not take the hammer");
             Vector3 spot = arena ? game.arenaKillzones[0].transform.position - new Vector3(0f, 1f, 0f) : new Vector3(-10f, 0f, 30f);
             swinger.transform.position = spot + new Vector3(-2f, 0f, -4f);
             target.transform.position = spot;
             run.Until(() => false, 0.3f);
-            Press(run, "X", 1);
+            run.Press("X", 1);
             Assert.True(run.Until(() => swinger.swingStateMonitor.isInState, 0.5f), "no swing");
             target.transform.position = hammer.GetComponentInChildren<ProcessTrigger>().transform.position - new Vector3(0f, 0.9f, 0f);
             Assert.True(run.Until(() => target.ragdolling || target.dead, 0.5f), "the hammer hit nobody");

@@ -73,15 +73,6 @@ public class FingergunsTests
         }
     }
 
-    private static void Press(HostRun run, string button)
-    {
-        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
-        pad.SetButton(button, true);
-        run.Until(() => false, 0.05f);
-        pad.SetButton(button, false);
-        run.Until(() => false, 0.05f);
-    }
-
     // A press of A shoots (Game_TriggerAction) from the goober's hand through its crosshair: the target the shot meets
     // takes the shooter's colour (TileBrawl_TargetEvent with its index); a shot between targets meets none. The seat
     // shoots again only once shootDelay has passed.
@@ -95,15 +86,15 @@ public class FingergunsTests
             EventLog log = EventLog.Start();
             var game = run.Round<GameManager_Fingerguns>(34, "HB--");
             game.characterObjects[0].transform.position = new Vector3(x, y, 22f);
-            Press(run, "A");
-            Press(run, "A");
+            run.Press("A");
+            run.Press("A");
             Assert.Single(log.Of<Game_TriggerAction>());
             Assert.Equal(tile == -1 ? new int[0] : new[] { tile }, log.Of<TileBrawl_TargetEvent>().Select(e => e.tileNum).ToArray());
             Assert.Equal(tile == -1 ? 0 : 1, game.targets.Count(t => t.owner == 0));
             Assert.Equal(game.targets.Where(t => t.owner == 0), game.targets.Where(t => t.r.material.color == PlayerManager.instance.players[0].playerColor));
 
             run.Until(() => false, game.shootDelay);
-            Press(run, "A");
+            run.Press("A");
             Assert.Equal(2, log.Of<Game_TriggerAction>().Count());
             run.AssertNoExceptions();
         }

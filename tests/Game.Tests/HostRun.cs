@@ -113,6 +113,16 @@ internal sealed class HostRun : IDisposable
         return GameHost.RunUntil(done, seconds);
     }
 
+    // The seat's pad holds the button for the seconds of game time, then lets it go for as long.
+    public void Press(string button, int seat = 0, float seconds = 0.05f)
+    {
+        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(seat);
+        pad.SetButton(button, true);
+        Until(() => false, seconds);
+        pad.SetButton(button, false);
+        Until(() => false, seconds);
+    }
+
     public static bool InScene(string name)
     {
         return SceneManager.GetActiveScene().name == name;

@@ -34,11 +34,11 @@ public class QuitGameMenuTests
         using (var run = new HostRun(""))
         {
             var game = run.Round<GameManager_Jumpman>(1, "HBBB");
-            Tap(run, "Start");
+            run.Press("Start", seconds: 0.1f);
             Assert.True(QuitGameMenu.on && GameTimeManager.instance.paused);
-            Tap(run, close);
+            run.Press(close, seconds: 0.1f);
             Assert.False(QuitGameMenu.on || GameTimeManager.instance.paused);
-            Tap(run, "Start");
+            run.Press("Start", seconds: 0.1f);
             Assert.False(QuitGameMenu.on);
             Assert.True(HostRun.InScene("Jumpman"));
             run.AssertNoExceptions();
@@ -59,15 +59,5 @@ public class QuitGameMenuTests
             Assert.True(run.Until(() => !seat.playerName.isOver, 1f), "the seat stayed on its name");
             run.AssertNoExceptions();
         }
-    }
-
-    // Pad 0 presses the button for two frames and lets it go for two.
-    private static void Tap(HostRun run, string button)
-    {
-        Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
-        pad.SetButton(button, true);
-        run.Until(() => false, 0.1f);
-        pad.SetButton(button, false);
-        run.Until(() => false, 0.1f);
     }
 }
