@@ -125,7 +125,7 @@ public class OnlineTests
             Assert.All(PlayerManager.instance.players, p => Assert.True(p.isEnabled));
             Assert.True(Within(() => QuitGameMenu.on, 30), "Tab never opened the quit menu");
             float time = GameManagerBase.instance.gameTime;
-            GameHost.RunUntil(() => false, 0.2f);
+            run.Until(() => false, 0.2f);
             Assert.True(QuitGameMenu.on && !GameTimeManager.instance.paused && GameManagerBase.instance.gameTime > time);
             Assert.True(Within(() => PlayerManager.scoreConfirmations.ContainsKey(0), 90), "the round confirmed no scores");
             List<int> confirmed = PlayerManager.scoreConfirmations[0];
@@ -234,9 +234,9 @@ public class OnlineTests
                 foreach (string press in new[] { "Left Stick Y", "Left Stick Y", "A", "Left Stick Y", "A" })
                 {
                     pad.SetAxis(press, press == "A" ? 1f : -1f);
-                    GameHost.RunUntil(() => false, 0.1f);
+                    run.Until(() => false, 0.1f);
                     pad.SetAxis(press, 0f);
-                    GameHost.RunUntil(() => false, 0.3f);
+                    run.Until(() => false, 0.3f);
                 }
             }
             var statuses = new List<string>();
