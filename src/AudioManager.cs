@@ -613,6 +613,9 @@ public class AudioManager : ScriptableObject
 		// Decrements stop at -1, so the value never keeps falling while no UI sound plays.
 		if (_uiDelay >= 0)
 			_uiDelay--;
+
+		if (sillyImpactsLimitTimer > 0)
+			sillyImpactsLimitTimer -= Chronos.Timekeeper.instance.Clock("Global Time").deltaTime;
 	}
 	public void PlayLandSFX(Transform position)
     {
@@ -939,14 +942,12 @@ public class AudioManager : ScriptableObject
 	}
 	public void PlayImpactSound(Vector3 position, float volumeScale = 1)
 	{
-		// Impact throttle. The timer runs down only while calls keep arriving, so after a quiet
-		// spell the first impact may still be blocked until enough calls have used up the leftover
-		// time.
+		// Impact throttle. The timer runs down every frame in Update, so after a quiet spell the
+		// next impact plays.
 		if (sillyImpactsLimitTimer > 0)
 		{
-			// Uses the Chronos "Global Time" clock, so time scaling on that clock stretches the
-			// throttle window.
-			sillyImpactsLimitTimer -= Chronos.Timekeeper.instance.Clock("Global Time").deltaTime;
+			// Update uses the Chronos "Global Time" clock, so time scaling on that clock stretches
+			// the throttle window.
 			return;
 		}
 		// After a sound plays, further impacts are dropped for 0.1 seconds of global time.
