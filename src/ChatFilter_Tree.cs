@@ -135,14 +135,9 @@ public class ChatFilter_Tree : MonoBehaviour {
 					}
 					else {
 						// Maybe your dirty word of "fuck" was actually "fucki### ____ llu"?
-						// We can make it so if only whole words need to be found, then we say no and exit no matter what.
-						if (!onlyFindWholeWords) {
-							return checkpoint;
-						}
-
-						// Nope!
-						// Not a completed word, so we need to bail on this check function.
-						return -1;
+						// Not a completed word here: return the end of a word completed before a
+						// separator, or -1.
+						return checkpoint;
 					}
 				}
 				else {
