@@ -543,7 +543,7 @@ public class ControlRemapping : MonoBehaviour
 								setup.text = $"Player {currentPlayer + 1} assigned joystick: {info.controllerName} ({info.controllerId})";
 								// The chosen joystick becomes the player's only joystick.
 								ReInput.players.GetPlayer(currentPlayer).controllers.ClearControllersOfType(ControllerType.Joystick);
-								ReInput.players.GetPlayer(currentPlayer).controllers.AddController(ReInput.controllers.Joysticks[info.controllerId], false);
+								ReInput.players.GetPlayer(currentPlayer).controllers.AddController(ReInput.controllers.GetJoystick(info.controllerId), false);
 							}
 							else
 							{
@@ -890,14 +890,14 @@ public class ControlRemapping : MonoBehaviour
 						DLog.Log("This should always be 1, unless we have no joysticks connected");
 
 						// Cycling is skipped on the step that just added a joystick. Example with
-						// 3 joysticks: id 2 plus 1 wraps to 0.
+						// 3 joysticks: position 2 plus 1 wraps to 0.
 						if (!sanitized && joystickCount != 0)
 						{
-							int controllerId = ReInput.players.GetPlayer(currentPlayer).controllers.maps.GetAllMaps(ControllerType.Joystick).ToList()[0].controllerId;
-							controllerId += xInput;
-							controllerId = (int)Mathf.Repeat(controllerId, ReInput.controllers.joystickCount);
+							int position = ReInput.controllers.Joysticks.IndexOf(ReInput.controllers.GetJoystick(ReInput.players.GetPlayer(currentPlayer).controllers.maps.GetAllMaps(ControllerType.Joystick).ToList()[0].controllerId));
+							position += xInput;
+							position = (int)Mathf.Repeat(position, ReInput.controllers.joystickCount);
 							ReInput.players.GetPlayer(currentPlayer).controllers.ClearControllersOfType(ControllerType.Joystick);
-							ReInput.players.GetPlayer(currentPlayer).controllers.AddController(ReInput.controllers.Joysticks[controllerId], false);
+							ReInput.players.GetPlayer(currentPlayer).controllers.AddController(ReInput.controllers.Joysticks[position], false);
 							PlayerChanged();
 						}
 
@@ -1161,8 +1161,8 @@ public class ControlRemapping : MonoBehaviour
 			{
 				hasMapping = false;
 			}
-			// Uses the map's controllerId as the index into the connected joystick list.
-			controller.text = $"< Assigned: {ReInput.controllers.Joysticks[map.controllerId].name} - id: {ReInput.controllers.Joysticks[map.controllerId].id} >";
+			// Looks the joystick up by the map's controllerId.
+			controller.text = $"< Assigned: {ReInput.controllers.GetJoystick(map.controllerId).name} - id: {ReInput.controllers.GetJoystick(map.controllerId).id} >";
 		}
 		else
 		{

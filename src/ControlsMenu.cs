@@ -450,12 +450,12 @@ public class ControlsMenu : MonoBehaviour
 		}
 
 		// Every item is reset to the unselected colour each frame before the current one is
-		// highlighted. Values are re-rendered unless the back item is selected.
+		// highlighted. Values are re-rendered for every item except the back item.
 		for (int i = 0; i < items.Count; i++)
 		{
 				SetColor(i, unselectedColor);
 
-				if (menuItem != items.Count - 1) //skip back
+				if (i != items.Count - 1) //skip back
 				{
 						DynamicText dynamicText = itemsVal[i].GetComponent<DynamicText>();
 						if (dynamicText != null)
@@ -674,7 +674,7 @@ public class ControlsMenu : MonoBehaviour
         else
         {
             // A value n selects system joystick n - 1, so 0 is never passed here.
-            Joystick j = ReInput.controllers.GetJoystick(playerInputs[player] - 1);
+            Joystick j = ReInput.controllers.Joysticks[playerInputs[player] - 1];
             items[menuItem].text = " < " + j.name + " (" + j.id + ") > ";
         }
 
@@ -692,7 +692,7 @@ public class ControlsMenu : MonoBehaviour
         }
         else
         {
-            Joystick j = ReInput.controllers.GetJoystick(playerInputs[player] - 1);
+            Joystick j = ReInput.controllers.Joysticks[playerInputs[player] - 1];
             items[1].text = string.Empty + j.name + " (" + j.id + ")";
         }
 		}
