@@ -380,7 +380,7 @@ public class GameManagerBase : MonoBehaviour
         ControllerLogicBase c = pcc.GetComponent<ControllerLogicBase>();
         if (c != null)
         {
-            Destroy(c);
+            DestroyImmediate(c);
         }
 
         pcc.gameObject.AddComponent(playerController.GetType());
@@ -608,7 +608,10 @@ public class GameManagerBase : MonoBehaviour
         
         if (fadingOut)
         {
-            musicClip.source.volume -= clock.deltaTime * fadeOutTransitionSpeed;
+            if (musicClip != null)
+            {
+                musicClip.source.volume -= clock.deltaTime * fadeOutTransitionSpeed;
+            }
             for (int i = 0; i < audio.Count; i++)
             {
                 if (audio[i] != null)
@@ -1163,6 +1166,7 @@ public class GameManagerBase : MonoBehaviour
     {
         _delay = time;
         _levelToLoad = levelToLoad;
+        _winner = Mathf.Max(0, GetWinner());
     }
 
     public float GetAICurve(int player)

@@ -63,4 +63,9 @@ public class GameManager_BubbleBumper : GameManagerBase
             body.AddForce(new Vector3(direction.x, 0f, direction.y) * dashSpeed, ForceMode.VelocityChange);
         }
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

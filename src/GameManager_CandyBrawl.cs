@@ -48,4 +48,9 @@ public class GameManager_CandyBrawl : GameManagerBase
             scoresText.CreatePopupEvent(pointsPerPickup, playerNum);
         }
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

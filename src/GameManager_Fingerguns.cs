@@ -89,4 +89,9 @@ public class GameManager_Fingerguns : GameManagerBase
         hasPowerup[onlineIndex] = powerupTime;
         characters[onlineIndex].GetComponent<NetworkedGooberFingergunsController>().SpawnSpecialImpactFlash();
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

@@ -109,4 +109,9 @@ public class GameManager_LavaFalls : GameManagerBase
         Vector3 position = new Vector3(crosshair.transform.position.x, headHeight, crosshair.transform.position.z);
         BoltNetwork.Instantiate(BoltPrefabs.Networked_Falling_Head_Hazard, token, position, Quaternion.identity);
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

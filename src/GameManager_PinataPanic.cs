@@ -50,4 +50,9 @@ public class GameManager_PinataPanic : GameManagerBase
 			GameOver(scores);
 		}
 	}
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

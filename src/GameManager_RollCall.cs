@@ -75,4 +75,9 @@ public class GameManager_RollCall : GameManagerBase
 
         UpdateScores();
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(UnityEngine.Mathf.Max(0, timeLimit - time));
+    }
 }

@@ -64,4 +64,9 @@ public class GameManager_Skeeball : GameManagerBase {
             }
         }
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

@@ -99,4 +99,9 @@ public class GameManager_TileDriver : GameManagerBase
     {
         tiles[tileNum].Change();
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(Mathf.Max(0, timeLimit - time));
+    }
 }

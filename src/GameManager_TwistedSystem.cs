@@ -84,4 +84,9 @@ public class GameManager_TwistedSystem : GameManagerBase
 
         UpdateScores();
     }
+
+    public override void UpdateGameTimeText(float time)
+    {
+        base.UpdateGameTimeText(UnityEngine.Mathf.Max(0, timeLimit - time));
+    }
 }

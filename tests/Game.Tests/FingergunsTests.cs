@@ -7,7 +7,8 @@ public class FingergunsTests
     // From the start: the lobby picks Fingerguns alone; seat 0 shoots the middle target, where every crosshair starts,
     // then moves its crosshair right one target and shoots, and up one and shoots. Each shot meets the target under
     // the crosshair, which takes seat 0's colour; the bots stand by, and nothing scores, so the round confirms 0 for
-    // every seat at its time limit.
+    // every seat at its time limit. The clock counts down the time left, and the five-second warning waits for the
+    // end: a couple of seconds in, the clock shows the time left and no countdown is up.
     [Fact]
     public void ARoundOfFingergunsPaintsTheTargetsSeat0ShootsFromTheLobby()
     {
@@ -16,6 +17,9 @@ public class FingergunsTests
             EventLog log = EventLog.Start();
             Assert.True(run.Until(() => HostRun.InScene("Fingerguns") && GameManagerBase.instance.gameStarted, 60f));
             var game = (GameManager_Fingerguns)GameManagerBase.instance;
+            Assert.True(run.Until(() => game.gameTime >= 2f, 10f));
+            Assert.Equal((game.timeLimit - game.gameTime).ToString("0"), game.gameTimer.text);
+            Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "Countdown(Clone)");
             var confirmed = run.UntilConfirmed("Fingerguns");
 
             Assert.Equal(3, log.Of<Game_TriggerAction>().Count(e => e.onlineIndex == 0));
