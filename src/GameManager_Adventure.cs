@@ -973,9 +973,17 @@ public class GameManager_Adventure : GameManagerBase
             //Update music
             if(currentMusic != _currentMusic)
             {
-                AudioManagerClip from = GetMusicTrack(currentMusic);
                 AudioManagerClip to = GetMusicTrack(_currentMusic);
-                from.source.volume -= dt * musicFadeSpeed;
+                bool othersSilent = true;
+                for(int t = 0; t < 10; t++)
+                {
+                    if(t != _currentMusic)
+                    {
+                        AudioManagerClip other = GetMusicTrack(t);
+                        other.source.volume = Mathf.Max(0, other.source.volume - dt * musicFadeSpeed);
+                        if(other.source.volume > 0) othersSilent = false;
+                    }
+                }
                 to.source.volume += dt * musicFadeSpeed;
 
                 //Fade complete
@@ -983,8 +991,8 @@ public class GameManager_Adventure : GameManagerBase
                 {
                     to.source.volume = AudioManager.instance.gameMusicVolumeScale * AudioManager.instance.gameMusicVolume;
                     // Once currentMusic matches the target, the fade stops. A new ChangeMusic call
-                    // during a fade fades from the old currentMusic to the new target.
-                    currentMusic = _currentMusic;
+                    // during a fade fades every other track out and the new target in.
+                    if(othersSilent) currentMusic = _currentMusic;
                 }
 
             }
@@ -1193,7 +1201,9 @@ public class GameManager_Adventure : GameManagerBase
 
     public void ChangeMusic(int track = 0)
     {
-        // Only records the target track. Update does the crossfade over the following frames.
+        // Only records the target track. Update does the crossfade over the following frames;
+        // a new target leaves currentMusic at -1 until that crossfade has finished.
+        if(track != _currentMusic) currentMusic = -1;
         _currentMusic = track;
     }
 

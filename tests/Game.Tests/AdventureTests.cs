@@ -528,9 +528,13 @@ public class AdventureTests
     }
 
     // Seat 0's steps pick the music: at the start only the house's track is heard; in a zone's music trigger its track
-    // fades in as the last one fades out.
-    [Fact]
-    public void TheMusicFollowsSeat0FromZoneToZone()
+    // fades in as the others fade out. Stepping on into another zone (the mountain), or back into the house, before
+    // that fade is done, leaves the new zone's track alone heard, at full volume.
+    [Theory]
+    [InlineData(2, 2)]
+    [InlineData(2, 3)]
+    [InlineData(2, 0)]
+    public void TheMusicFollowsSeat0FromZoneToZone(int zone, int next)
     {
         using (var run = new HostRun(""))
         {
@@ -538,10 +542,17 @@ public class AdventureTests
             float full = AudioManager.instance.gameMusicVolume * AudioManager.instance.gameMusicVolumeScale;
             Assert.Equal(full, game.houseMusic.source.volume);
             Assert.All(Enumerable.Range(1, 9), i => Assert.Equal(0f, game.GetMusicTrack(i).source.volume));
-            game.controllers[0].transform.position = Scene<ProcessTrigger>("Music_2").transform.position - new Vector3(0f, 1f, 0f);
-            Assert.True(run.Until(() => game.currentMusic == 2, 2f));
-            Assert.Equal(full, game.caveMusic.source.volume);
-            Assert.True(game.houseMusic.source.volume <= 0f);
+            game.controllers[0].transform.position = Scene<ProcessTrigger>("Music_" + zone).transform.position - new Vector3(0f, 1f, 0f);
+            if (next != zone)
+            {
+                Assert.True(run.Until(() => game.GetMusicTrack(zone).source.volume > 0f, 1f));
+                Assert.True(game.GetMusicTrack(zone).source.volume < full);
+                game.controllers[0].transform.position = Scene<ProcessTrigger>("Music_" + next).transform.position - new Vector3(0f, 1f, 0f);
+                run.Until(() => false, 1f);
+            }
+            Assert.True(run.Until(() => game.currentMusic == next, 2f), "the fade to track " + next + " never ended");
+            Assert.Equal(full, game.GetMusicTrack(next).source.volume);
+            Assert.All(Enumerable.Range(0, 10).Where(i => i != next), i => Assert.Equal(0f, game.GetMusicTrack(i).source.volume));
             run.AssertNoExceptions();
         }
     }
