@@ -313,7 +313,7 @@ public class GameManager_Arena : GameManagerBase
                         {
                             fireColliderSpawnDelay[i] -= deltaTime;
 
-                            if (ControllerInput.instance.GetButtonDown("B", i))
+                            if (ControllerInput.instance.GetButton("B", i))
                             {
                                 fires[i].gameObject.SetActive(true);
 

@@ -79,6 +79,22 @@ public class ArenaTests
         }
     }
 
+    // A human holding the fire item keeps dropping it while B is held: a burning patch where it stands every 0.1 s.
+    [Fact]
+    public void HoldingBWithFireDropsAPatchEveryTenthOfASecond()
+    {
+        using (var run = HostRun.Scene("Arena"))
+        {
+            var game = run.Started<GameManager_Arena>();
+            GameObject pickup = Object.FindObjectsOfType<ProcessTrigger>().First(t => t.id == "Pickup_Fire").gameObject;
+            game.ProcessTriggerEnter(pickup, game.controllers[0].GetComponent<Collider>(), "Pickup_Fire");
+            Assert.Equal(ItemType.FIRE, game.controllers[0].itemType);
+            run.Press("B", 0, 0.5f);
+            Assert.InRange(Object.FindObjectsOfType<ProcessTrigger>().Count(t => t.id == "Hazard_Fire"), 4, 6);
+            run.AssertNoExceptions();
+        }
+    }
+
     // Past the time limit the round plays on while the top score among the humans is shared, the clock showing the tie
     // (SCO8) in place of the time; the first frame with one human ahead ends it, and the winner is the top score of
     // every seat, a bot's too.
