@@ -82,7 +82,7 @@ public class GameManager_Avalanche : GameManagerBase {
 
 		float delta = clock.deltaTime;
 		int onlineIndex = ai.GetComponent<NetworkedGooberController>().onlineIndex;
-		ControllerLogicBase c = characters[onlineIndex].GetComponent<ControllerLogicBase>();
+		ControllerLogicBase c = characters[onlineIndex] != null ? characters[onlineIndex].GetComponent<ControllerLogicBase>() : null;
 		float diff = PlayerManager.instance.players[onlineIndex].aiDifficulty;
 		
 		// The timer is decremented before the null check, so it still counts down for a slot with
@@ -155,8 +155,8 @@ public class GameManager_Avalanche : GameManagerBase {
 		List<int> p = new List<int>();
 		
 		for(int i = 0; i < 4; i++) {
-			// Every one of the 4 slots must be assigned here; an empty slot throws.
-			if(!controllers[i].dead && !controllers[i].ragdolling) {
+			// Empty slots are skipped.
+			if(controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling) {
 				p.Add(i);
 			}
 		}

@@ -298,13 +298,11 @@ public class GameManager_ChasingGhosts : GameManagerBase
         }
 
         int onlineIndex = ai.GetComponent<NetworkedGooberController>().onlineIndex;
-        ControllerLogicBase controller = characters[onlineIndex].GetComponent<ControllerLogicBase>();
+        ControllerLogicBase controller = characters[onlineIndex] != null ? characters[onlineIndex].GetComponent<ControllerLogicBase>() : null;
         float difficulty = PlayerManager.instance.players[onlineIndex].aiDifficulty;
 
         AI.instance.timers[onlineIndex] -= deltaTime;
 
-        // This check comes after characters[onlineIndex] has already been used to fetch
-        // controller.
         if (characters[onlineIndex] == null)
         {
             return;

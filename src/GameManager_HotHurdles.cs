@@ -202,7 +202,7 @@ public class GameManager_HotHurdles : GameManagerBase
         }
 
         int index = ai.GetComponent<NetworkedGooberController>().onlineIndex;
-        ControllerLogicBase ctr = characters[index].GetComponent<ControllerLogicBase>();
+        ControllerLogicBase ctr = characters[index] != null ? characters[index].GetComponent<ControllerLogicBase>() : null;
 
         float difficulty = PlayerManager.instance.players[index].aiDifficulty;
 

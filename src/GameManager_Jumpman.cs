@@ -79,12 +79,11 @@ public class GameManager_Jumpman : GameManagerBase
         if (gameTime > timeLimit)
             return;
         int playerNumber = ai.GetComponent<NetworkedGooberController>().onlineIndex;
-        ControllerLogicBase cp = characters[playerNumber].GetComponent<ControllerLogicBase>();
+        ControllerLogicBase cp = characters[playerNumber] != null ? characters[playerNumber].GetComponent<ControllerLogicBase>() : null;
         float difficulty = PlayerManager.instance.players[playerNumber].aiDifficulty;
 
         
-        // The timer is decremented before the null check on characters, but cp was already taken
-        // from characters, so a null character fails there first.
+        // The timer is decremented before the null check on characters.
         AI.instance.timers[playerNumber] -= dt;
         if (characters[playerNumber] == null)
             return;

@@ -149,7 +149,7 @@ public class GameManager_SwimmingRace : GameManagerBase
         if (gameTime > timeLimit)
             return;
         int playerNumber = ai.GetComponent<NetworkedGooberSwimmingController>().onlineIndex;
-        ControllerLogicBase cp = characters[playerNumber].GetComponent<ControllerLogicBase>();
+        ControllerLogicBase cp = characters[playerNumber] != null ? characters[playerNumber].GetComponent<ControllerLogicBase>() : null;
         float difficulty = PlayerManager.instance.players[playerNumber].aiDifficulty;
 
         AI.instance.timers[playerNumber] -= dt;

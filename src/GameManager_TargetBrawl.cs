@@ -97,7 +97,7 @@ public class GameManager_TargetBrawl : GameManagerBase {
             return;
         
         int onlineIndex = ai.GetComponent<NetworkedGooberController>().onlineIndex;
-		ControllerLogicBase c = characters[onlineIndex].GetComponent<ControllerLogicBase>();
+		ControllerLogicBase c = characters[onlineIndex] != null ? characters[onlineIndex].GetComponent<ControllerLogicBase>() : null;
         float diff = PlayerManager.instance.players[onlineIndex].aiDifficulty;
         
         AI.instance.timers[onlineIndex] -= delta;

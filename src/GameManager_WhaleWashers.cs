@@ -237,7 +237,7 @@ public class GameManager_WhaleWashers : GameManagerBase  {
 
 
 		int index = ai.GetComponent<NetworkedGooberController>().onlineIndex;
-		ControllerLogicBase controller = characters[index].GetComponent<ControllerLogicBase>();
+		ControllerLogicBase controller = characters[index] != null ? characters[index].GetComponent<ControllerLogicBase>() : null;
 
 		float difficulty = PlayerManager.instance.players[index].aiDifficulty;
 
