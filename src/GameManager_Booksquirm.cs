@@ -256,8 +256,11 @@ public class GameManager_Booksquirm : GameManagerBase
             }
 
             targets.Shuffle(new System.Random(System.DateTime.Now.Millisecond));
-            // If there are no gaps, targets is empty and the indexing fails.
-            AI.instance.targets[onlineIndex] = aiTargets[targets[UnityEngine.Random.Range(0, targets.Count)]];
+            // If there are no gaps, targets is empty and no target is chosen this frame.
+            if (targets.Count > 0)
+            {
+                AI.instance.targets[onlineIndex] = aiTargets[targets[UnityEngine.Random.Range(0, targets.Count)]];
+            }
         }
 
         AI.instance.timers[onlineIndex] -= deltaTime;
