@@ -245,6 +245,7 @@ public class GameManager_BoulderDash : GameManagerBase
                     int closestRockIndex = -1;
                     for (int i = 0; i < rocks.Count; i++)
                     {
+                        if (rocks[i] == null) continue;
                         float distance = Vector3.Distance(rocks[i].transform.position, controller.gameObject.transform.position);
                         if (distance < closestDistance)
                         {
