@@ -357,7 +357,7 @@ public class GameManager_ChasingGhosts : GameManagerBase
         {
             controller._movement = AI.instance.MoveTowardsTarget(controller.transform, AI.instance.targets[onlineIndex]);
 
-            if (Vector3.Distance(controller.transform.position, AI.instance.targets[onlineIndex].transform.position) > 1.5f)
+            if (Vector3.Distance(controller.transform.position, AI.instance.targets[onlineIndex].transform.position) < 1.5f)
             {
                 controller._punch = true;
             }

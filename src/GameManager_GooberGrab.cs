@@ -148,8 +148,8 @@ public class GameManager_GooberGrab : GameManagerBase
         {
             cont._movement = AI.instance.MoveTowardsTarget(cont.transform, AI.instance.targets[index]);
 
-            // The AI punches while its target is more than 1.5 units away.
-            if(Vector3.Distance(cont.transform.position, AI.instance.targets[index].transform.position) > 1.5f)
+            // The AI punches while its target is within 1.5 units.
+            if(Vector3.Distance(cont.transform.position, AI.instance.targets[index].transform.position) < 1.5f)
             {
                 cont._punch = true;
             }

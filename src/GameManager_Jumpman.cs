@@ -137,7 +137,7 @@ public class GameManager_Jumpman : GameManagerBase
         else if (AI.instance.state[playerNumber] == 1)
         {
             cp._movement = AI.instance.MoveTowardsTarget(cp.transform, AI.instance.targets[playerNumber]);
-            if (Vector3.Distance(cp.transform.position, AI.instance.targets[playerNumber].transform.position) > 1.5f)
+            if (Vector3.Distance(cp.transform.position, AI.instance.targets[playerNumber].transform.position) < 1.5f)
             {
                 cp._punch = true;
             }

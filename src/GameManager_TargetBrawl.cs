@@ -149,8 +149,8 @@ public class GameManager_TargetBrawl : GameManagerBase {
         } else if(AI.instance.state[onlineIndex] == 1) {
             c._movement = AI.instance.MoveTowardsTarget(c.transform, AI.instance.targets[onlineIndex]);
 
-            // Punches while more than 1.5 units away, so the punch is thrown on approach.
-            if(Vector3.Distance(c.transform.position, AI.instance.targets[onlineIndex].transform.position) > 1.5f) {
+            // Punches once within 1.5 units.
+            if(Vector3.Distance(c.transform.position, AI.instance.targets[onlineIndex].transform.position) < 1.5f) {
                 c._punch = true;
             }
         }

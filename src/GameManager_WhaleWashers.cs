@@ -300,7 +300,7 @@ public class GameManager_WhaleWashers : GameManagerBase  {
 			controller._movement = AI.instance.MoveTowardsTarget(controller.transform, AI.instance.targets[index]);
 		} else if (AI.instance.state[index] == 1) {
 			controller._movement = AI.instance.MoveTowardsTarget(controller.transform, AI.instance.targets[index]);
-			if (Vector3.Distance(controller.transform.position, AI.instance.targets[index].transform.position) > 1.5f) {
+			if (Vector3.Distance(controller.transform.position, AI.instance.targets[index].transform.position) < 1.5f) {
 				controller._punch = true;
 			}
 		}

@@ -91,6 +91,29 @@ public class ChasingGhostsTests
         }
     }
 
+    // A bot chasing a goober punches while within reach of it (1.5 units): a bot that wanders up to seat 0, which stands
+    // idle, and turns on it there punches it down for good, long before the AI ghost drifts that far.
+    [Fact]
+    public void ABotChasingAGooberBesideItPunchesItDown()
+    {
+        using (var run = new HostRun(""))
+        {
+            EventLog log = EventLog.Start();
+            GameManager_ChasingGhosts game = StartChasingGhosts(run, true);
+            Transform seat0 = game.controllers[0].transform, bot = game.controllers[1].transform;
+            AI.instance.state[1] = 0;
+            AI.instance.targets[1] = seat0;
+            AI.instance.timers[1] = 10f;
+            Assert.True(run.Until(() => Vector3.Distance(bot.position, seat0.position) < 1.3f, 2f));
+            Assert.False(game.controllers[0].ragdolling);
+            AI.instance.state[1] = 1;
+            Assert.True(run.Until(() => game.controllers[0].ragdolling, 2f), "the chasing bot did not knock seat 0 down");
+            Assert.Contains(log.Of<PlayerPunchedEvent>(), e => e.puncher == 1 && e.onlineIndex == 0);
+            Assert.False(game.controllers[1].ragdolling);
+            run.AssertNoExceptions();
+        }
+    }
+
     // A knockdown is for good: the seat never gets up, keeps the score it had, and a ghost rises under it. A bot's ghost
     // chases the nearest goober standing; a player's stays put until its stick moves it. A ghost that knocks a goober
     // down scores 200 for its owner, and with everyone down the round ends before its time limit.
