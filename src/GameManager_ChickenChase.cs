@@ -161,7 +161,7 @@ public class GameManager_ChickenChase : GameManagerBase
                     return;
                 }
 
-                if (!AI.instance.targets[index].gameObject.GetComponent<HoldableObject>().holdable)
+                if (AI.instance.targets[index].gameObject.GetComponent<HoldableObject>() == null || !AI.instance.targets[index].gameObject.GetComponent<HoldableObject>().holdable)
                 {
                     AI.instance.targets[index] = GetChicken();
                 }

@@ -87,7 +87,8 @@ public class ChickenChaseTests
 
     // A goober takes a chicken in reach with its pickup and carries it: held, the chicken is out of every pen's count;
     // dropped in the goober's pen, it scores. Seat 0 presses B for both; a bot waits out dontPickUpTimer, then fetches a
-    // chicken it is not fleeing from, carries it to its own pen and drops it once it is back on the ground there.
+    // chicken it is not fleeing from, carries it to its own pen and drops it once it is back on the ground there. A bot
+    // knocked down on the way there lets go of its chicken; once up again it fetches a chicken anew.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -111,6 +112,18 @@ public class ChickenChaseTests
                 AI.instance.targets[1] = null;
                 Assert.False(run.Until(() => log.Of<PlayerPickupEvent>().Any(), 2f));
                 game.dontPickUpTimer = 0f;
+                // Knocked down on its way to the pen, the bot lets go of its chicken, which then runs from it, and another
+                // stands calm in the middle.
+                NetworkedGooberController carrier = game.characters[1].GetComponent<NetworkedGooberController>();
+                Assert.True(run.Until(() => carrier.holdingObjectIndex != -1 && carrier.transform.position.z > 3f, 10f));
+                Transform dropped = carrier.holdingObject.transform;
+                carrier.EnterRagdoll(Vector3.up * 5f, false);
+                Assert.True(run.Until(() => carrier.holdingObjectIndex == -1, 0.5f));
+                Transform calm = game.chickens.Where(c => c != dropped).OrderBy(c => c.position.z).First();
+                dropped.GetComponent<AvoidController>().timer = 100f;
+                calm.GetComponent<AvoidController>().timer = 0f;
+                calm.position = new Vector3(-6f, 0.35f, 0f);
+                Assert.True(run.Until(() => carrier.holdingObject == calm.gameObject, 20f), "the bot did not fetch a chicken again");
                 Assert.True(run.Until(() => game.goals[1].objectCount > 0, 20f));
             }
             else
