@@ -171,16 +171,14 @@ public class GameManager_FishyTreasure : GameManagerBase
         }
     
         int index = ai.GetComponent<NetworkedGooberSwimmingController>().onlineIndex;
-        // characters[index] is read here before the null check below, so that check does not guard
-        // this line.
-        ControllerLogicBase cl = characters[index].GetComponent<ControllerLogicBase>();
-        
-        float diff = PlayerManager.instance.players[index].aiDifficulty;
-        
         if (characters[index] == null)
         {
             return;
         }
+        ControllerLogicBase cl = characters[index].GetComponent<ControllerLogicBase>();
+        
+        float diff = PlayerManager.instance.players[index].aiDifficulty;
+        
         List<GameObject> treasuresVisible = new List<GameObject>();
         for (int i = 0; i < treasures.Count; ++i)
         {
@@ -458,7 +456,7 @@ public class GameManager_FishyTreasure : GameManagerBase
 
             // Only the owner of the swimmer raises a stun, so one hit is not reported by several
             // peers. While stunTime is at or above 0, the swimmer cannot be stunned again.
-            if (p2.entity.isOwner)
+            if (p2 != null && p2.entity.isOwner)
             {
                 if (p2.stunTime < 0)
                 {
