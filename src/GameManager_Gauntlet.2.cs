@@ -72,6 +72,7 @@ public class GameManager_Gauntletold : GameManagerBase
 	
 	public List<GameObject> player = new List<GameObject>{null,null,null,null};
 	public List<bool> playerDone = new List<bool>{false,false,false,false};
+	int firstFinisher = -1;
 	public List<int> spawnOrder;
 	
 	public List<Slider> progressMarkers = new List<Slider>{null,null,null,null};
@@ -338,7 +339,12 @@ public class GameManager_Gauntletold : GameManagerBase
 	
 	public int GetWinner()
 	{
-		// Returns the highest slot whose done flag is set, or 0 when none is set.
+		// Returns the first slot to finish, else the highest slot whose done flag is set, or 0
+		// when none is set.
+		if (firstFinisher >= 0)
+		{
+			return firstFinisher;
+		}
 		int winNum = 0;
 		for (int i = 0; i < 4; i++)
 		{
@@ -590,6 +596,10 @@ public class GameManager_Gauntletold : GameManagerBase
 				{
 					caller.gameObject.GetComponent<Renderer>().material.color = PlayerManager.instance.players[group].playerColor;
 					caller.gameObject.GetComponent<TargetVFX>().Glow();
+					if (firstFinisher < 0)
+					{
+						firstFinisher = group;
+					}
 					playerDone[group] = true;
 				}
 			}
