@@ -91,13 +91,13 @@ public class GameManager_GooberGrab : GameManagerBase
 
         int index = ai.GetComponent<NetworkedGooberController>().onlineIndex;
 
+        if (characters[index] == null) return;
+
         ControllerLogicBase cont = characters[index].GetComponent<ControllerLogicBase>();
 
         float difficulty = PlayerManager.instance.players[index].aiDifficulty;
 
         AI.instance.timers[index] -= dt;
-
-        if (characters[index] == null) return;
 
         if (AI.instance.targets[index] != null && AI.instance.state[index] == (int)BubbleAI.search_target)
         {
@@ -214,6 +214,10 @@ public class GameManager_GooberGrab : GameManagerBase
             {
                 int playerNum = cont.onlineIndex;
 
+                BoltEntity ent = caller.transform.root.gameObject.GetComponent<BoltEntity>();
+
+                if (ent != null && !ent.isAttached) return;
+
                 AudioManager.instance.PlayPickupSpecial(other.gameObject.transform);
 
                 BubbleBumper_Pickup newEvent = BubbleBumper_Pickup.Create();
@@ -221,8 +225,6 @@ public class GameManager_GooberGrab : GameManagerBase
                 newEvent.onlineIndex = playerNum;
 
                 newEvent.Send();
-
-                BoltEntity ent = caller.transform.root.gameObject.GetComponent<BoltEntity>();
 
                 if (ent != null)
                 {
