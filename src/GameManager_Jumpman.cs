@@ -187,15 +187,17 @@ public class GameManager_Jumpman : GameManagerBase
             if (other.gameObject.transform.root.gameObject.GetComponent<NetworkedGooberController>() != null)
             {
                 int onlineIndex = other.gameObject.transform.root.gameObject.GetComponent<NetworkedGooberController>().onlineIndex;
+                BoltEntity be = caller.transform.root.gameObject.GetComponent<BoltEntity>();
+                // Score and destroy only attached entities so that two overlapping triggers in the same
+                // frame do not count or destroy the entity twice.
+                if (be != null && !be.isAttached)
+                    return;
                 AudioManager.instance.PlayPickupSpecial(other.gameObject.transform);
                 
                 BubbleBumper_Pickup evnt = BubbleBumper_Pickup.Create();
                 evnt.onlineIndex = onlineIndex;
                 evnt.Send();
 
-                BoltEntity be = caller.transform.root.gameObject.GetComponent<BoltEntity>();
-                // Destroy only attached entities so that two overlapping triggers in the same
-                // frame do not destroy the entity twice.
                 if(be != null && be.isAttached)
                     BoltNetwork.Destroy(caller.transform.root.gameObject);
             }
