@@ -311,7 +311,7 @@ public class GameManager_PaintBalls : GameManagerBase
                 if (PlayerManager.instance.players[i].isEnabled)
                 {
                     float dist = Vector3.Distance(center.transform.position, controllers[i].transform.position);
-                    dist = Mathf.Abs(dt);
+                    dist = Mathf.Abs(dist);
 
                     // A player is only a valid target while enabled, within rangeFromCenter, and
                     // at least 2 seconds past their respawn delay.
