@@ -481,8 +481,8 @@ public class GameManager_Arena : GameManagerBase
 
         for (int i = 0; i < 4; i++)
         {
-            // All four controller slots must be non-null here.
-            if (!controllers[i].dead && !controllers[i].ragdolling)
+            // Empty slots are skipped.
+            if (controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling)
             {
                 alive.Add(i);
             }

@@ -83,7 +83,7 @@ public class GameManager_Dungeons : GameManagerBase
         List<int> alive = new List<int>();
         for (int i=0; i<4; i++)
         {
-            if (!controllers[i].dead && !controllers[i].ragdolling)
+            if (controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling)
                 alive.Add(i);
         }
 

@@ -161,7 +161,7 @@ public class GameManager_RupeeRuckus : GameManagerBase {
 	public int GetRandomAlivePlayer () {
 		List<int> alive = new List<int> ();
 		for (int i = 0; i < 4; i++) {
-			if (!controllers[i].dead && !controllers[i].ragdolling) {
+			if (controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling) {
 				alive.Add(i);
 			}
 		}

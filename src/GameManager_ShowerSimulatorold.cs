@@ -113,7 +113,7 @@ public class GameManager_ShowerSimulatorold : GameManagerBase
         List<int> alivePlayers = new List<int>();
         for (int i = 0; i < 4; ++i)
         {
-            if (!controllers[i].dead && !controllers[i].ragdolling)
+            if (controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling)
             {
                 alivePlayers.Add(i);
             }

@@ -115,9 +115,8 @@ public class GameManager_Speedforce : GameManagerBase {
 	public int GetRandomAlivePlayer () {
 		List<int> alive = new List<int> ();
 		for (int i = 0; i < 4; i++) {
-			// Every controller slot is read without a null check, so all four must be set before
-			// this is called.
-			if (!controllers[i].dead && !controllers[i].ragdolling) {
+			// Empty slots are skipped.
+			if (controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling) {
 				alive.Add(i);
 			}
 		}

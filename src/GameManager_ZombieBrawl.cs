@@ -114,8 +114,8 @@ public class GameManager_ZombieBrawl : GameManagerBase {
 		List<int> p = new List<int>();
 		
 		for(int i = 0; i < 4; i++) {
-			// Every one of the 4 slots must be assigned here; an empty slot throws.
-			if(!controllers[i].dead && !controllers[i].ragdolling) {
+			// Empty slots are skipped.
+			if(controllers[i] != null && !controllers[i].dead && !controllers[i].ragdolling) {
 				p.Add(i);
 			}
 		}
