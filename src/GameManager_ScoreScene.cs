@@ -302,7 +302,7 @@ public class GameManager_ScoreScene : GameManagerBase
 
 				for (int i = 0; i < 4; i++)
 				{
-					if (drinkingAnim[i] && !PlayerManager.instance.players[i].isAI)
+					if (drinkingAnim[i] && !PlayerManager.instance.players[i].isAI && controllers[i] != null)
 					{
 						controllers[i].anim.SetTrigger("StartDrinking");
 
@@ -696,19 +696,17 @@ public class GameManager_ScoreScene : GameManagerBase
 		{
 			for (int i = 0; i < 4; i++)
 			{
-				if (PlayerManager.instance.players[i].score >= GamesManager.instance.scoreNeeded)
+				if (PlayerManager.instance.players[i].score >= GamesManager.instance.scoreNeeded && (!won || PlayerManager.instance.players[i].score > PlayerManager.instance.players[winner].score))
 				{
 					won = true;
 					winner = i;
-					break;
 				}
 			}
 
 			if (!won)
 				return false;
 
-			// Ties are checked against the lowest-index player at or above scoreNeeded, not
-			// against the top score.
+			// Ties are checked against the top score among players at or above scoreNeeded.
 			for(int i = 0; i < 4; i++)
             {
 				if (i == winner)
@@ -731,7 +729,7 @@ public class GameManager_ScoreScene : GameManagerBase
 
 		// Strict > keeps the lower index on equal scores; with all scores at 0, seat 0 is
 		// returned.
-		if(GamesManager.instance.gameMode == GameMode.LASTTOLOSE)
+		if(GamesManager.instance.gameMode == GameMode.LASTTOLOSE || GamesManager.instance.gameMode == GameMode.SINGLEGAME)
         {
 			for (int i = 0; i < 4; i++)
 			{
