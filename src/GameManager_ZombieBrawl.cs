@@ -66,7 +66,7 @@ public class GameManager_ZombieBrawl : GameManagerBase {
 			}
 		}
 
-		if(gameDone) {
+		if(gameDone && !TransitionManager.instance.isLoadingLevel) {
 			GameOver(CalculateScores());
 		}
 
