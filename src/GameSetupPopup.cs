@@ -152,9 +152,9 @@ public class GameSetupPopup : MonoBehaviour {
 			return;
 		}
 
-		// The cast uses "as", so this line throws if the current game manager is not an
-		// OnlineCharacterSetup; the panel is only usable in that scene.
-		if((GameManagerBase.instance as OnlineCharacterSetup).hostReady) {
+		// The host-ready check only applies when the current game manager is an
+		// OnlineCharacterSetup; other scenes skip it.
+		if(GameManagerBase.instance is OnlineCharacterSetup && (GameManagerBase.instance as OnlineCharacterSetup).hostReady) {
 			return;
 		}
 
@@ -264,8 +264,8 @@ public class GameSetupPopup : MonoBehaviour {
 		if(selectedIndex == 0) { // choose game mode
 			var maxNum = 4;
 
-			// Without adventure there are three modes (0 to 2); the board toggle adds one more
-			// slot, so mode indices above the enabled count wrap back to 0.
+			// Without adventure there are three modes (0 to 2); the board toggle adds mode 4,
+			// skipping adventure slot 3 when it is off, and indices past the last mode wrap to 0.
 			if(GamesManager.instance.adventureEnabled) {
 				maxNum = 4;
 			}
@@ -274,7 +274,7 @@ public class GameSetupPopup : MonoBehaviour {
 			}
 
 			if(GamesManager.instance.boardGameEnabled) {
-				maxNum ++;
+				maxNum = 5;
 			}
 
 			gameMode += xSign;
@@ -282,6 +282,7 @@ public class GameSetupPopup : MonoBehaviour {
 			// gameMode wraps at both ends, so moving left from 0 lands on the last enabled mode.
 			if(gameMode >= maxNum) gameMode = 0;
 			if(gameMode < 0) gameMode = maxNum - 1;
+			if(gameMode == 3 && !GamesManager.instance.adventureEnabled) gameMode += xSign < 0 ? -1 : 1;
 
 
 			var str = GamesManager.instance.GetGameModeString(gameMode);

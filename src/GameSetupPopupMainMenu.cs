@@ -298,8 +298,8 @@ public class GameSetupPopupMainMenu : MonoBehaviour
         lastGameMode = gameMode;
         if (selectedIndex == 0) //Game Mode selection
         {
-            // Three modes are always available, a fourth when adventure is enabled, and one more
-            // when board game is enabled.
+            // Three modes are always available, a fourth when adventure is enabled, and board game
+            // (mode 4) when it is enabled, skipping adventure's slot 3 when that is off.
             int max = 4;
 
             if (GamesManager.instance.adventureEnabled ==true)
@@ -313,7 +313,7 @@ public class GameSetupPopupMainMenu : MonoBehaviour
 
             if (GamesManager.instance.boardGameEnabled)
             {
-                max++;
+                max = 5;
             }
 
             gameMode = gameMode + x;
@@ -324,6 +324,10 @@ public class GameSetupPopupMainMenu : MonoBehaviour
             if (gameMode < 0)
             {
                 gameMode = max - 1;
+            }
+            if (gameMode == GamesManager.GAMEMODE_ISLANDCRUISE && !GamesManager.instance.adventureEnabled)
+            {
+                gameMode += x < 0 ? -1 : 1;
             }
 
             string s = GamesManager.instance.GetGameModeString(gameMode);
