@@ -117,6 +117,10 @@ public class HoldableBomb : HoldableObjectGravity
 				Vector3 _ragdollForce = forceDirection.normalized * Mathf.Clamp01(_dist / explosionRadius) * explosionForce;
 				DLog.Log("ragdollForce:  (on puppetmaster)" + _ragdollForce);
 				Vector3 _upForceSum = _ragdollForce + new Vector3(0.0f, upForce, 0.0f);
+				Rigidbody _partBody = _GO.GetComponentInParent<Rigidbody>();
+				if(_partBody != null) {
+					_partBody.AddForce(_upForceSum, ForceMode.VelocityChange);
+				}
 			}
 			// Rocks are checked separately from characters, so one overlapping object may be both
 			// flung and destroyed.
