@@ -400,10 +400,10 @@ public class NetworkManager : MonoBehaviour {
             string resolvedIP = string.Empty;
 
             if (session.Value.HasWan) {
-                resolvedIP = session.Value.WanEndPoint.ToString();
+                resolvedIP = session.Value.WanEndPoint.ToString().Split(':')[0];
             }
             else {
-                resolvedIP = session.Value.LanEndPoint.ToString();
+                resolvedIP = session.Value.LanEndPoint.ToString().Split(':')[0];
             }
 
             pingedSession.ping = new Ping[] { new Ping(resolvedIP), new Ping(resolvedIP), new Ping(resolvedIP) };
@@ -465,9 +465,9 @@ public class NetworkManager : MonoBehaviour {
     }
 
     void SortPingedResults() {
-        // Sessions whose average is -1 sort ahead of every reachable one here; unlike the region
-        // sort, they are not moved to the end.
-        this.pingedSessions = pingedSessions.OrderBy(ps=>GetPingAverage(ps.ping)).ToList();
+        // Sessions with a valid average (above 0) come first, sorted by ascending ping; sessions
+        // that returned -1 are moved to the end, as in the region sort.
+        this.pingedSessions = pingedSessions.OrderByDescending(ps=>GetPingAverage(ps.ping) > 0).ThenBy(ps=>GetPingAverage(ps.ping)).ToList();
     }
 
 	/// <summary>
@@ -495,8 +495,8 @@ public class NetworkManager : MonoBehaviour {
             if (pinged.ContainsKey(session.Key))
                 continue;
 
-            string wanip = session.Value.WanEndPoint.ToString();
-            string lanip = session.Value.LanEndPoint.ToString();
+            string wanip = session.Value.WanEndPoint.ToString().Split(':')[0];
+            string lanip = session.Value.LanEndPoint.ToString().Split(':')[0];
 
             PingedSession ps = new PingedSession();
             ps.session = session.Value;
