@@ -556,7 +556,7 @@ public class NetworkedGooberAdventureController : Bolt.EntityBehaviour<INetworke
 		DLog.Log("SendPickupEvent : " + onlineIndex + " : " + objectIndex);
 		PlayerPickupEvent req = PlayerPickupEvent.Create(GlobalTargets.Everyone);
 		req.onlineIndex = onlineIndex;
-		req.objectIndex = holdingObjectIndex;
+		req.objectIndex = objectIndex;
 		req.Send();
 	}	
 

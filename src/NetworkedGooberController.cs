@@ -610,7 +610,7 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
 
         PlayerPickupEvent evnt = PlayerPickupEvent.Create(targetToUse);
         evnt.onlineIndex = onlineIndex;
-        evnt.objectIndex = this.holdingObjectIndex;
+        evnt.objectIndex = objectIndex;
 
         evnt.Send();
     }
