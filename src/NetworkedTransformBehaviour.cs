@@ -16,6 +16,8 @@ public class NetworkedTransformBehaviour : Bolt.EntityBehaviour<INetworkedTransf
         }
         else
         {
+            Transform bound = entity.isOwner ? gameObject.transform : new GameObject(gameObject.name + " Target").transform;
+            state.SetTransforms(state.Transform, bound);
             state.AddCallback("Transform", TransformChanged);
         }
     }
@@ -63,6 +65,11 @@ public class NetworkedTransformBehaviour : Bolt.EntityBehaviour<INetworkedTransf
                     child.transform.parent = null;
                 }
             }
+        }
+
+        if (target != null && target != transform)
+        {
+            Destroy(target.gameObject);
         }
 
         base.Detached();
