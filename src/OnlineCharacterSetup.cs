@@ -127,9 +127,9 @@ public class OnlineCharacterSetup : GameManagerBase
                     PlayerManager.instance.players[i].isLocal = false;
                     PlayerManager.instance.players[i].isOnline = true;
                     PlayerManager.instance.players[i].isAI = false;
-                    // This writes slot 0's ready flag whatever index is being checked, and it
-                    // repeats for each unassigned slot.
-                    PlayerManager.instance.networkData.state.playerData[0].ready = false;
+                    // This clears the ready flag of the unassigned slot being checked, for each
+                    // unassigned slot.
+                    PlayerManager.instance.networkData.state.playerData[i].ready = false;
                     PlayerManager.instance.networkData.state.everyoneReadyServer = false;
                     PlayerManager.instance.networkData.state.totalPlayers = 4;
                     PlayerManager.instance.totalPlayers = 4;
