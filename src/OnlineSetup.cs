@@ -803,8 +803,8 @@ public class OnlineSetup : MonoBehaviour
 						this.findingGamesTimer = 2f;
 						this.currentState = OnlineSetup.ServerBrowserState.FINDING_GAMES;
 						
-						// The loop does not stop at the first match, so Connect is called for
-						// every room that qualifies.
+						// The loop stops at the first match, so Connect is called for only
+						// one room that qualifies.
 						foreach (KeyValuePair<Guid, UdpKit.UdpSession> kvp in this.photonSessions) {
 							ServerInfoToken token = (ServerInfoToken)kvp.Value.GetProtocolToken ();
 							
@@ -818,6 +818,7 @@ public class OnlineSetup : MonoBehaviour
 								DLog.Log ("Connect token password: [" + serverToken.password + "] : " + serverToken.numPlayers);
 								BoltNetwork.Connect (kvp.Value, serverToken);
 								currentState = OnlineSetup.ServerBrowserState.CONNECTING_TO_HOST;
+								break;
 							}
 						}
 					}
@@ -987,6 +988,7 @@ public class OnlineSetup : MonoBehaviour
 				DLog.Log ("Connect token password: [" + serverToken.password + "] : " + serverToken.numPlayers);
 				BoltNetwork.Connect (kvp.Value, serverToken);
 				currentState = OnlineSetup.ServerBrowserState.CONNECTING_TO_HOST;
+				break;
 			}
 		}
 		

@@ -63,11 +63,12 @@ public class OnlineTests
         return true;
     }
 
-    // Waits (in real time) for the other instance to host its room and open its lobby (or print another line), then
-    // boots this one with the script.
-    private HostRun JoinerOf(Instance host, string script, int port, string waitFor = "== scene OnlineCharacterSetup")
+    // Waits (in real time) for the other instance (and a second host, if any) to host its room and open its lobby (or
+    // print another line), then boots this one with the script.
+    private HostRun JoinerOf(Instance host, string script, int port, string waitFor = "== scene OnlineCharacterSetup", Instance secondHost = null)
     {
         WaitFor(host, waitFor);
+        if (secondHost != null) WaitFor(secondHost, waitFor);
         return Browser(script, port);
     }
 
@@ -205,11 +206,11 @@ public class OnlineTests
         Directory.Delete(lobby, true);
     }
 
-    // The admission rules as the joining instance meets them: Find game gets into the one open room; a room whose
-    // seats a client with three local players took is listed 4/4 at the host's next update of its room, so one more
-    // player doesn't fit, and 1/4 again at the update after they leave; a room whose match has started (the host readied
-    // alone and started) is refused; a room of another version is refused. Each refusal is the browser's own, worded as
-    // the code words it, with no connect.
+    // The admission rules as the joining instance meets them: with two open rooms listed, Find game tries one of them
+    // (a single connect) and gets into it; a room whose seats a client with three local players took is listed 4/4 at
+    // the host's next update of its room, so one more player doesn't fit, and 1/4 again at the update after they leave;
+    // a room whose match has started (the host readied alone and started) is refused; a room of another version is
+    // refused. Each refusal is the browser's own, worded as the code words it, with no connect.
     [Theory]
     [InlineData("host.txt", "== scene OnlineCharacterSetup", "find.txt", null, null, null)]
     [InlineData("host.txt", "== scene OnlineCharacterSetup", "browse.txt", null, "Failure: Room is full!", "join-three.txt")]
@@ -217,9 +218,11 @@ public class OnlineTests
     [InlineData("host.txt", "== scene OnlineCharacterSetup", "join.txt", "0.9.7", "Failure: Version mismatch", null)]
     public void TheJoiningInstanceMeetsTheRoomsAdmissionRules(string hostScript, string waitFor, string joinScript, string version, string refusal, string seated)
     {
+        bool find = joinScript == "find.txt";
         using (var host = new Instance(hostScript, 27214, lobby, "Alice"))
+        using (var secondHost = find ? new Instance(hostScript, 27216, lobby, "Carol") : null)
         using (var client = seated == null ? null : ClientOf(host, seated, waitFor))
-        using (var run = JoinerOf(host, joinScript, 27213, waitFor))
+        using (var run = JoinerOf(host, joinScript, 27213, waitFor, secondHost))
         {
             Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene"), 10f));
             if (version != null) OptionsManager.instance.version = version;
@@ -240,11 +243,19 @@ public class OnlineTests
                 }
             }
             var statuses = new List<string>();
+            int listed = 0; // the rows the browser lists while it waits for a press
             Assert.True(Within(() =>
             {
                 if (OnlineSetup.instance != null) statuses.Add(OnlineSetup.instance.statusText.text);
+                if (OnlineSetup.instance != null && OnlineSetup.instance.currentState == OnlineSetup.ServerBrowserState.READY)
+                    listed = OnlineSetup.instance.serversUI.Count(r => !r.cleared);
                 return HostRun.InScene("OnlineCharacterSetup") || statuses.Any(s => s.StartsWith("Failure"));
             }, 60), "neither joined nor refused");
+            if (find)
+            {
+                Assert.Equal(2, listed);
+                Assert.Equal(1, log.connectAttempts);
+            }
             if (refusal == null) Assert.Equal(1, PlayerManager.instance.localToOnline[0]);
             else
             {
