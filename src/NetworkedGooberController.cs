@@ -118,6 +118,7 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
 
     //Kicking
     public bool kicking = false;
+    private List<GameObject> kickedObjects = new List<GameObject>();
     public Vector2 kickForce;
     public AnimationCurve kickMovementForce = new AnimationCurve();
     public float kickMovementScale = 1f;
@@ -737,6 +738,7 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
             }
 
             kicking = true;
+            kickedObjects.Clear();
             canDoAction = false;
             swingDelay = 0;
 
@@ -1629,8 +1631,8 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
 
         if (isInState(kickState))
         {
-            // The hit check runs on every fixed step the kick state is active, not once per kick.
-            // Victims already ragdolling or immobilized are skipped by Punched and Kicked.
+            // The hit check runs on every fixed step the kick state is active, but each object is
+            // hit at most once per kick (kickedObjects, cleared as the kick starts).
             Punch(true);
 
             // Only the fractional part of normalizedTime is used, so a looping kick pushes forward
@@ -1990,6 +1992,12 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
             // horizontal, scaled by punchForce.x, with punchForce.y added upward.
             if (rb != null && Vector3.Distance(objectsToPunch[i].transform.position, this.transform.position) < 2f)
             {
+                if (isKick)
+                {
+                    if (kickedObjects.Contains(objectsToPunch[i]))
+                        continue;
+                    kickedObjects.Add(objectsToPunch[i]);
+                }
                 Vector3 forceVector = new Vector3(force.normalized.x * punchForce.x, 0, force.normalized.z * punchForce.x) + new Vector3(0, punchForce.y, 0);
 
                 if (objectsToPunch[i].GetComponent<NetworkedGooberController>() != null)

@@ -114,6 +114,7 @@ public class PhysicalCharacterController : CharacterControllerBase
     public System.Action onPunch;
 
     public bool kicking;
+    private List<GameObject> kickedObjects = new List<GameObject>();
     public Vector2 kickForce;
     public System.Action onKick;
     public AnimationCurve kickMovementForce = new AnimationCurve();
@@ -296,6 +297,7 @@ public class PhysicalCharacterController : CharacterControllerBase
                 if (onKick != null)
                     onKick();
                 kicking = true;
+                kickedObjects.Clear();
                 canDoAction = false;
                 swingDelay = 0;
             }
@@ -398,7 +400,8 @@ public class PhysicalCharacterController : CharacterControllerBase
         }
 
         // Move
-        MoveTo(moveDirection, curAccel, .7f, true);
+        if (knockbackDelay <= 0f)
+            MoveTo(moveDirection, curAccel, .7f, true);
         // Throwing, punching and swinging cap speed at 10% of maxSpeed. Holding an object caps it
         // at holdingSlowAmount, 80% by default.
         if (isInState(throwState))
@@ -490,6 +493,11 @@ public class PhysicalCharacterController : CharacterControllerBase
                     anim.SetTrigger("Kicking");
                     kicking = false;
                 }
+                else
+                {
+                    kicking = false;
+                    canDoAction = true;
+                }
             }
 
             anim.SetFloat("DistanceToTarget", DistanceToTarget);
@@ -515,8 +523,8 @@ public class PhysicalCharacterController : CharacterControllerBase
                 holdingObject.transform.localPosition = Vector3.Lerp(holdingObject.transform.localPosition, holdingObjectOffset, 0.35f);
         }
 
-        // The hit test repeats every step of the kick, but Kicked ignores targets that are already
-        // ragdolling, so each target is hit at most once. For the first 70% of each loop the body
+        // The hit test repeats every step of the kick, but each object is hit at most once per kick
+        // (kickedObjects, cleared as the kick starts). For the first 70% of each loop the body
         // is driven forward at kickMovementScale, then it is stopped.
         if (isInState(kickState))
         {
@@ -617,6 +625,12 @@ public class PhysicalCharacterController : CharacterControllerBase
             {
                 if (Vector3.Distance(overlappingObjects[i].transform.position, transform.position) < 2f)
                 {
+                    if (isKick)
+                    {
+                        if (kickedObjects.Contains(overlappingObjects[i]))
+                            continue;
+                        kickedObjects.Add(overlappingObjects[i]);
+                    }
                     // For example, punchForce (10, 5) against a target straight ahead on +z gives
                     // (0, 5, 10).
                     Vector3 force = new Vector3(direction.normalized.x * punchForce.x, 0f, direction.normalized.z * punchForce.x) + new Vector3(0f, punchForce.y, 0f);

@@ -92,6 +92,7 @@ public class PhysicalCharacterControllerFPS : CharacterControllerBase
     public System.Action onPunch;
     public System.Action onPunched;
     public bool kicking = false;
+    private List<GameObject> kickedObjects = new List<GameObject> ();
     public Vector2 kickForce;
     public System.Action onKick;
     public System.Action onKicked;
@@ -297,6 +298,7 @@ public class PhysicalCharacterControllerFPS : CharacterControllerBase
                         onKick ();
                     }
                     kicking = true;
+                    kickedObjects.Clear ();
                     canDoAction = false;
                     swingDelay = 0;
                 }
@@ -552,9 +554,8 @@ public class PhysicalCharacterControllerFPS : CharacterControllerBase
             }
         }
 		
-        // Punch(true) runs on every physics step of the kick. A character target is scored and
-        // downed only on the first step, because Kicked and the score both skip ragdolling
-        // targets. Plain rigidbodies get the impulse on every step.
+        // Punch(true) runs on every physics step of the kick, but each object is hit at most once
+        // per kick (kickedObjects, cleared as the kick starts).
         if (isInState (kickState))
         {
             Punch (true);
@@ -665,6 +666,12 @@ public class PhysicalCharacterControllerFPS : CharacterControllerBase
             Rigidbody targetRb = possibleTargets [i].GetComponent<Rigidbody> ();
             if (targetRb != null && Vector3.Distance (possibleTargets [i].transform.position, transform.position) < 4)
             {
+                if (isKick)
+                {
+                    if (kickedObjects.Contains (possibleTargets [i]))
+                        continue;
+                    kickedObjects.Add (possibleTargets [i]);
+                }
                 // The horizontal push is punchForce.x and the lift is punchForce.y. For example,
                 // punchForce (10,5) against a target due +x gives (10,5,0).
                 Vector3 punch = new Vector3 (direction.normalized.x * punchForce.x, 0, direction.normalized.z * punchForce.x) + new Vector3 (0, punchForce.y, 0);
