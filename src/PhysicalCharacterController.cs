@@ -1004,7 +1004,7 @@ public class PhysicalCharacterController : CharacterControllerBase
                 // Trigger hits still update platform but do not decide grounding; the loop moves
                 // on to the next ray.
                 platform = hitInfo.transform.gameObject;
-                if (!hitInfo.transform.GetComponent<Collider>().isTrigger)
+                if (!hitInfo.collider.isTrigger)
                 {
                     slope = Vector3.Angle(hitInfo.normal, Vector3.up);
                     if (slope > slopeLimit && hitInfo.transform.tag != "Pushable")

@@ -1062,7 +1062,7 @@ public class PhysicalCharacterControllerFPS : CharacterControllerBase
             if (canDoRay)
             {
                 platform = hitInfo.transform.gameObject;
-                if (!hitInfo.transform.GetComponent<Collider> ().isTrigger)
+                if (!hitInfo.collider.isTrigger)
                 {
                     slope = Vector3.Angle (hitInfo.normal, Vector3.up);
                     if (slope > slopeLimit && hitInfo.transform.tag != "Pushable")

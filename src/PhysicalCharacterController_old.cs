@@ -324,7 +324,7 @@ public class PhysicalCharacterController_old : CharacterControllerBase {
             // 1.94 long. The first non-trigger hit decides the result and the remaining rays are
             // not cast.
             if (Physics.Raycast(t, -Vector3.up, out hit, dist + 0.05f, groundRaycastLayers)) {
-                if (!hit.transform.GetComponent<Collider>().isTrigger) {
+                if (!hit.collider.isTrigger) {
                     slope = Vector3.Angle(hit.normal, Vector3.up);
 
                     if (slope > slopeLimit && hit.transform.tag != "Pushable") {

@@ -43,7 +43,7 @@ public class PlatformControllerTest : MonoBehaviour
         if (Physics.Raycast(origin, Vector3.down, out hit, length + 0.05f))
         {
             // Trigger colliders are ignored, and a miss leaves movingObjSpeed at its last value.
-            if (hit.transform.GetComponent<Collider>().isTrigger == false)
+            if (hit.collider.isTrigger == false)
             {
                 if (hit.transform.tag == "MovingPlatform" || hit.transform.tag == "Pushable")
                 {
