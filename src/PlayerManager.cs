@@ -551,7 +551,11 @@ public class PlayerManager : MonoBehaviour
 
         for (int i = 0; i < 4; i++)
         {
-            return i - 1;
+            index--;
+            if (index == 0)
+            {
+                return i;
+            }
         }
         return -1;
     }
