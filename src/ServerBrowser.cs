@@ -115,7 +115,7 @@ public class ServerBrowser : MonoBehaviour
         {
             // A toggle resets the timer, so holding Y keeps toggling once every threshold
             // interval.
-            if (holdTimer[i] <= 0)
+            if (holdTimer[i] <= 0 && ControllerInput.instance.GetButton("Y", i))
             {
                 holdTimer[i] = holdThreshold;
                 ToggleCanvas();
