@@ -1305,14 +1305,20 @@ public class TempleOfGoobers : GameManagerBase
                 minigameResults.gameObject.SetActive(false);
                 for (int i = 0; i < 4; i++)
                 {
-                    winnerScoreUIs[i].gameObject.SetActive(true);
+                    if (winnerScoreUIs[i] != null)
+                    {
+                        winnerScoreUIs[i].gameObject.SetActive(true);
+                    }
                 }
             }
             else if (BG_CutsceneManager.instance.activeElement.id == "End_3")
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    winnerScoreUIs[i].gameObject.SetActive(false);
+                    if (winnerScoreUIs[i] != null)
+                    {
+                        winnerScoreUIs[i].gameObject.SetActive(false);
+                    }
                 }
 
                 musicClip.source.volume -= Time.deltaTime * musicFadeSpeed;
@@ -1326,6 +1332,10 @@ public class TempleOfGoobers : GameManagerBase
             {
                 for (var i = 0; i < 4; i++)
                 {
+                    if (winnerScoreUIs[i] == null)
+                    {
+                        continue;
+                    }
                     winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.text = bonusTrophyData[0][i].ToString();
   
                     if (!winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.gameObject.activeSelf)
@@ -1345,6 +1355,10 @@ public class TempleOfGoobers : GameManagerBase
             {
                 for (var i = 0; i < 4; i++)
                 {
+                    if (winnerScoreUIs[i] == null)
+                    {
+                        continue;
+                    }
                     winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.text = bonusTrophyData[1][i].ToString();
 
                     if (!winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.gameObject.activeSelf)
@@ -1362,6 +1376,10 @@ public class TempleOfGoobers : GameManagerBase
             {
                 for (var i = 0; i < 4; i++)
                 {
+                    if (winnerScoreUIs[i] == null)
+                    {
+                        continue;
+                    }
                     winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.text = bonusTrophyData[2][i].ToString();
 
                     if (!winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.gameObject.activeSelf)
