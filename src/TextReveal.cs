@@ -30,16 +30,19 @@ public class TextReveal : MonoBehaviour {
     }
 
     /// <summary>
-    /// A pause can repeat on later frames while the rounded count still equals its Key, because a
-    /// slow reveal speed keeps it there.
+    /// A pause is taken once, on the frame the rounded count first reaches its Key, even when a
+    /// slow reveal speed keeps the count there for later frames.
     /// </summary>
     IEnumerator StartR() {
+        int lastCount = -1;
         while (!revealDone) {
+            int count = Mathf.RoundToInt(charactersVisible);
             foreach (IntFloatPair dt in delayTimes) {
-                if (dt.Key == Mathf.RoundToInt(charactersVisible)) {
+                if (dt.Key == count && count != lastCount) {
                     yield return new WaitForSeconds(dt.Value);
                 }
             }
+            lastCount = count;
 
             UpdateText();
             yield return new WaitForEndOfFrame();
