@@ -107,9 +107,9 @@ public class TileDialog : MonoBehaviour {
 
     int tileIndex;
     public void Init(int onlineIndex, int movesLeft, int tileIndex) {
-        // Includes the player index, so every player gets different rolls. A zero turn, tile or
-        // player index gives seed 0.
-        rnd = new System.Random(GamesManager.instance.boardGameTurn*tileIndex*onlineIndex);
+        // Includes the player index, so every player gets different rolls. Each index is offset
+        // by one so that a zero turn, tile or player index does not give seed 0.
+        rnd = new System.Random((GamesManager.instance.boardGameTurn + 1) * (tileIndex + 1) * (onlineIndex + 1));
 
         // Shop rolls leave out the player, so every player sees the same stock on a given tile and
         // turn.
