@@ -50,6 +50,15 @@ public class TrailRendererCollider : MonoBehaviour {
         }
     }
 
+    void OnDisable() {
+        for(int i = segments.Count - 1; i >= 0; i--) {
+            if(segments[i].collider != null) {
+                segments[i].Destroy();
+            }
+        }
+        segments.Clear();
+    }
+
     private void CreateSegment(Vector3 pos) {
         Segment seg = new Segment();
         // The height comes from startWidth only; endWidth is not read.
