@@ -1115,12 +1115,14 @@ public class WillysPizzaParty : GameManagerBase {
             else if (BG_CutsceneManager.instance.activeElement.id == "End_2") {
                 minigameResults.gameObject.SetActive(false);
                 for(int i = 0; i < 4; i++) {
+                    if (winnerScoreUIs[i] == null) { continue; }
                     winnerScoreUIs[i].gameObject.SetActive(true);
                 }
             }
             else if (BG_CutsceneManager.instance.activeElement.id == "End_3") {
                 //fade out music
                 for (int i = 0; i < 4; i++) {
+                    if (winnerScoreUIs[i] == null) { continue; }
                     winnerScoreUIs[i].gameObject.SetActive(false);
                 }
                 musicClip.source.volume -= Time.deltaTime * musicFadeSpeed;
@@ -1130,6 +1132,7 @@ public class WillysPizzaParty : GameManagerBase {
             }
             else if (BG_CutsceneManager.instance.activeElement.id == "EndBonus_1") {
                 for (int i = 0; i < 4; i++) {
+                    if (winnerScoreUIs[i] == null) { continue; }
                     winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.text = bonusTrophyData[0][i].ToString();
                     if(!winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.gameObject.activeSelf) {
                         winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.GetComponent<TextScaler>().time = UnityEngine.Random.Range(0f, 2f);
@@ -1141,6 +1144,7 @@ public class WillysPizzaParty : GameManagerBase {
             }
             else if (BG_CutsceneManager.instance.activeElement.id == "EndBonus_2") {
                 for (int i = 0; i < 4; i++) {
+                    if (winnerScoreUIs[i] == null) { continue; }
                     winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.text = bonusTrophyData[1][i].ToString();
                     if (!winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.gameObject.activeSelf) {
                         winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.GetComponent<TextScaler>().time = UnityEngine.Random.Range(0f, 2f);
@@ -1152,6 +1156,7 @@ public class WillysPizzaParty : GameManagerBase {
             }
             else if (BG_CutsceneManager.instance.activeElement.id == "EndBonus_3") {
                 for (int i = 0; i < 4; i++) {
+                    if (winnerScoreUIs[i] == null) { continue; }
                     winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.text = bonusTrophyData[2][i].ToString();
                     if (!winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.gameObject.activeSelf) {
                         winnerScoreUIs[i].GetComponent<BG_EndingScores>().bonusTrophyData.GetComponent<TextScaler>().time = UnityEngine.Random.Range(0f, 2f);
