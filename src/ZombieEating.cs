@@ -24,12 +24,12 @@ public class ZombieEating : MonoBehaviour
 		ParticleSystem.EmissionModule ps = eating.GetComponentInChildren<ParticleSystem>().emission;
 		ps.enabled = true;
 		
-		// Clearing canEat also stops Update from snapping the brain to the mouth each frame.
+		// Clearing canEat does not stop Update from snapping the held brain to the mouth each frame.
 		canEat = false;
 	}
 
 	public void Update() {
-		if(!canEat)
+		if(!canEat && eating == null)
 			return;
 		
 		if(eating != null) {
