@@ -52,6 +52,31 @@ public class TempleOfGoobersTests
         }
     }
 
+    // Two humans with bots off (seats 2 and 3 empty) reach the last turn's end: the ending shows the two seats' scores
+    // and bonus trophies, names the winner (seat 1's trophy beats seat 0's money), and plays through to the winner's turn.
+    [Fact]
+    public void TheEndingPlaysThroughWithTwoSeatsAndBotsOff()
+    {
+        using (var run = new HostRun(""))
+        {
+            TempleOfGoobers board = Load<TempleOfGoobers>(run, 1, () =>
+            {
+                Ordered();
+                GamesManager.instance.boardGameTurn = 1;
+                GamesManager.instance.numGamesPlayed = 1;
+                GamesManager.instance.boardGameTrophies = new List<int> { 0, 1, 0, 0 };
+                PlayerManager.scoreConfirmations[1] = new List<int> { 0, 0, 0, 0 };
+                SetMoney(900, 500, 0, 0);
+            }, 2);
+            Assert.True(run.Until(() => board.winner != -1, 10f));
+            Assert.True(board.boardGameOver);
+            Assert.Equal(1, board.winner);
+            Assert.True(run.Until(() => BG_CutsceneManager.instance.activeElement?.id == "End_4", 15f), "the ending stopped at "
+                + BG_CutsceneManager.instance.activeElement?.id);
+            run.AssertNoExceptions();
+        }
+    }
+
     // Seat 0 uses the double die (B) at its turn; each jump into the die rolls 2 to 20 one time in four, else 10 to 20,
     // so only about a tenth of the rolls (1/4 of 8/19) come under 10, where the first board's 2 to 20 gives 8 in 19.
     [Fact]

@@ -55,20 +55,21 @@ public class WillysPizzaPartyTests
     }
 
     // From the lobby, the setup's own board mode rules (CharacterSetupGame.UpdateGameRules) for the board T of `turns`
-    // turns, seat 0 a human and three bots; then `setup` on what the board keeps between its loads, and the load.
-    internal static T Load<T>(HostRun run, int turns, Action setup) where T : GameManagerBase
+    // turns, seat 0 a human and three bots (or, with fewer `seats`, that many humans, bots off and the other seats
+    // empty); then `setup` on what the board keeps between its loads, and the load.
+    internal static T Load<T>(HostRun run, int turns, Action setup, int seats = 4) where T : GameManagerBase
     {
         Assert.True(run.Until(() => HostRun.InScene("CharacterSetupScene") && !TransitionManager.instance.isLoadingLevel, 30f));
         INetworkedPlayerManager state = PlayerManager.instance.networkData.state;
         state.gameMode = GamesManager.GAMEMODE_BOARDGAME;
         state.mapNum = GamesManager.instance.boards.FindIndex(b => b.sceneName == typeof(T).Name);
         state.boardNumTurns = turns;
-        state.bots = 2;
-        state.totalPlayers = 1;
+        state.bots = seats == 4 ? 2 : 0;
+        state.totalPlayers = seats == 4 ? 1 : seats;
         for (int i = 0; i < 4; i++)
         {
-            PlayerManager.instance.players[i].isAI = i > 0;
-            PlayerManager.instance.players[i].isEnabled = true;
+            PlayerManager.instance.players[i].isAI = seats == 4 && i > 0;
+            PlayerManager.instance.players[i].isEnabled = i < seats;
         }
         ((CharacterSetupGame)GameManagerBase.instance).UpdateGameRules();
         setup();
@@ -294,12 +295,14 @@ public class WillysPizzaPartyTests
 
     // After the last turn the bonus trophies join the trophies bought and delivered: most trophies win, then most money,
     // then the lower seat. In the first case seat 3 leads every bonus category (and wins the last minigame), so it gets
-    // all three bonus trophies.
+    // all three bonus trophies. In the last, two humans play with bots off (seats 2 and 3 empty). The ending then plays
+    // through its scores and bonus trophies to the winner's turn.
     [Theory]
-    [InlineData(new[] { 0, 2, 0, 0 }, 9, new[] { 0, 0, 0, 100 }, new[] { 0, 500, 900, 0 }, 3)]
-    [InlineData(new[] { 0, 1, 1, 0 }, 0, new[] { 0, 0, 0, 0 }, new[] { 0, 500, 900, 0 }, 2)]
-    [InlineData(new[] { 0, 1, 1, 0 }, 0, new[] { 0, 0, 0, 0 }, new[] { 0, 900, 900, 0 }, 1)]
-    public void TheWinnerHasTheMostTrophiesWithTheBonusOnesThenMoney(int[] trophies, int seat3Stats, int[] lastGame, int[] money, int winner)
+    [InlineData(new[] { 0, 2, 0, 0 }, 9, new[] { 0, 0, 0, 100 }, new[] { 0, 500, 900, 0 }, 3, 4)]
+    [InlineData(new[] { 0, 1, 1, 0 }, 0, new[] { 0, 0, 0, 0 }, new[] { 0, 500, 900, 0 }, 2, 4)]
+    [InlineData(new[] { 0, 1, 1, 0 }, 0, new[] { 0, 0, 0, 0 }, new[] { 0, 900, 900, 0 }, 1, 4)]
+    [InlineData(new[] { 0, 1, 0, 0 }, 0, new[] { 0, 0, 0, 0 }, new[] { 900, 500, 0, 0 }, 1, 2)]
+    public void TheWinnerHasTheMostTrophiesWithTheBonusOnesThenMoney(int[] trophies, int seat3Stats, int[] lastGame, int[] money, int winner, int seats)
     {
         using (var run = new HostRun(""))
         {
@@ -315,11 +318,13 @@ public class WillysPizzaPartyTests
                     stat[3] = seat3Stats;
                 PlayerManager.scoreConfirmations[1] = lastGame.ToList();
                 SetMoney(money);
-            });
+            }, seats);
             Assert.True(run.Until(() => board.winner != -1, 10f));
             Assert.True(board.boardGameOver);
             Assert.Equal(winner, board.winner);
             if (seat3Stats > 0) Assert.Equal(new[] { 0, 0, 0, 3 }, board.bonusTrophies);
+            Assert.True(run.Until(() => BG_CutsceneManager.instance.activeElement?.id == "End_4", 15f), "the ending stopped at "
+                + BG_CutsceneManager.instance.activeElement?.id);
             run.AssertNoExceptions();
         }
     }
