@@ -77,6 +77,9 @@ namespace Bolt
             if (!sceneHooked)
             {
                 SceneManager.sceneLoaded += SceneLoaded;
+                // Bolt loads a scene over several frames and polls meanwhile, so the events sent before a load reach
+                // the scene they were sent in.
+                SceneManager.unloading += DeliverQueuedEvents;
                 sceneHooked = true;
             }
             UpdateGlobalBehaviours(SceneManager.GetActiveScene().name);

@@ -19,6 +19,8 @@ namespace UnityEngine.SceneManagement
         private static int nextHandle = 1;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        // Raised as a Single load begins, while the old scene's objects still stand (Bolt's queued events reach them).
+        internal static event Action unloading;
 
         // Host entry: the builder that creates the scene of that name.
         public static void RegisterScene(string name, Action build) { builders[name] = build; }
@@ -50,6 +52,7 @@ namespace UnityEngine.SceneManagement
             {
                 if (load.mode == LoadSceneMode.Single)
                 {
+                    unloading?.Invoke();
                     foreach (GameObject go in GameObject.all.ToArray())
                         if (go && go.transform.parent == null && !go.keptOnLoad) go.DestroyNow();
                     sceneOf.Clear();
