@@ -83,14 +83,14 @@ public class GameManager_Speedforce : GameManagerBase {
 					}
 					
 					Debug.Log(newDir);
-					// The move is pushed to ControllerAI only when the direction changes, so
-					// holding the stick does not reapply it every frame.
+					// The stick changes the direction; with no new one the goober keeps going the
+					// way it has, from its starting direction on.
 					if (newDir != directions[n] && newDir != -1) {
 						directions[n] = newDir;
-						ControllerAI ai = controllers[n].GetComponent<ControllerAI>();
-						ai.useMove = true;
-						ai.moveDir = GetDir(directions[n]);
 					}
+					ControllerAI ai = controllers[n].GetComponent<ControllerAI>();
+					ai.useMove = true;
+					ai.moveDir = GetDir(directions[n]);
 				} else {
 					// AI
 					if (moveTimers[n] <= 0) {

@@ -40,8 +40,9 @@ public class SpeedforceTests
         }
     }
 
-    // A goober that touches a trail dies unless the trail is its own. A goober standing still keeps one piece of trail
-    // where it stands. (The two empty seats are skipped by the game's lookup of the seats' goobers.)
+    // A goober that touches a trail dies unless the trail is its own. A goober held still (its controller's movement
+    // off) keeps one piece of trail where it stands. (The two empty seats are skipped by the game's lookup of the seats'
+    // goobers.)
     [Theory]
     [InlineData(1, true)]
     [InlineData(0, false)]
@@ -50,6 +51,7 @@ public class SpeedforceTests
         using (var run = new HostRun(""))
         {
             var game = LegacyGame.Start<GameManager_Speedforce>(run, 7, LegacyGame.Human, LegacyGame.Human, LegacyGame.Empty, LegacyGame.Empty);
+            foreach (PhysicalCharacterController held in game.controllers.Take(2)) held.GetComponent<ControllerAI>().enableMovement = false;
             Vector3 trail = LegacyGame.Body(0).GetComponentInChildren<TrailRendererCollider>().segments[0].GetPosition();
             LegacyGame.Body(seat).transform.position = new Vector3(trail.x + 0.3f, 0f, trail.z);
             Assert.Equal(dies, run.Until(() => game.controllers[seat].dead, 1f));
@@ -60,8 +62,8 @@ public class SpeedforceTests
         }
     }
 
-    // The stick's stronger axis, past 0.25, picks the way a human's goober goes: right, forward, left or back; a weaker
-    // push, or both axes alike, keeps the way it has.
+    // A human's goober sets off its starting way with the stick idle. The stick's stronger axis, past 0.25, picks the
+    // way it goes: right, forward, left or back; a weaker push, or both axes alike, keeps the way it has.
     [Fact]
     public void TheStickPicksOneOfFourWays()
     {
@@ -70,7 +72,7 @@ public class SpeedforceTests
             var game = LegacyGame.Start<GameManager_Speedforce>(run, 7, LegacyGame.Human, LegacyGame.Empty, LegacyGame.Empty, LegacyGame.Empty);
             LegacyGame.Body(0).transform.position = Vector3.zero;
             Rewired.Player pad = Rewired.ReInput.players.GetPlayer(0);
-            var steps = new (float x, float y, int way)[] { (0f, -0.3f, 3), (0.6f, -0.3f, 0), (0.2f, 0.2f, 0), (-0.1f, 0.9f, 1), (-0.5f, 0.2f, 2), (0.1f, 0.2f, 2), (0.4f, 0.4f, 2) };
+            var steps = new (float x, float y, int way)[] { (0f, 0f, game.directions[0]), (0f, -0.3f, 3), (0.6f, -0.3f, 0), (0.2f, 0.2f, 0), (-0.1f, 0.9f, 1), (-0.5f, 0.2f, 2), (0.1f, 0.2f, 2), (0.4f, 0.4f, 2) };
             foreach (var (x, y, way) in steps)
             {
                 pad.SetAxis("Left Stick X", x);
