@@ -255,6 +255,8 @@ public class GameManager_PaintBalls : GameManagerBase
                 if (controllers[i].transform.position.y < -15 )
                 {
                     controllers[i].GetComponent<Rigidbody>().transform.position = spawns[i].transform.position;
+                    controllers[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    respawnDelay[i] = 0;
                     // After moving the body by hand, the rewind proxy is snapped and this frame's
                     // overrides are stored. Otherwise a resimulation could put the bubble back
                     // where it fell.
@@ -370,6 +372,7 @@ public class GameManager_PaintBalls : GameManagerBase
                     // keep its falling speed after it reappears at the spawn.
                     controllers[i].GetComponent<Rigidbody>().transform.position = spawns[i].transform.position;
                     controllers[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    respawnDelay[i] = 0;
                 }
             }
         }

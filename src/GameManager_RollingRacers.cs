@@ -199,6 +199,8 @@ public class GameManager_RollingRacers : GameManagerBase
                 {
                     
                     controllers[i].GetComponent<Rigidbody>().transform.position = spawns[i].transform.position;
+                    controllers[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    respawnDelay[i] = 0;
                     // The rewind proxy and frame overrides must be updated after teleporting, or
                     // resimulating this frame would put the ball back where it fell.
                     networkedBubbles[i].GetComponent<PhysicsRewindData>().proxy.SnapPosition();

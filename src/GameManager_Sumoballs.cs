@@ -107,7 +107,7 @@ public class GameManager_Sumoballs : GameManagerBase {
         }
         UpdateScores();
         for (int i = 0; i < 4; i++) {
-            // This counts time since each player's last respawn, but nothing shown here resets it.
+            // This counts time since each player's last respawn, which sets it back to 0.
             // FixedUpdate only lets a player become a valid AI target once the value reaches 2.
             respawnDelay[i] += delta;
         }
@@ -178,6 +178,8 @@ public class GameManager_Sumoballs : GameManagerBase {
                 // Respawn logic, like place balloons at sufficient distances etc
                 if (controllers[i].transform.position.y < -15) {
                     controllers[i].GetComponent<Rigidbody>().transform.position = spawns[i].transform.position;
+                    controllers[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    respawnDelay[i] = 0;
                     networkedBubbles[i].GetComponent<PhysicsRewindData>().proxy.SnapPosition();
                     networkedBubbles[i].GetComponent<PhysicsRewindData>().StoreFrameOverrides(frame);
 
@@ -285,6 +287,7 @@ public class GameManager_Sumoballs : GameManagerBase {
                     // Velocity is cleared so the respawned ball does not keep the speed it had
                     // while falling.
                     controllers[i].GetComponent<Rigidbody>().velocity = Vector3.zero;
+                    respawnDelay[i] = 0;
 
                     if (PlayerManager.instance.allPlayers != 4) {
                         if (lastTouched[i] != -1) {

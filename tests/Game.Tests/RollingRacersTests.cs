@@ -86,9 +86,9 @@ public class RollingRacersTests
         }
     }
 
-    // Seat 1's ball, holding 100, drops below −15 and is back at its spawn. With fewer than four seats only its last
-    // toucher (seat 0) scores, +100; with four it loses 25 and its last toucher gains 150, and it loses 25 all the same
-    // when no ball touched it in the last 3 s.
+    // Seat 1's ball, holding 100, drops below −15 and is back at its spawn, and no bot's target for 2 s. With
+    // fewer than four seats only its last toucher (seat 0) scores, +100; with four it loses 25 and its last toucher
+    // gains 150, and it loses 25 all the same when no ball touched it in the last 3 s.
     [Theory]
     [InlineData(11, 2, true, 100, 100)]
     [InlineData(11, 4, true, 150, 75)]
@@ -100,6 +100,7 @@ public class RollingRacersTests
         using (var run = new HostRun(""))
         {
             dynamic round = Round(run, game, players);
+            Assert.True(run.Until(() => (bool)round.validTargets[1], 3f));
             round.scores[1] = 100;
             if (touched)
             {
@@ -110,6 +111,7 @@ public class RollingRacersTests
             ball.position = new Vector3(30f, -14.9f, 30f);
             Assert.True(run.Until(() => ball.position.y > 0f, 0.5f));
             Assert.True(Vector3.Distance(round.spawns[1].position, ball.position) < 0.5f, ball.position.ToString());
+            Assert.False((bool)round.validTargets[1]);
             Assert.Equal(new[] { toucher, faller }, new[] { (int)round.scores[0], (int)round.scores[1] });
             run.AssertNoExceptions();
         }

@@ -23,8 +23,8 @@ public class SumoballsTests
     }
 
     // Seat 1's ball, falling at 30, is below −15. The fall is checked both after the physics step and in the game's
-    // FixedUpdate; whichever runs first puts the ball back at its spawn (FixedUpdate also stops it) and scores it, so
-    // its last toucher gains 100 once.
+    // FixedUpdate; whichever runs first puts the ball back at its spawn, stopped, and scores it, so its last toucher
+    // gains 100 once; for 2 s after it the ball is no bot's target.
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -33,6 +33,7 @@ public class SumoballsTests
         using (var run = new HostRun(""))
         {
             var game = (GameManager_Sumoballs)RollingRacersTests.Round(run, 15, 2);
+            Assert.True(run.Until(() => game.validTargets[1], 3f));
             game.lastTouched[1] = 0;
             game.lastTouchedTimer[1] = 3f;
             Rigidbody ball = game.controllers[1].r;
@@ -41,9 +42,10 @@ public class SumoballsTests
             if (postStepFirst) game.PostPhysicsStepCallback(PhysicsManager.instance.currentFrame);
             else game.FixedUpdate();
             Assert.Equal(game.spawns[1].position, ball.position);
-            Assert.Equal(postStepFirst ? -30f : 0f, ball.velocity.y);
+            Assert.Equal(0f, ball.velocity.y);
             run.Until(() => false, 0.2f);
             Assert.Equal(100, game.scores[0]);
+            Assert.False(game.validTargets[1]);
             run.AssertNoExceptions();
         }
     }
