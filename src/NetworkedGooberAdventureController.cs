@@ -671,7 +671,7 @@ public class NetworkedGooberAdventureController : Bolt.EntityBehaviour<INetworke
 	/// collision ignores set against this character's colliders.
 	/// </summary>
 	public void DropObject() {
-		if(state.holdingObject == -1) {
+		if(state.holdingObject == -1 && holdingObject == null) {
 			return;
 		}
 		if(holdingObject == null) {

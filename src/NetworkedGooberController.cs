@@ -776,9 +776,8 @@ public class NetworkedGooberController : Bolt.EntityBehaviour<INetworkedGooberCo
 
     public void DropObject()
     {
-        // The networked index is checked before the local object. On a proxy, when the two
-        // disagree, nothing is dropped.
-        if (state.holdingObject == -1)
+        // A proxy may get the networked index of -1 before the drop, so the local object decides.
+        if (state.holdingObject == -1 && holdingObject == null)
         {
             return;
         }
