@@ -199,7 +199,7 @@ public class NetworkedBubbleControllerBehaviour : Bolt.EntityBehaviour<INetworke
 	}
 
 	public bool CanDash() {
-		return this._dashTimer >= 0;
+		return this._dashTimer <= 0;
 	}
 
 	public void PollPhysicsInputs(int frame) {
