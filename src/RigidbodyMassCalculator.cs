@@ -47,9 +47,9 @@ public class RigidbodyMassCalculator : MonoBehaviour
 		}
 		else if (c is MeshCollider)
 		{
-			// Mesh colliders are treated as their world-space bounding box, so hollow or concave
-			// meshes come out heavier than their true volume.
-			return BoxVolume(Vector3.Scale(c.bounds.extents * 2, scale));
+			// Mesh colliders are treated as their world-space bounding box, which already holds the
+			// scale, so hollow or concave meshes come out heavier than their true volume.
+			return BoxVolume(c.bounds.extents * 2);
 		}
 		else
 		{

@@ -165,10 +165,12 @@ public class EffectsTests
     }
 
     // The mass is the density times the colliders' volume at the object's scale: a radius scales with the scale's
-    // largest axis (a sphere of 0.5 at scale 2 is one of 1, 4/3 pi), a capsule's height with its own axis.
+    // largest axis (a sphere of 0.5 at scale 2 is one of 1, 4/3 pi), a capsule's height with its own axis, and a mesh
+    // is its world bounding box, which holds the scale already (a unit mesh at scale 2 is 8).
     [Theory]
     [InlineData("sphere", 4f / 3f * Mathf.PI)]
     [InlineData("capsule", 4f / 3f * Mathf.PI + 2f * Mathf.PI)]
+    [InlineData("mesh", 8f)]
     public void TheMassIsTheDensityTimesTheScaledVolume(string shape, float volume)
     {
         using (new HostRun(""))
@@ -178,6 +180,7 @@ public class EffectsTests
             go.transform.localScale = new Vector3(2f, 2f, 2f);
             go.AddComponent<Rigidbody>();
             if (shape == "sphere") go.AddComponent<SphereCollider>().radius = 0.5f;
+            else if (shape == "mesh") go.AddComponent<MeshCollider>();
             else
             {
                 CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
