@@ -185,8 +185,8 @@ public class GameManager_Sumoballs : GameManagerBase {
 
                     // With fewer than 4 players, the knocker earns 100 points and the faller loses
                     // nothing. With exactly 4 players, the faller loses 25 and the knocker earns
-                    // 150. Only the server sends score events, so clients add the score locally
-                    // and then get the same change again from the server.
+                    // 150. Only the server adds the score and sends score events; on a client
+                    // AddScore does nothing and the server's event shows the change as a popup.
                     if (PlayerManager.instance.allPlayers != 4) {
                         if (lastTouched[i] != -1) {
                             AddScore(lastTouched[i], 100);
