@@ -33,8 +33,8 @@ public class RigidbodyMassCalculator : MonoBehaviour
 	public void RecalculateMass()
 	{
 		Collider[] colliders = GetComponentsInChildren<Collider>();
-		// Only this object's own local scale is applied, so scales set on child transforms are not
-		// counted.
+		// Only this object's own local scale is passed in, so scales set on child transforms are not
+		// counted, except in a mesh collider's world bounds, which hold every scale.
 		float volume = colliders.Sum(x => GetVolume(x, transform.localScale));
 		rb.mass = volume * density;
 	}
